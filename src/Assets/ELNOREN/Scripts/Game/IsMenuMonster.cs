@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class IsMenuMonster : MonoBehaviour
+{
+	public bool bIsMenuMonster;
+}

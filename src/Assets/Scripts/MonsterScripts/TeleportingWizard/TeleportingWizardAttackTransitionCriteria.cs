@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class TeleportingWizardAttackTransitionCriteria {
+
+	TeleportingWizard owner;
+
+	public TeleportingWizardAttackTransitionCriteria (TeleportingWizard ownerEntity)
+	{
+		owner = ownerEntity;
+	}
+
+	public void CheckTransitions ()
+	{
+		if (!owner.healthMod.Alive) {
+			owner.logic.SwitchToState((int)TeleportingWizardStateType.Die);
+		}
+
+		else if (owner.targetMod.target == null) {
+			owner.logic.SwitchToState((int)TeleportingWizardStateType.Search);
+		}
+	}
+}

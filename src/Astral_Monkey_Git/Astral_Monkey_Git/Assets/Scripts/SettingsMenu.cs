@@ -1,0 +1,9 @@
+using UnityEngine;
+using DarkTonic.MasterAudio;
+
+public class SettingsMenu : MonoBehaviour
+{
+    void Start()
+    {
+    }
+}

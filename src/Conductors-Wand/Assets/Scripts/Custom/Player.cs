@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+public class Player : Entity
+{
+    public HealthMod healthMod;
+    public XPMod xpMod;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameStore : MonoBehaviour
+{
+    public GameStore()
+    {
+    }
+}

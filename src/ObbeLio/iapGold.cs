@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+public class GoldStore : MonoBehaviour {
+    public GoldStore()
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class KnightRangedEscapeTransitionCriteria
+{
+	private KnightRanged owner;
+	
+	public KnightRangedEscapeTransitionCriteria(KnightRanged ownerEntity)
+	{
+		owner = ownerEntity;
+	}	
+	
+	public void CheckTransitions()
+	{
+		//if ENTITY_IS_DEAD	
+		if( !owner.healthMod.Alive ){
+			owner.logic.SwitchToState( (int)STATE.DIE );
+			return;
+		}			
+		
+		//else if target
+		if(owner.targetMod.target != null){	
+			owner.logic.SwitchToState( (int)STATE.PURSUE);
+			return;
+		}	
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FireControl : MonoBehaviour {
+
+    public KnightRangedAttackState attackState;
+
+    public void Fire()
+    {
+        attackState.FireShot();
+    }
+}

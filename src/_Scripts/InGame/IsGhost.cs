@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class IsGhost : MonoBehaviour {
+
+    public bool isGhost = true;
+}
