@@ -358,7 +358,7 @@ public class GiftTimer : MonoBehaviour {
 		if (gState == giftState.available || gState == giftState.first) 
 		{
             DLog.Log("mm: " + mm.mmState.ToString());
-			while (GameplayManager.inGame != true && mm.mmState == ActiveMenu.MainMenu && gState != giftState.clicked && !Tutorial.inTutorial) 
+			while (GameplayManager.inGame != true && mm.mmState == mainMenuState.logo && gState != giftState.clicked && !Tutorial.inTutorial) 
 			{
 				if (availableSprite.SpriteName == "giftAvailable_10" && soundPlays <= 3) 
 				{

@@ -51,7 +51,7 @@ public class DKUnityIAP : MonoBehaviour, IStoreListener
         }
 
         // Load user setting variable
-        if (GameStorage.GetValue("HasPremium"))
+        if (GameStorage.GetValue("HasPremium", false))
         {
             hasPremium = true;
             DLog.Log("Setting hasPremium to true based on local storage");
@@ -62,7 +62,7 @@ public class DKUnityIAP : MonoBehaviour, IStoreListener
             DLog.Log("Setting hasPremium false");
         }
 
-        if (GameStorage.GetValue("HasCoinDoubler"))
+        if (GameStorage.GetValue("HasCoinDoubler", false))
         {
             hasCoinDoubler = true;
             DLog.Log("Setting hasCoinDoubler to true based on local storage");

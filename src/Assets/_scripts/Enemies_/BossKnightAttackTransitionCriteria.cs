@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public class BossKnightAttackTransitionCriteria
 {
     // Reference to the owner

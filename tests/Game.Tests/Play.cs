@@ -1,0 +1,50 @@
+// Each test starts the game as the host does: a fresh engine, the game's statics as at load, and its own save folder.
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public abstract class Play : IDisposable
+	{
+		protected readonly GameHost host;
+		protected readonly StringWriter transcript = new StringWriter();
+		private readonly TextWriter console = Console.Out;
+		private readonly string saveDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+		protected Play()
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", saveDir);
+			Console.SetOut(transcript);
+			host = new GameHost(transcript);
+			host.Start();
+		}
+
+		/// <summary>Types the commands, one a line, as a player would at the host's prompt.</summary>
+		protected void Type(params string[] commands)
+		{
+			foreach (string c in commands)
+				host.Execute(c);
+		}
+
+		protected string Log { get { return transcript.ToString(); } }
+
+		/// <summary>A second start of the game on the same save folder.</summary>
+		protected void Restart()
+		{
+			host.Start();
+		}
+
+		public void Dispose()
+		{
+			Console.SetOut(console);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			if (Directory.Exists(saveDir))
+				Directory.Delete(saveDir, true);
+		}
+	}
+}
