@@ -40,7 +40,7 @@ namespace Firebase.Analytics
 		public static void SetAnalyticsCollectionEnabled(bool enabled)
 		{
 			collectionEnabled = enabled;
-			Debug.Log("[Library] Firebase analytics collection " + (enabled ? "enabled" : "disabled"));
+			Debug.Log("[Firebase] analytics collection " + (enabled ? "enabled" : "disabled"));
 		}
 
 		public static void LogEvent(string name)
@@ -79,7 +79,7 @@ namespace Firebase.Analytics
 			{
 				return;
 			}
-			StringBuilder line = new StringBuilder("[Library] Firebase event ").Append(name);
+			StringBuilder line = new StringBuilder("[Firebase] event ").Append(name);
 			if (parameters != null && parameters.Length > 0)
 			{
 				line.Append(" (");

@@ -38,7 +38,7 @@ namespace GooglePlayGames
 
 		public static PlayGamesPlatform Activate()
 		{
-			Debug.Log("[Library] Google Play Games activated");
+			Debug.Log("[GooglePlayGames] Google Play Games activated");
 			return Instance;
 		}
 
@@ -89,7 +89,7 @@ namespace GooglePlayGames.BasicApi.Events
 			counts.TryGetValue(eventId, out count);
 			count += stepsToIncrement;
 			counts[eventId] = count;
-			Debug.Log("[Library] Google Play Games event " + eventId + " +" + stepsToIncrement + " (now " + count + ")");
+			Debug.Log("[GooglePlayGames] Google Play Games event " + eventId + " +" + stepsToIncrement + " (now " + count + ")");
 		}
 	}
 }

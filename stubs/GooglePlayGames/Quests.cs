@@ -60,21 +60,21 @@ namespace GooglePlayGames.BasicApi.Quests
 	{
 		public void ShowAllQuestsUI(Action<QuestUiResult, IQuest, IQuestMilestone> callback)
 		{
-			Debug.Log("[Library] Google Play Games quests UI shown (no quests) and closed by the user");
+			Debug.Log("[GooglePlayGames] Google Play Games quests UI shown (no quests) and closed by the user");
 			callback(QuestUiResult.UserCanceled, null, null);
 		}
 
 		public void Accept(IQuest quest, Action<QuestAcceptStatus, IQuest> callback)
 		{
 			QuestAcceptStatus status = quest == null ? QuestAcceptStatus.BadInput : QuestAcceptStatus.QuestNoLongerAvailable;
-			Debug.Log("[Library] Google Play Games quest accept: " + status);
+			Debug.Log("[GooglePlayGames] Google Play Games quest accept: " + status);
 			callback(status, quest);
 		}
 
 		public void ClaimMilestone(IQuestMilestone milestone, Action<QuestClaimMilestoneStatus, IQuest, IQuestMilestone> callback)
 		{
 			QuestClaimMilestoneStatus status = milestone == null ? QuestClaimMilestoneStatus.BadInput : QuestClaimMilestoneStatus.MilestoneClaimFailed;
-			Debug.Log("[Library] Google Play Games milestone claim: " + status);
+			Debug.Log("[GooglePlayGames] Google Play Games milestone claim: " + status);
 			callback(status, null, milestone);
 		}
 	}

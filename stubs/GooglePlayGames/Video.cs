@@ -81,24 +81,24 @@ namespace GooglePlayGames.BasicApi.Video
 
 		public void GetCaptureCapabilities(Action<ResponseStatus, VideoCapabilities> callback)
 		{
-			Debug.Log("[Library] Google Play Games video: no capture capabilities on this device");
+			Debug.Log("[GooglePlayGames] Google Play Games video: no capture capabilities on this device");
 			callback(ResponseStatus.Success, new VideoCapabilities());
 		}
 
 		public void ShowCaptureOverlay()
 		{
-			Debug.Log("[Library] Google Play Games video: capture overlay not shown, capture is not supported");
+			Debug.Log("[GooglePlayGames] Google Play Games video: capture overlay not shown, capture is not supported");
 		}
 
 		public void GetCaptureState(Action<ResponseStatus, VideoCaptureState> callback)
 		{
-			Debug.Log("[Library] Google Play Games video: not capturing");
+			Debug.Log("[GooglePlayGames] Google Play Games video: not capturing");
 			callback(ResponseStatus.Success, new VideoCaptureState());
 		}
 
 		public void IsCaptureAvailable(VideoCaptureMode captureMode, Action<ResponseStatus, bool> callback)
 		{
-			Debug.Log("[Library] Google Play Games video: capture to " + captureMode + " unavailable");
+			Debug.Log("[GooglePlayGames] Google Play Games video: capture to " + captureMode + " unavailable");
 			callback(ResponseStatus.Success, false);
 		}
 
@@ -110,14 +110,14 @@ namespace GooglePlayGames.BasicApi.Video
 		public void RegisterCaptureOverlayStateChangedListener(CaptureOverlayStateListener listener)
 		{
 			this.listener = listener;
-			Debug.Log("[Library] Google Play Games video: overlay listener registered");
+			Debug.Log("[GooglePlayGames] Google Play Games video: overlay listener registered");
 		}
 
 		public void UnregisterCaptureOverlayStateChangedListener()
 		{
 			if (listener != null)
 			{
-				Debug.Log("[Library] Google Play Games video: overlay listener unregistered");
+				Debug.Log("[GooglePlayGames] Google Play Games video: overlay listener unregistered");
 			}
 			listener = null;
 		}

@@ -9,12 +9,12 @@ namespace Heyzap
 	{
 		public static void Start(string publisherId, int options)
 		{
-			Debug.Log("[Library] Heyzap started (publisher " + publisherId + ", options " + options + ")");
+			Debug.Log("[Heyzap] started (publisher " + publisherId + ", options " + options + ")");
 		}
 
 		public static void ShowMediationTestSuite()
 		{
-			Debug.Log("[Library] Heyzap mediation test suite opened");
+			Debug.Log("[Heyzap] mediation test suite opened");
 		}
 	}
 
@@ -89,11 +89,11 @@ namespace Heyzap
 		{
 			if (available || fetching)
 			{
-				Debug.Log("[Library] Heyzap " + kind + " fetch: an ad is already " + (available ? "available" : "being fetched"));
+				Debug.Log("[Heyzap] " + kind + " fetch: an ad is already " + (available ? "available" : "being fetched"));
 				return;
 			}
 			fetching = true;
-			Debug.Log("[Library] Heyzap " + kind + " fetch");
+			Debug.Log("[Heyzap] " + kind + " fetch");
 			HeyzapService.Later(1, () =>
 			{
 				fetching = false;
@@ -106,12 +106,12 @@ namespace Heyzap
 		{
 			if (!available)
 			{
-				Debug.Log("[Library] Heyzap " + kind + " show: no ad available");
+				Debug.Log("[Heyzap] " + kind + " show: no ad available");
 				HeyzapService.Later(1, () => Report("failed"));
 				return;
 			}
 			available = false;
-			Debug.Log("[Library] Heyzap " + kind + " show");
+			Debug.Log("[Heyzap] " + kind + " show");
 			HeyzapService.Later(1, () => Report("show"));
 			HeyzapService.Later(2, () =>
 			{
@@ -125,7 +125,7 @@ namespace Heyzap
 
 		void Report(string state)
 		{
-			Debug.Log("[Library] Heyzap " + kind + " ad: " + state);
+			Debug.Log("[Heyzap] " + kind + " ad: " + state);
 			if (listener != null)
 			{
 				listener(state, Tag);

@@ -57,19 +57,19 @@ public class AndroidNotificationManager : SA.Common.Pattern.Singleton<AndroidNot
 	{
 		scheduled.RemoveAll(n => n.id == builder.id);
 		scheduled.Add(builder);
-		Debug.Log("[Library] Android notification #" + builder.id + " scheduled in " + builder.time + " s: \"" + builder.title + "\" / \"" + builder.message + "\"" + (builder.vibration ? " (vibrates)" : string.Empty));
+		Debug.Log("[AndroidNotifications] notification #" + builder.id + " scheduled in " + builder.time + " s: \"" + builder.title + "\" / \"" + builder.message + "\"" + (builder.vibration ? " (vibrates)" : string.Empty));
 		return builder.id;
 	}
 
 	public void CancelAllLocalNotifications()
 	{
-		Debug.Log("[Library] Android notifications cancelled (" + scheduled.Count + ")");
+		Debug.Log("[AndroidNotifications] notifications cancelled (" + scheduled.Count + ")");
 		scheduled.Clear();
 	}
 
 	public void LocadAppLaunchNotificationId()
 	{
-		Debug.Log("[Library] Android notification: loading the app's launch notification id");
+		Debug.Log("[AndroidNotifications] notification: loading the app's launch notification id");
 		NativeCallbacks.NextFrame(() =>
 		{
 			if (this != null && OnNotificationIdLoaded != null)

@@ -51,11 +51,11 @@ public static class GameCenterManager
 			return;
 		}
 		initStarted = true;
-		Debug.Log("[Library] Game Center: signing in");
+		Debug.Log("[GameCenter]: signing in");
 		NativeCallbacks.NextFrame(() =>
 		{
 			player = new GK_Player("G:local", "Local Player");
-			Debug.Log("[Library] Game Center: signed in as " + player.Alias);
+			Debug.Log("[GameCenter]: signed in as " + player.Alias);
 			if (OnAuthFinished != null)
 			{
 				OnAuthFinished(new Result());
@@ -65,11 +65,11 @@ public static class GameCenterManager
 
 	public static void LoadAchievements()
 	{
-		Debug.Log("[Library] Game Center: loading achievements");
+		Debug.Log("[GameCenter]: loading achievements");
 		NativeCallbacks.NextFrame(() =>
 		{
 			Result result = player != null ? new Result() : new Result(new Error(1, "The local player is not signed in"));
-			Debug.Log("[Library] Game Center: achievements " + (result.IsSucceeded ? "loaded (" + progress.Count + ")" : "not loaded: " + result.Error.Message));
+			Debug.Log("[GameCenter]: achievements " + (result.IsSucceeded ? "loaded (" + progress.Count + ")" : "not loaded: " + result.Error.Message));
 			if (OnAchievementsLoaded != null)
 			{
 				OnAchievementsLoaded(result);
@@ -82,7 +82,7 @@ public static class GameCenterManager
 		float old;
 		progress.TryGetValue(achievementId, out old);
 		progress[achievementId] = Math.Max(old, Math.Min(percent, 100f));
-		Debug.Log("[Library] Game Center: achievement " + achievementId + " at " + progress[achievementId] + "%");
+		Debug.Log("[GameCenter]: achievement " + achievementId + " at " + progress[achievementId] + "%");
 	}
 
 	public static float GetAchievementProgress(string achievementId)

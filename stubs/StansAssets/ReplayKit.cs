@@ -39,12 +39,12 @@ public class ISN_ReplayKit : SA.Common.Pattern.Singleton<ISN_ReplayKit>
 	{
 		if (recording)
 		{
-			Debug.Log("[Library] ReplayKit: already recording");
+			Debug.Log("[StansAssets] ReplayKit: already recording");
 			NativeCallbacks.NextFrame(() => Raise(ActionRecordStarted, new Result(new Error(1, "A recording is already running"))));
 			return;
 		}
 		recording = true;
-		Debug.Log("[Library] ReplayKit: recording started" + (microphoneEnabled ? " with microphone" : string.Empty));
+		Debug.Log("[StansAssets] ReplayKit: recording started" + (microphoneEnabled ? " with microphone" : string.Empty));
 		NativeCallbacks.NextFrame(() => Raise(ActionRecordStarted, new Result()));
 	}
 
@@ -52,19 +52,19 @@ public class ISN_ReplayKit : SA.Common.Pattern.Singleton<ISN_ReplayKit>
 	{
 		if (!recording)
 		{
-			Debug.Log("[Library] ReplayKit: stop asked, but nothing is recording");
+			Debug.Log("[StansAssets] ReplayKit: stop asked, but nothing is recording");
 			NativeCallbacks.NextFrame(() => Raise(ActionRecordStoped, new Result(new Error(2, "No recording is running"))));
 			return;
 		}
 		recording = false;
 		hasVideo = true;
-		Debug.Log("[Library] ReplayKit: recording stopped, video saved");
+		Debug.Log("[StansAssets] ReplayKit: recording stopped, video saved");
 		NativeCallbacks.NextFrame(() => Raise(ActionRecordStoped, new Result()));
 	}
 
 	public void ShowVideoShareDialog()
 	{
-		Debug.Log("[Library] ReplayKit: share dialog " + (hasVideo ? "shown and closed without sharing" : "not shown, no video"));
+		Debug.Log("[StansAssets] ReplayKit: share dialog " + (hasVideo ? "shown and closed without sharing" : "not shown, no video"));
 		NativeCallbacks.NextFrame(() =>
 		{
 			if (ActionShareDialogFinished != null)

@@ -111,7 +111,7 @@ namespace UnityEngine.Purchasing
 		{
 			public void SetPublicKey(string key)
 			{
-				Debug.Log("[Library] Unity IAP: Google Play public key set (" + (key == null ? 0 : key.Length) + " characters)");
+				Debug.Log("[UnityIAP]: Google Play public key set (" + (key == null ? 0 : key.Length) + " characters)");
 			}
 		}
 	}
@@ -133,16 +133,16 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			List<ProductDefinition> definitions = new List<ProductDefinition>(builder.products);
-			Debug.Log("[Library] Unity IAP: initializing with " + definitions.Count + " products");
+			Debug.Log("[UnityIAP]: initializing with " + definitions.Count + " products");
 			StoreClock.NextFrame(() =>
 			{
 				if (definitions.Count == 0)
 				{
-					Debug.Log("[Library] Unity IAP: initialization failed, no products");
+					Debug.Log("[UnityIAP]: initialization failed, no products");
 					listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
 					return;
 				}
-				Debug.Log("[Library] Unity IAP: initialized");
+				Debug.Log("[UnityIAP]: initialized");
 				listener.OnInitialized(new StoreController(listener, definitions), new ExtensionProvider());
 			});
 		}

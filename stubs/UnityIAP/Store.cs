@@ -32,35 +32,35 @@ namespace UnityEngine.Purchasing
 		{
 			if (product == null)
 			{
-				Debug.Log("[Library] Unity IAP: purchase of a null product refused");
+				Debug.Log("[UnityIAP]: purchase of a null product refused");
 				StoreClock.NextFrame(() => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
 				return;
 			}
 			if (pending != null)
 			{
-				Debug.Log("[Library] Unity IAP: purchase of " + product.definition.id + " refused, " + pending.definition.id + " is still pending");
+				Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " refused, " + pending.definition.id + " is still pending");
 				StoreClock.NextFrame(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
 				return;
 			}
 			pending = product;
 			bool paid = UnityPurchasing.TestPaysNextPurchase;
 			UnityPurchasing.TestPaysNextPurchase = false;
-			Debug.Log("[Library] Unity IAP: purchase of " + product.definition.id + " started");
+			Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " started");
 			StoreClock.NextFrame(() =>
 			{
 				pending = null;
 				if (!paid)
 				{
-					Debug.Log("[Library] Unity IAP: purchase of " + product.definition.id + " failed, payment declined");
+					Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " failed, payment declined");
 					listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 					return;
 				}
 				transactions++;
 				string transactionId = "standin-" + transactions;
 				product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + transactionId + "\",\"Payload\":\"" + product.definition.storeSpecificId + "\"}";
-				Debug.Log("[Library] Unity IAP: purchase of " + product.definition.id + " paid (transaction " + transactionId + ")");
+				Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " paid (transaction " + transactionId + ")");
 				PurchaseProcessingResult result = listener.ProcessPurchase(new PurchaseEventArgs(product));
-				Debug.Log("[Library] Unity IAP: purchase of " + product.definition.id + " processed: " + result);
+				Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " processed: " + result);
 			});
 		}
 	}
@@ -82,10 +82,10 @@ namespace UnityEngine.Purchasing
 		{
 			public void RestoreTransactions(Action<bool> callback)
 			{
-				Debug.Log("[Library] Unity IAP: restoring transactions");
+				Debug.Log("[UnityIAP]: restoring transactions");
 				StoreClock.NextFrame(() =>
 				{
-					Debug.Log("[Library] Unity IAP: restore finished, nothing to restore");
+					Debug.Log("[UnityIAP]: restore finished, nothing to restore");
 					if (callback != null)
 					{
 						callback(true);

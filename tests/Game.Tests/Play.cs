@@ -33,6 +33,14 @@ namespace Game.Tests
 
 		protected string Log { get { return transcript.ToString(); } }
 
+		/// <summary>Lets the boot splash load the game scene and the main menu come in.</summary>
+		protected void ToMainMenu()
+		{
+			for (int i = 0; i < 600 && Application.loadedLevel != 1; i++)
+				Type("frames 1");
+			Type("seconds 3");
+		}
+
 		/// <summary>A second start of the game on the same save folder.</summary>
 		protected void Restart()
 		{
