@@ -101,6 +101,14 @@ namespace Host
 			BuildStores();
 			BuildMeta();
 			Wiring.WireScene();
+			// The points the menu camera drifts between, around the arena.
+			MenuCameraPosition drift = cam.GetComponent<MenuCameraPosition>();
+			drift.cameraPoints = new Transform[4];
+			for (int i = 0; i < 4; i++)
+			{
+				drift.cameraPoints[i] = Named("CameraPoint" + i).transform;
+				drift.cameraPoints[i].position = new Vector3(i % 2 == 0 ? -3f : 3f, i < 2 ? -1.5f : 1.5f, -10f);
+			}
 			FinishMenus();
 			FinishPlay();
 			FinishEnemies();
