@@ -102,18 +102,21 @@ namespace DarkTonic.MasterAudio
 			Play(sType, Following(sourceTrans));
 		}
 
-		/// <summary>Nothing is heard, so the sound is over as soon as it starts: the caller's coroutine goes on at once.</summary>
+		/// <summary>Nothing is heard, but a sound still takes its time: the caller's coroutine goes on after a clip's length
+		/// (callers loop on these, e.g. a stunned boss's dizzy sound).</summary>
 		public static IEnumerator PlaySound3DFollowTransformAndWaitUntilFinished(string sType, Transform sourceTrans)
 		{
 			Play(sType, Following(sourceTrans));
-			yield break;
+			yield return new WaitForSeconds(ClipLength);
 		}
 
 		public static IEnumerator PlaySoundAndWaitUntilFinished(string sType)
 		{
 			Play(sType, "");
-			yield break;
+			yield return new WaitForSeconds(ClipLength);
 		}
+
+		private const float ClipLength = 0.5f;
 
 		public static void StopAllOfSound(string sType)
 		{

@@ -455,7 +455,7 @@ public class EndlessSpawner : MonoBehaviour {
     {
         DLog.Log("EndlessSpawner: Setting waiting for level to true");
         waitingForLevel = true;
-        while (enemyNumbers >= Mathf.FloorToInt(maxEnemyNumber / 2) || enemyNumbers == 0)
+        while ((enemyNumbers >= Mathf.FloorToInt(maxEnemyNumber / 2) || enemyNumbers == 0) && hijackLevel == 0)
         {
             DLog.Log("Enemy numbers: " + enemyNumbers + " needs to be less or equal to: " + Mathf.FloorToInt(maxEnemyNumber / 2) );
             yield return null;
