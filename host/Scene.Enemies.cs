@@ -40,6 +40,19 @@ namespace Host
 			body.isTrigger = true;
 			BuildSpawnPoints(spawner);
 			BuildWalls();
+			// Where the final fight's three bosses drop in, under the final camera point.
+			Transform finalCam = GameObject.FindGameObjectWithTag("FinalCam").transform;
+			if (finalCam.position == Vector3.zero)
+				finalCam.position = new Vector3(0f, 0.5f, 0f);
+			string[] drops = { "SlimePoint", "LichPoint", "KnightPoint" };
+			float[] dropX = { 0f, -3f, 3f };
+			for (int i = 0; i < drops.Length; i++)
+				if (finalCam.Find(drops[i]) == null)
+				{
+					Transform point = Named(drops[i]).transform;
+					point.SetParent(finalCam, false);
+					point.localPosition = new Vector3(dropX[i], 0f, 0f);
+				}
 			spawner.spawnTester = Asset(Probe<PlayerSpawnTester>("SpawnTester")).transform;
 			spawner.spawnFX = Asset(Fx("SpawnFX", 0.5f)).transform;
 			spawner.bLevelChanged = true;
@@ -56,6 +69,7 @@ namespace Host
 			// How many wizard shots may fly at once (nothing counts them up, so any positive cap lets wizards fire).
 			Scripts.GetComponent<ProjBoss>().maxProjectiles = 6;
 
+			pointer = BuildPointer().transform;
 			Transform chest = BuildBossChest().transform;
 			Transform projectile = BuildProjectile("EnemyShot").transform;
 			Slime = BuildSlime();
@@ -89,20 +103,33 @@ namespace Host
 
 		static partial void FinishEnemies()
 		{
+			if (StoreGuy != null)
+			{
+				Campaign.Insert(TownStart - 1, StoreLevel("Forest Store", StoreGuy, true));
+				Campaign.Insert(TownStart + 2, StoreLevel("Town Store", StoreGuy, false));
+				Campaign.Insert(DungeonStart + 4, StoreLevel("Dungeon Store", StoreGuy, false));
+				TownStart += 1;
+				DungeonStart += 2;
+				ThroneStart += 3;
+			}
+			if (FinalStoreGuy != null)
+				Campaign.Add(StoreLevel("Final Store", FinalStoreGuy, false));
 			// Where the level select starts each world in the campaign.
 			LevelSelectMenu select = Find<LevelSelectMenu>();
 			select.forestNum = ForestStart;
 			select.townNum = TownStart;
 			select.dungeonNum = DungeonStart;
 			select.throneNum = ThroneStart;
+			// Set only by a dying boss (its chest gates the next world): the scene leaves it empty.
+			Spawner.GetComponent<EnemySpawner>().bossChest = null;
 			EndlessSpawner endless = Spawner.GetComponent<EndlessSpawner>();
+			endless.EndlessData.storeNPC = StoreGuy;
 			if (StoreGuy == null)
 			{
-				StoreGuy = Tagged("StoreGuy", "Untagged");
-				StoreGuy.AddComponent<TargetMod>();
-				Seal(StoreGuy);
+				GameObject standIn = Named("StoreGuy");
+				standIn.AddComponent<TargetMod>();
+				endless.EndlessData.storeNPC = Seal(standIn);
 			}
-			endless.EndlessData.storeNPC = StoreGuy;
 			DialogContainer dict = Find<DialogContainer>();
 			if (dict.languages.Length == 0)
 				dict.languages = new[] { new Dictionary<int, string>() };
@@ -162,6 +189,18 @@ namespace Host
 			return level;
 		}
 
+		/// <summary>A store level: the old man walks in from a store start to a store end (the first one from the first store
+		/// spawn, to show the shop) and the next level comes once the player has left the shop.</summary>
+		static SpawnLevel StoreLevel(string name, GameObject guy, bool first)
+		{
+			SpawnLevel level = Wave(name, 5, 0, Group(guy, 1, 1f, 1f));
+			level.storeSpawn = true;
+			level.firstStore = first;
+			level.requireKillAll = true;
+			level.isStoreGuy[0] = true;
+			return level;
+		}
+
 		/// <summary>One kind of enemy in a wave: at most max at a time, the first after delay, then one each spawnDelay (give or take half).</summary>
 		struct EnemyGroup
 		{
@@ -195,6 +234,7 @@ namespace Host
 			level.isStoreGuy = new List<bool>();
 			foreach (EnemyGroup g in groups)
 			{
+				level.isStoreGuy.Add(false);
 				level.enemyList.Add(g.prefab);
 				level.enemyDelayTimes.Add(g.delay);
 				level.maxEnemies.Add(g.max);
@@ -228,9 +268,14 @@ namespace Host
 			endless.startPos = Points("EndlessStart", new[] { new Vector2(-4f, 2f), new Vector2(4f, 2f), new Vector2(-4f, -2f), new Vector2(4f, -2f) });
 		}
 
-		/// <summary>The old man the shops' part of the scene builds (OldManStore, storeTrigger, TargetMod): set in its Build, it
-		/// walks into the endless mode's store rounds; without it a plain stand-in comes and stands by the path's end.</summary>
+		/// <summary>The old man the shops' part of the scene builds (OldManStore, storeTrigger, TargetMod): set in its Build, he
+		/// comes after each world's waves (the first time with his tour) and into the endless mode's store rounds; without him
+		/// the campaign has no store levels and a plain stand-in walks into the endless store rounds.</summary>
 		public static GameObject StoreGuy;
+
+		/// <summary>The old man of the final store (OldManStoreTraps), set by the part that builds him: he comes after the final
+		/// fight and ends the campaign; without him the campaign ends with the final fight.</summary>
+		public static GameObject FinalStoreGuy;
 
 		// ---------- spawn points ----------
 
@@ -401,7 +446,8 @@ namespace Host
 		}
 
 		/// <summary>J35: the ranged ghost: weaves across like the ghost and shoots from afar. Its code gives it no way to be
-		/// hurt (a sword blow only knocks it back) and its die state raises no kill, so no wave counts on it.</summary>
+		/// hurt (its hit delay never runs down, so a sword blow does nothing) and its die state raises no kill, so no wave
+		/// counts on it.</summary>
 		static GameObject BuildRangedGhost(Transform projectile)
 		{
 			GameObject go = Body("RangedGhost", 0.35f, true, typeof(TargetMod), typeof(HealthMod), typeof(DamageMod), typeof(FlipArt),
@@ -461,7 +507,7 @@ namespace Host
 			GameObject go = Body("BossKnight", 0.5f, false, typeof(TargetMod), typeof(HealthMod), typeof(AttackMod), typeof(LineOfSightMod),
 				typeof(AIPathing), typeof(Pathfinding.Seeker), typeof(PathFindMod), typeof(MoveToTargetMod), typeof(FlipArt), typeof(AttackableMod),
 				typeof(EnemySounds), typeof(DeathSpawn), typeof(FlashRed), typeof(HitByAbility), typeof(UIindicator), typeof(NameHolder),
-				typeof(AILogic), typeof(BossKnightAttackState), typeof(BossKnightSearchState), typeof(BossKnightPatrolState),
+				typeof(Damage), typeof(AILogic), typeof(BossKnightAttackState), typeof(BossKnightSearchState), typeof(BossKnightPatrolState),
 				typeof(BossKnightPursueState), typeof(BossKnightDieState), typeof(BossKnightGotHitState), typeof(BossKnight));
 			Shadow(go);
 			BossKnight boss = go.GetComponent<BossKnight>();
@@ -491,7 +537,7 @@ namespace Host
 		{
 			GameObject go = Body("BossLich", 0.5f, false, typeof(TargetMod), typeof(HealthMod), typeof(AttackMod), typeof(LineOfSightMod),
 				typeof(FireProjectileMod), typeof(FlipArt), typeof(AttackableMod), typeof(EnemySounds), typeof(DeathSpawn), typeof(FlashRed),
-				typeof(HitByAbility), typeof(UIindicator), typeof(NameHolder), typeof(AILogic), typeof(BossLichAttackState),
+				typeof(HitByAbility), typeof(UIindicator), typeof(NameHolder), typeof(Damage), typeof(AILogic), typeof(BossLichAttackState),
 				typeof(BossLichTeleportState), typeof(BossLichSearchState), typeof(BossLichDieState), typeof(BossLichGotHitState), typeof(BossLich));
 			go.AddComponent<BoxCollider2D>().enabled = false;
 			Shadow(go);
@@ -543,6 +589,9 @@ namespace Host
 			ai.cir2d = go.GetComponent<CircleCollider2D>();
 			ai.trigger2d = trigger;
 			ai.slimeSpawn = SubSlime.transform;
+			// The final fight brings the other two bosses in with it.
+			ai.bossLich = BossLich.transform;
+			ai.bossKnight = BossKnight.transform;
 			ai.chestPrefab = chest;
 			ai.offsets = new[] { new Vector3(3f, 0f, 0f), new Vector3(-3f, 0f, 0f) };
 			ai.spawnTester = Asset(Tester("SlimeSpawnTester")).transform;
@@ -562,6 +611,19 @@ namespace Host
 		}
 
 		// ---------- what the enemies leave and throw ----------
+
+		/// <summary>The compass pointer an enemy's UIindicator keeps at the screen's edge while the enemy lives, with its HUD twin.</summary>
+		static GameObject BuildPointer()
+		{
+			GameObject ui = Named("UIPointer");
+			Wiring.Dress(ui.AddComponent<SpriteRenderer>());
+			Seal(ui);
+			GameObject go = Named("CompassPointer");
+			go.AddComponent<CompassPointer>().uiPointer = ui.transform;
+			return Seal(go);
+		}
+
+		private static Transform pointer;
 
 		/// <summary>The chest a boss leaves: the next level waits until the player breaks it (Pickups' breakables do the rest).</summary>
 		static GameObject BuildBossChest()
@@ -714,9 +776,6 @@ namespace Host
 			circle.isTrigger = trigger;
 			Wiring.Dress(go.AddComponent<SpriteRenderer>());
 			go.AddComponent<Animator>();
-			// A dying boss hurts every enemy through its Damage, so each has one.
-			if (Array.IndexOf(parts, typeof(Damage)) < 0)
-				go.AddComponent<Damage>();
 			foreach (Type t in parts)
 				go.AddComponent(t);
 			return go;
@@ -813,6 +872,9 @@ namespace Host
 		/// the tree becomes an asset.</summary>
 		static GameObject Seal(GameObject prefab)
 		{
+			foreach (UIindicator u in prefab.GetComponentsInChildren<UIindicator>(true))
+				if (u.compassPointer == null)
+					u.compassPointer = pointer;
 			List<Component> parts = new List<Component>(prefab.GetComponentsInChildren<Component>(true));
 			foreach (Component c in parts)
 				OwnWire(c, prefab);

@@ -13,19 +13,24 @@ namespace Game.Tests
 		private readonly List<int> bossKills = new List<int>();
 		private EnemySpawner spawner;
 
-		/// <summary>Play as GameplayManager.GameStartCo leaves it: the player in the arena with full hearts, the sword spinning.</summary>
+		/// <summary>Play as GameplayManager.GameStartCo leaves it: the player in the arena, the sword spinning; the player (a plain
+		/// chase, no dodging) has hearts to spare, so a test's fight does not end in its death.</summary>
 		private void InPlay()
 		{
 			ToMainMenu();
 			spawner = Scenes.Spawner.GetComponent<EnemySpawner>();
 			Scenes.Player.transform.position = Vector3.zero;
 			HealthScript hearts = Scenes.Player.GetComponent<HealthScript>();
-			hearts.hp = hearts.maxHP;
+			hearts.hp = 30;
 			RotateSword sword = Scenes.Weapon.GetComponent<RotateSword>();
 			sword.OrbitSpeed = 400f;
 			sword.radius = 1.2f;
 			sword.rotating = true;
 			GameplayManager.inGame = true;
+			// The menu's drift round the worlds stops, and the arena shows the world the run starts in.
+			Scenes.Find<MenuCameraPosition>().Stop();
+			LogoRotateTweens.menuOn = false;
+			Scenes.Scripts.GetComponent<TileFadeOut>().GameplayReset();
 			GameEvents.monsterKilled += id => kills.Add(id);
 			GameEvents.bossKillEvent += (id, at) => bossKills.Add(id);
 		}
@@ -39,25 +44,46 @@ namespace Game.Tests
 			spawner.Spawn();
 		}
 
-		/// <summary>The player goes after the nearest enemy and keeps it at sword's length, until done or the time is up; while a
-		/// boss makes its entrance (okToEngage off) the player's controls are off and it stays put.</summary>
-		private void Fight(float seconds, System.Func<bool> done)
+		/// <summary>The player goes after the nearest enemy (or steps back from it) to keep it at sword's length, then after the
+		/// pots and chests, until done or the time is up; while a boss makes its entrance (okToEngage off) the player's controls
+		/// are off and it stays put.</summary>
+		private void Fight(float seconds, System.Func<bool> done, bool worn = false)
 		{
 			Transform player = Scenes.Player.transform;
 			for (int frame = 0; frame < seconds * 60 && !done(); frame++)
 			{
 				Transform nearest = null;
-				foreach (GameObject e in GameObject.FindGameObjectsWithTag("Enemy"))
+				List<GameObject> targets = new List<GameObject>(GameObject.FindGameObjectsWithTag("Enemy"));
+				if (targets.Count == 0 && Scenes.Spawner.GetComponent<EnemySpawner>().enemyNumbers <= 0)
+					targets.AddRange(GameObject.FindGameObjectsWithTag("Breakable"));
+				foreach (GameObject e in targets)
 					if (e.GetComponentInChildren<Collider2D>() != null && (nearest == null || (e.transform.position - player.position).sqrMagnitude < (nearest.position - player.position).sqrMagnitude))
 						nearest = e.transform;
+				if (worn)
+					WearDownBosses();
 				if (nearest != null && EnemySpawner.okToEngage)
 				{
 					Vector3 to = nearest.position - player.position;
 					to.z = 0f;
-					if (to.magnitude > 1.1f)
-						player.position += to.normalized * Mathf.Min(3f / 60f, to.magnitude - 1.1f);
+					float off = to.magnitude - 1.2f;
+					if (Mathf.Abs(off) > 0.1f)
+						player.position += (to.magnitude > 0.01f ? to.normalized : Vector3.right) * Mathf.Clamp(off, -3f / 60f, 3f / 60f);
 				}
 				Type("frames 1");
+			}
+		}
+
+		/// <summary>Bosses worn down to their last blow, so a fight with one is short.</summary>
+		private static void WearDownBosses()
+		{
+			foreach (GameObject e in GameObject.FindGameObjectsWithTag("Enemy"))
+			{
+				AttackableMod a = e.GetComponent<AttackableMod>();
+				if (a != null && a.isBoss && a.healthMod.currentHealth > 1f)
+					a.healthMod.currentHealth = 1f;
+				BossSlimeAI slime = e.GetComponentInChildren<BossSlimeAI>();
+				if (slime != null && slime.healthscript.hp > 1)
+					slime.healthscript.hp = 1;
 			}
 		}
 
@@ -76,11 +102,9 @@ namespace Game.Tests
 			spawner.levelTimer = 30f;
 			PoolBoss.SpawnInPool(prefab.transform, new Vector3(3f, 1f, 0f), Quaternion.identity);
 			Fight(30f, () => kills.Count > 0);
-			System.IO.File.AppendAllText("/tmp/en-kills.txt", enemy + " " + string.Join(",", kills) + " at " + UnityEngine.Time.time + "\n");
 			Assert.Equal(new[] { id }, kills);
 			Assert.True(ScoreCalculator.scoreHolder > 0);
 		}
-	
 
 		[Theory]
 		[InlineData("BossSlime", 1)]
@@ -90,18 +114,132 @@ namespace Game.Tests
 		{
 			InPlay();
 			GameObject prefab = (GameObject)typeof(Scenes).GetField(boss).GetValue(null);
-			Transform spawned = PoolBoss.SpawnInPool(prefab.transform, new Vector3(4.5f, 2.5f, 0f), Quaternion.identity);
-			// Worn down to its last blow, so the fight is short.
-			foreach (HealthMod h in spawned.GetComponentsInChildren<HealthMod>())
-				h.currentHealth = 1f;
-			foreach (HealthScript h in spawned.GetComponentsInChildren<HealthScript>())
-				h.hp = 1;
-			Fight(40f, () => bossKills.Count > 0);
-			float killedAt = Time.time;
+			PoolBoss.SpawnInPool(prefab.transform, new Vector3(4.5f, 2.5f, 0f), Quaternion.identity);
+			Fight(40f, () => bossKills.Count > 0, worn: true);
 			Type("seconds 4");
-			System.IO.File.AppendAllText("/tmp/en-kills.txt", boss + " " + string.Join(",", bossKills) + " at " + killedAt + " php " + Scenes.Player.GetComponent<HealthScript>().hp + " label " + GameObject.FindGameObjectWithTag("BossLabel").GetComponent<dfLabel>().Text + " chest " + (GameObject.Find("BossChest(Clone)") != null) + "\n");
-			System.IO.File.WriteAllText("/tmp/en-boss-" + boss + ".txt", Log);
 			Assert.Equal(new[] { id }, bossKills);
+			Assert.Equal("A boss approaches!", GameObject.FindGameObjectWithTag("BossLabel").GetComponent<dfLabel>().Text);
+			Assert.NotNull(GameObject.Find("BossChest(Clone)"));
+			Assert.True(ScoreCalculator.scoreHolder >= 1000);
+		}
+
+		[Fact]
+		public void WaveSpawnsAndKillGateStartsTheNextLevel()
+		{
+			InPlay();
+			Campaign(Scenes.ForestStart);
+			Fight(40f, () => spawner.levelNumber > Scenes.ForestStart);
+			Assert.Contains("2Level up: Forest 1", Log);
+			Assert.True(kills.Count >= 2 && kills.TrueForAll(id => id == 1));
+			Assert.True(ScoreCalculator.scoreHolder >= 100 * kills.Count);
+			Assert.Equal(Scenes.ForestStart + 1, spawner.levelNumber);
+			Assert.Equal("2", spawner.levelLabel.levelLabel.Text);
+			Type("seconds 2");
+			Assert.Contains("Increasing enemy number with: Slime(Clone)", Log.Substring(Log.IndexOf("2Level up: Forest 2")));
+		}
+
+		[Fact]
+		public void BossLevelEndsWithTheNextWorld()
+		{
+			InPlay();
+			int world = -1;
+			GameEvents.levelChangeTo += w => world = w;
+			Campaign(Scenes.DungeonStart - 1);
+			Fight(60f, () => spawner.levelNumber == Scenes.DungeonStart, worn: true);
+			Assert.Equal(new[] { 2 }, bossKills);
+			Assert.Equal(2, world);
+			Assert.Equal(3, TileFadeOut.currentEnviron);
+			Assert.Same(spawner.dungeonSpawners, spawner.spawners);
+		}
+
+		[Fact]
+		public void WorldStartShowsItsBannerAndUsesItsSpawnPoints()
+		{
+			InPlay();
+			spawner.worldToStartWith = 2;
+			Scenes.Scripts.GetComponent<TileFadeOut>().GameplayReset();
+			Campaign(Scenes.TownStart);
+			LevelIntroBanner banner = Scenes.Find<LevelIntroBanner>();
+			banner.MoveIn(spawner.worldToStartWith);
+			Type("seconds 2.5");
+			Assert.True(banner.labelWelcome.IsVisible);
+			Assert.Equal("Welcome to", banner.labelWelcome.Text);
+			Assert.Equal("the Town", banner.labelLevelName.Text);
+			Assert.Same(spawner.townSpawners, spawner.spawners);
+			Assert.Contains("Increasing enemy number with: Knight(Clone)", Log);
+			Type("seconds 3");
+			Assert.False(banner.labelLevelName.IsVisible);
+		}
+
+		[Fact]
+		public void EndlessKillsRaiseTheLevel()
+		{
+			InPlay();
+			AppOptions.endless = true;
+			AppOptions.mode = 2;
+			EndlessSpawner endless = Scenes.Spawner.GetComponent<EndlessSpawner>();
+			endless.endlessSpawn = true;
+			Scenes.Scripts.GetComponent<GameEvents>().GameStart(endless.levelNumber);
+			endless.StartEndless();
+			Fight(40f, () => endless.levelNumber > 1);
+			Assert.Equal(2, endless.levelNumber);
+			Assert.True(kills.Count >= 6);
+			// Endless scores a point a kill (the score pops as the enemy falls, before its kill is counted).
+			Assert.True(ScoreCalculator.scoreHolder >= kills.Count);
+			Assert.Equal("2", spawner.levelLabel.levelLabel.Text);
+		}
+
+		[Fact]
+		public void AdvancedStartsAtLevelFifteen()
+		{
+			InPlay();
+			AppOptions.endless = true;
+			AppOptions.mode = 3;
+			EndlessSpawner endless = Scenes.Spawner.GetComponent<EndlessSpawner>();
+			endless.endlessSpawn = true;
+			endless.StartEndless();
+			Type("seconds 3");
+			Assert.Equal(15, endless.levelNumber);
+			Assert.Equal("15", spawner.levelLabel.levelLabel.Text);
+			Assert.True(endless.enemyNumbers > 0);
+		}
+
+		[Fact]
+		public void RangedGhostShootsAndTheSwordCannotHurtIt()
+		{
+			InPlay();
+			spawner.levelTimer = 30f;
+			Transform ghost = PoolBoss.SpawnInPool(Scenes.RangedGhost.transform, new Vector3(3f, 2f, 0f), Quaternion.identity);
+			Fight(6f, () => false);
+			Assert.True(Scenes.Player.GetComponent<HealthScript>().hp < 30);
+			Assert.True(ghost.gameObject.activeSelf);
+			Assert.Equal(1f, ghost.GetComponent<HealthMod>().currentHealth);
+			Assert.Empty(kills);
+		}
+
+		[Fact]
+		public void ShieldTurnsTheSwordAndABlowStunsThenTheEnemyResumes()
+		{
+			InPlay();
+			Transform knight = PoolBoss.SpawnInPool(Scenes.Knight.transform, new Vector3(2f, 0f, 0f), Quaternion.identity);
+			AttackableMod attackable = knight.GetComponent<AttackableMod>();
+			AILogic logic = knight.GetComponent<AILogic>();
+			Type("frames 1");
+			CompassPointer pointer = Object.FindObjectOfType<CompassPointer>();
+			Assert.Same(knight, pointer.target);
+			attackable.GoInvulnerable();
+			Fight(3f, () => Log.Contains("Hit invulnerable enemy"));
+			Assert.Equal(2f, attackable.healthMod.currentHealth);
+			attackable.StopInvulnerable();
+			attackable.RegisterHit(1f, 0.5f);
+			Assert.Equal(1f, attackable.healthMod.currentHealth);
+			Assert.IsType<KnightGotHitState>(logic.CurrentState);
+			Type("seconds 1");
+			Assert.False(attackable.stunned);
+			Assert.IsNotType<KnightGotHitState>(logic.CurrentState);
+			Fight(10f, () => kills.Count > 0);
+			Assert.Equal(new[] { 5 }, kills);
+			Assert.False(pointer.gameObject.activeSelf);
 		}
 	}
 }
