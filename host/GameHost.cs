@@ -124,13 +124,16 @@ namespace Host
 						foreach (KeyValuePair<string, string> p in PlayerPrefs.All())
 							output.WriteLine("  " + p.Key + " = " + p.Value);
 						break;
+					case "slide":
+						Slide(a[1], F(a[2]));
+						break;
 					case "show":
 						Show(string.Join(" ", a.Skip(1)));
 						break;
 					case "quit":
 						return false;
 					default:
-						output.WriteLine("Unknown command: " + cmd + " (frames N, seconds S, press NAME, key K down|up, axis NAME V, tilt X Y, touch X Y [up], joystick NAME|none, prefs, show NAME, quit)");
+						output.WriteLine("Unknown command: " + cmd + " (frames N, seconds S, press NAME, slide NAME V, key K down|up, axis NAME V, tilt X Y, touch X Y [up], joystick NAME|none, prefs, show NAME, quit)");
 						break;
 				}
 			}
@@ -176,6 +179,17 @@ namespace Host
 			}
 			output.WriteLine("'" + name + "' has no control to press.");
 			return false;
+		}
+
+		/// <summary>A player's drag of the slider on the named object to a value.</summary>
+		private void Slide(string name, float value)
+		{
+			GameObject go = GameObject.Find(name);
+			dfSlider slider = go != null ? go.GetComponent<dfSlider>() : null;
+			if (slider == null)
+				output.WriteLine("No slider named '" + name + "'.");
+			else if (slider.IsInteractive)
+				slider.Value = value;
 		}
 
 		private void Show(string name)

@@ -853,7 +853,7 @@ void HandlePlayerDeath()
      { "ID", questID} 
    });
    	   Firebase.Analytics.FirebaseAnalytics.LogEvent("QuestCompleted","questID", questID);
-   	SPrefs.SetInt(unlockMan.rewardStorageKeys[questID], 1);
+   	GameStorage.SetValue(unlockMan.rewardStorageKeys[questID], 1);
 	}
 	
 	void RewardRandItem(int questID)

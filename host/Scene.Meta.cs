@@ -1,0 +1,363 @@
+// Meta (J58-J73): the quest board and its data, quest rewards, the daily gift, score and combos, the score screen, rating,
+// social buttons, capture, options, credits, gamepad focus and the back button: the scene data the code reads and the
+// button bindings the scene would hold.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		// The 19 unlock quests, by questID (the index of rewardStorageKeys): what the listener counts for each id, the
+		// skip price level, and the reward kind (StoreScript: 1 weapon, 2 item, 3 ability; 0 a mode).
+		static readonly (string text, questType type, int level, int category, string reward)[] metaQuests =
+		{
+			("Reach level 3 of the campaign", questType.level, 0, 3, "Bolt"),
+			("Buy an item from the old man", questType.item, 0, 0, "Endless mode"),
+			("Slay 20 slimes", questType.kill, 0, 3, "Shot"),
+			("Score 10000 points", questType.score, 1, 3, "Bomb"),
+			("Drink a health potion", questType.item, 1, 3, "Dash"),
+			("Reach level 5 in endless mode", questType.level, 1, 3, "Block"),
+			("Slay 5 chargers", questType.kill, 1, 0, "Advanced mode"),
+			("Break 5 objects", questType.score, 2, 1, "Axe"),
+			("Defeat the Slime King", questType.kill, 2, 1, "Hammer"),
+			("Kill a foe with a trap", questType.kill, 2, 1, "Spear"),
+			("Finish a run with 25000 points", questType.score, 2, 1, "Scythe"),
+			("Drink an invulnerability potion", questType.item, 2, 1, "Great sword"),
+			("Slay a ghost", questType.kill, 2, 1, "Flail"),
+			("Reach a red combo in the campaign", questType.score, 3, 2, "Mayhem potion"),
+			("Drink a mayhem potion", questType.item, 3, 2, "Reach potion"),
+			("Reach level 10 in endless mode", questType.level, 3, 2, "Spin potion"),
+			("Be saved by a resurrection potion", questType.item, 3, 2, "Invulnerability potion"),
+			("Reach a red combo in endless mode", questType.score, 3, 2, "Health potion"),
+			("Defeat the Lich", questType.kill, 3, 3, "Teleport"),
+		};
+
+		// The random quests (ids 90-101; "X" is the goal, which grows each time one is done) and the random rewards
+		// (category 4 coins, 5 an item for the next run, by InventoryManager's item code).
+		static readonly (int id, questType type, int goal, int killIndex, string text)[] metaRandomQuests =
+		{
+			(90, questType.kill, 10, 0, "Slay X slimes"),
+			(91, questType.kill, 5, 4, "Slay X gargoyles"),
+			(92, questType.score, 5, 0, "Pick up X crystals"),
+			(93, questType.score, 2, 0, "Pick up X big hearts"),
+			(94, questType.item, 3, 0, "Use X items"),
+			(95, questType.item, 1, 0, "Drink a health potion on your last heart"),
+			(96, questType.score, 5, 0, "Deflect X shots"),
+			(97, questType.score, 3, 0, "Kill X foes with traps"),
+			(98, questType.level, 2, 0, "Reach campaign level X"),
+			(99, questType.level, 3, 0, "Reach level X"),
+			(100, questType.level, 2, 0, "Clear X levels in advanced mode"),
+			(101, questType.kill, 5, 0, "Kill X foes with your ability"),
+		};
+
+		static readonly (string name, int category, int coins, int item)[] metaRewards =
+		{
+			("50 coins", 4, 50, 0),
+			("150 coins", 4, 150, 0),
+			("Health potion", 5, 0, 5),
+			("Resurrection potion", 5, 0, 6),
+		};
+
+		/// <summary>The strings the meta parts show, where the string table has none (the game's texts are not in the repo).</summary>
+		static readonly Dictionary<int, string> metaStrings = new Dictionary<int, string>
+		{
+			{ 870, "Find it in your inventory next run" }, { 871, "Added to your coins" }, { 1026, "Unlock this mode" },
+			{ 1027, "QUESTS" }, { 1256, "Advanced mode unlocked!" }, { 1257, "Advanced mode is locked" },
+			{ 1258, "Endless mode is locked" }, { 1259, "Endless mode unlocked!" }, { 2230, "You got" }, { 2240, "!" },
+			{ 3060, "No video right now" }, { 3070, "coins" }, { 3170, "No internet" }, { 3181, "Connect to watch a video" },
+			{ 3600, "SKIP QUEST" }, { 3601, "SKIP" }, { 3605, "QUEST COMPLETE" }, { 3610, "UNLOCKED" }, { 3611, "unlocked" },
+			{ 3612, "REWARD" }, { 3620, "Find it in the store" }, { 3625, "Choose it before a run" },
+			{ 3626, "It waits in your inventory next run" }, { 3627, "Added to your coins" }, { 6400, "Unlocks in" },
+			{ 6410, "UNLOCK NOW" }, { 6500, "Unlocks in less than a minute" }, { 7300, "Tap for quests" },
+			{ 7310, "Tap to dismiss" }, { 7600, "Google quest: " }, { 7910, "PLAY" }, { 2690, "Your gift is ready!" },
+			{ 2700, "Your gift is still waiting" }, { 2715, "A new quest has unlocked" }, { 2716, "Dizzy Knight" },
+			{ 2717, "Dizzy Knight" }, { 2718, "Dizzy Knight" },
+		};
+
+		static partial void BuildMeta()
+		{
+			// J58: the quests sit on the UnlockManager object, in id order.
+			GameObject um = Find<UnlockManager>().gameObject;
+			UnlockManager unlock = um.GetComponent<UnlockManager>();
+			unlock.skipPrices = new[] { 100, 250, 500, 1000 };
+			unlock.rewardSpriteStrings = new string[metaQuests.Length];
+			unlock.rewardNameKeys = new int[metaQuests.Length];
+			for (int id = 0; id < metaQuests.Length; id++)
+			{
+				Quest q = um.AddComponent<Quest>();
+				q.questName = "Quest" + id;
+				q.questID = id;
+				q.stringID = 5000 + id;
+				q.rewardKey = 5100 + id;
+				q.type = metaQuests[id].type;
+				q.questLevel = metaQuests[id].level;
+				q.rewardCategory = metaQuests[id].category;
+				q.rewardStrType = q.rewardCategory == 1 || q.rewardCategory == 2 ? 0 : 1;
+				unlock.rewardSpriteStrings[id] = "reward_" + id;
+				unlock.rewardNameKeys[id] = q.rewardKey;
+			}
+
+			// The random quest templates and rewards, each on its own object (a slot's quest is a copy of its template).
+			GameObject rq = Named("RandomQuests");
+			RandomQuestData rqd = rq.AddComponent<RandomQuestData>();
+			rqd.randomQuests = new Quest[metaRandomQuests.Length];
+			for (int i = 0; i < metaRandomQuests.Length; i++)
+			{
+				GameObject t = Named("RandomQuest" + metaRandomQuests[i].id);
+				t.transform.SetParent(rq.transform, false);
+				Quest q = t.AddComponent<Quest>();
+				q.questID = metaRandomQuests[i].id;
+				q.type = metaRandomQuests[i].type;
+				q.goalNumberForRandom = metaRandomQuests[i].goal;
+				q.killIndex = metaRandomQuests[i].killIndex;
+				q.randString = metaRandomQuests[i].text;
+				q.questLevel = 1;
+				rqd.randomQuests[i] = q;
+			}
+			rqd.rewards = new RewardData[metaRewards.Length];
+			for (int i = 0; i < metaRewards.Length; i++)
+			{
+				GameObject r = Named("RandomReward" + i);
+				r.transform.SetParent(rq.transform, false);
+				RewardData d = r.AddComponent<RewardData>();
+				d.rewardName = metaRewards[i].name;
+				d.rewardCategory = metaRewards[i].category;
+				d.coinAmount = metaRewards[i].coins;
+				d.index = metaRewards[i].item;
+				d.rewardStrType = d.rewardCategory == 4 ? 3 : 2;
+				d.rewardKey = 5200 + i;
+				d.rewardIcon = "randreward_" + i;
+				rqd.rewards[i] = d;
+			}
+
+			// J63: the points per deed and the combo window (the scene's values).
+			ScoreCalculator score = Scripts.GetComponent<ScoreCalculator>();
+			score.monsterKillScore = 100;
+			score.bossKillScore = 1000;
+			score.breakScore = 100;
+			score.trapKillScore = 250;
+			score.itemUsedScore = 200;
+			score.heartGainScore = 200;
+			score.resScore = 500;
+			score.trophyScore = 100;
+			score.comboTime = 2f;
+			// One score line per tally (8 in CalculateFinal), campaign and endless.
+			score.scoreHolders = MetaControls<dfSprite>("ScoreLine", Scripts, 8);
+			score.endlessHolders = MetaControls<dfSprite>("EndlessLine", Scripts, 8);
+			score.endlessLabels = MetaControls<dfLabel>("EndlessCount", Scripts, 8);
+
+			// The combo popups over the play field.
+			Named("Notifier").AddComponent<NotifierLabel>();
+			// The capture buttons of the pause menu, and the back button's map of exit buttons.
+			Named("ReplayKit").AddComponent<ReplayKitManager>();
+			Named("BackButton").AddComponent<AndroidBackButtonHandler>();
+		}
+
+		static partial void FinishMeta()
+		{
+			for (int id = 0; id < metaQuests.Length; id++)
+			{
+				metaStrings[5000 + id] = metaQuests[id].text;
+				metaStrings[5100 + id] = metaQuests[id].reward;
+			}
+			for (int i = 0; i < metaRewards.Length; i++)
+				metaStrings[5200 + i] = metaRewards[i].name;
+			if (Find<MenuState>() == null)
+				Scripts.AddComponent<MenuState>();
+			FinishQuests();
+			FinishGift();
+			FinishScore();
+			FinishOptions();
+			FinishBackButton();
+			// Every language's table gets the strings it lacks (English), before the Dict object loads one.
+			DialogContainer dict = Find<DialogContainer>();
+			int languages = System.Enum.GetValues(typeof(gameLanguage)).Length;
+			if (dict.languages.Length < languages)
+				System.Array.Resize(ref dict.languages, languages);
+			for (int i = 0; i < languages; i++)
+			{
+				dict.languages[i] = dict.languages[i] ?? new Dictionary<int, string>();
+				foreach (KeyValuePair<int, string> s in metaStrings)
+					dict.languages[i].TryAdd(s.Key, s.Value);
+			}
+		}
+
+		static void FinishGift()
+		{
+			// J62: the coin gifts (the first gift is the initial one), and the tween the waiting gift plays.
+			GiftTimer gift = Find<GiftTimer>();
+			int[] coins = { 50, 100, 200 };
+			for (int i = 0; i < gift.goldRewards.Length; i++)
+				MetaGold(gift.goldRewards[i], coins[i % coins.Length]);
+			MetaGold(gift.initialGoldReward, 100);
+			if (gift.giftAnimTweenBase == null)
+			{
+				dfTweenFloat wobble = Control<dfSprite>("GiftWobble", gift.gameObject).gameObject.AddComponent<dfTweenFloat>();
+				Wiring.Dress(wobble);
+				gift.giftAnimTweenBase = wobble;
+			}
+			MetaBind(gift.availableSprite, "Click", gift, "GiftClick", "Gift");
+			MetaBind(gift.joystickBtn, "Click", gift, "GiftClick", "GiftPad");
+			MetaBind(gift.bubbleSprite, "Click", gift, "BubbleClick", "GiftBubble");
+			MetaBind(gift.permOkButton, "Click", gift, "DismissNotificationPermWindow", "NotificationsOk");
+			MetaBind(gift.giftAvailSprite, "Click", gift, "TappedNoteAvailableGift", "NotificationGift");
+			MetaBind(gift.coverOut, "TweenCompleted", gift, "CoverOutDone", null);
+		}
+
+		static void MetaGold(GameObject reward, int amount)
+		{
+			GoldRewardAmount gold = reward.GetComponent<GoldRewardAmount>() ?? reward.AddComponent<GoldRewardAmount>();
+			gold.amount = amount;
+			gold.nameKey = 5300 + amount;
+			metaStrings[gold.nameKey] = amount + " coins";
+		}
+
+		static void FinishScore()
+		{
+			// J64-J66: the score screen's buttons, share buttons, the rating panel, and what their tweens call back.
+			ScoreCalculator score = Scripts.GetComponent<ScoreCalculator>();
+			MetaBind(score.fwdBtn, "Click", score, "TryAgainButtonPressed", "TryAgainButton");
+			MetaBind(score.backBtn, "Click", score, "MainMenuButtonPressed", "MainMenuButton");
+			MetaBind(score.inputBlocker, "Click", score, "SkipTouch", "ScoreSkip");
+			MetaBind(score.joystickBtn, "Click", score, "SkipTouch", "ScoreSkipPad");
+			MetaBind(Control<dfButton>("ShareFacebook", score.sharePanel.gameObject), "Click", score, "ShareFBButtonPressed", null);
+			MetaBind(Control<dfButton>("ShareTwitter", score.sharePanel.gameObject), "Click", score, "ShareTwitterButtonPressed", null);
+			MetaBind(score.fwdBtnIn, "TweenCompleted", score, "ScoreButtonsTweenComplete", null);
+			MetaBind(score.finalCoverIn, "TweenCompleted", score, "FinalCoverInDone", null);
+			MetaBind(score.finalCoverOut, "TweenCompleted", score, "CoverOutDone", null);
+			MetaBind(score.finalActiveCoverOut, "TweenCompleted", score, "FinalActiveOutDone", null);
+			RatingsPanel rating = Find<RatingsPanel>();
+			MetaBind(rating.btnRate, "Click", rating, "ButtonRateHit", "RateNow");
+			MetaBind(rating.btnLater, "Click", rating, "ButtonLaterHit", "RateLater");
+			MetaBind(rating.btnExit, "Click", rating, "ExitMenu", "RateExit");
+			MetaBind(rating.rootIn, "TweenCompleted", rating, "InTweenDone", null);
+			MetaBind(rating.rootOut, "TweenCompleted", rating, "ExitTweensDone", null);
+			// J68: the main menu's social buttons.
+			LogoRotateTweens menu = MMRoot.GetComponent<LogoRotateTweens>();
+			MetaBind(menu.btnScores, "Click", menu, "LeaderboardsBtn", "LeaderboardsButton");
+			MetaBind(menu.btnGoogQuests, "Click", menu, "ButtonGoog", "GoogleQuestsButton");
+			MetaBind(menu.btnFB, "Click", menu, "ButtonFB", "FacebookButton");
+			MetaBind(menu.btnTwitter, "Click", menu, "ButtonTweet", "TwitterButton");
+			// J69: the pause menu's video capture buttons.
+			ReplayKitManager replay = Find<ReplayKitManager>();
+			MetaBind(replay.recordBtnPauseMenu, "Click", replay, "StartRecording", "RecordVideo");
+			MetaBind(replay.pauseBtnPauseMenu, "Click", replay, "StopRecording", "StopVideo");
+		}
+
+		static void FinishOptions()
+		{
+			// J70, J71: the options menu opened from the main menu, its controls, and the credits.
+			LogoRotateTweens menu = MMRoot.GetComponent<LogoRotateTweens>();
+			OptionsMenu options = menu.options;
+			// The cover the options button spawns fades in and out with its two tweens.
+			if (menu.optionsCover.GetComponent<dfSprite>() == null)
+				menu.optionsCover.gameObject.AddComponent<dfSprite>();
+			while (menu.optionsCover.GetComponents<dfTweenFloat>().Length < 2)
+				Wiring.Dress(menu.optionsCover.gameObject.AddComponent<dfTweenFloat>());
+			// The sliders start where the player left them (full volume, full sensitivity at first).
+			options.musicSlider.Value = SPrefs.GetFloat("MusicVol", 1f) * 100f;
+			options.soundSlider.Value = SPrefs.GetFloat("SoundVol", 1f) * 100f;
+			options.sensSlider.Value = 100f;
+			MetaBind(menu.btnSettings, "Click", menu, "OptionsButton", "OptionsButton");
+			MetaBind(options.sensSlider, "ValueChanged", options, "SensChange", "SensitivitySlider");
+			MetaBind(options.musicSlider, "ValueChanged", options, "MusicChange", "MusicSlider");
+			MetaBind(options.soundSlider, "ValueChanged", options, "SoundChange", "SoundSlider");
+			MetaBind(options.skipTutorial, "CheckChanged", options, "TutorialChange", "SkipTutorialBox");
+			MetaBind(options.recordGifs, "CheckChanged", options, "RecordGifsChange", "RecordGifsBox");
+			MetaBind(options.exitBtn, "Click", options, "ExitButton", "OptionsExit");
+			MetaBind(options.creditsBtn, "Click", options, "CreditsButton", "CreditsButton");
+			MetaBind(menu.optionsIn, "TweenCompleted", options, "OptionsInDone", null);
+			MetaBind(menu.optionsOut, "TweenCompleted", options, "OptionsOutDone", null);
+			CreditsMenu credits = options.credits;
+			credits.scroll.MaxValue = credits.creditsScrollAmt;
+			MetaBind(options.creditsCover, "Click", credits, "HitCredits", "CreditsCover");
+			MetaBind(credits.exitBtn, "Click", options, "ExitCredits", "CreditsExit");
+			MetaBind(credits.opacOut, "TweenCompleted", options, "ExitCreditsTweensDone", null);
+		}
+
+		static void FinishBackButton()
+		{
+			// J73: the exit buttons the back key clicks; the ones this part binds are the real ones, the rest keep a
+			// Click binding of their own (their menus bind them).
+			AndroidBackButtonHandler back = Find<AndroidBackButtonHandler>();
+			back.optionsExit = Find<OptionsMenu>().exitBtn;
+			back.creditsExit = Find<CreditsMenu>().exitBtn;
+			back.ratingExit = Find<RatingsPanel>().btnExit;
+			back.questSkipExit = Find<UnlockManager>().exitButton;
+			back.questsPresentExit = Find<UnlockManager>().skipButton1;
+			back.scoreEndExit = Scripts.GetComponent<ScoreCalculator>().backBtn;
+			foreach (System.Reflection.FieldInfo f in typeof(AndroidBackButtonHandler).GetFields())
+			{
+				if (f.FieldType != typeof(dfButton))
+					continue;
+				dfButton button = f.GetValue(back) as dfButton;
+				if (button == null)
+					f.SetValue(back, button = Control<dfButton>(f.Name, back.gameObject));
+				dfEventBinding binding = button.GetComponent<dfEventBinding>() ?? button.gameObject.AddComponent<dfEventBinding>();
+				if (binding.DataSource == null)
+					binding.DataSource = new dfComponentMemberInfo { Component = button, MemberName = "Click" };
+			}
+			InControlInputAdapter pad = Find<InControlInputAdapter>();
+			pad.scoreBackButton = Scripts.GetComponent<ScoreCalculator>().backBtn;
+		}
+
+		static void FinishQuests()
+		{
+			UnlockManager unlock = Find<UnlockManager>();
+			// The unlock art of abilities: the store's ability entries (rewardGameObjects[18] is the premium Teleport).
+			StoreScript store = Find<StoreScript>();
+			if (store != null && store.abilityList != null)
+				foreach (GameObject ability in store.abilityList)
+				{
+					SpecialAbilityData data = ability != null ? ability.GetComponent<SpecialAbilityData>() : null;
+					int at = data != null ? System.Array.IndexOf(unlock.rewardStorageKeys, data.unlockKey) : -1;
+					if (at >= 0)
+						unlock.rewardGameObjects[at] = ability;
+				}
+			MetaBind(unlock.skipButton1, "Click", unlock, "SkipQuestPresentationButtonHit", "QuestsDismiss");
+			MetaBind(unlock.button1, "Click", unlock, "SkipQuest1", "QuestSkip1");
+			MetaBind(unlock.button2, "Click", unlock, "SkipQuest2", "QuestSkip2");
+			MetaBind(unlock.button3, "Click", unlock, "SkipQuest3", "QuestSkip3");
+			MetaBind(Control<dfButton>("QuestSkipBuy", unlock.buySection.gameObject), "Click", unlock, "BuySkipQuest", null);
+			MetaBind(unlock.exitButton, "Click", unlock, "ExitSkipQuest", "QuestSkipExit");
+			// What the tweens call back when done.
+			MetaBind(unlock.startIn, "TweenCompleted", unlock, "StartInTweenDone", null);
+			MetaBind(unlock.startOut, "TweenCompleted", unlock, "StartOutDone", null);
+			MetaBind(unlock.quest1In, "TweenCompleted", unlock, "Quest1InDone", null);
+			MetaBind(unlock.quest2In, "TweenCompleted", unlock, "Quest2InDone", null);
+			MetaBind(unlock.quest3In, "TweenCompleted", unlock, "Quest3InDone", null);
+			MetaBind(unlock.questResult1In, "TweenCompleted", unlock, "Quest1ResultsInDone", null);
+			MetaBind(unlock.questResult2In, "TweenCompleted", unlock, "Quest2ResultsInDone", null);
+			MetaBind(unlock.questResult3In, "TweenCompleted", unlock, "Quest3ResultsInDone", null);
+			MetaBind(unlock.resultsIn, "TweenCompleted", unlock, "ResultsInComplete", null);
+			MetaBind(unlock.resultsOut, "TweenCompleted", unlock, "QuestResultsMoveOutDone", null);
+			MetaBind(unlock.unlockSectionIn, "TweenCompleted", unlock, "UnlockSectionInDone", null);
+			MetaBind(unlock.skipPanelIn, "TweenCompleted", unlock, "SkipPanelExitInDone", null);
+			MetaBind(unlock.skipPanelOut, "TweenCompleted", unlock, "SkipPanelExitDone", null);
+		}
+
+		/// <summary>Binds a control's (or tween's) event to a handler, as the scene's dfEventBinding does (once); renames the
+		/// object to the name a player presses.</summary>
+		static void MetaBind(Component source, string evt, Component target, string method, string name)
+		{
+			if (name != null)
+				source.gameObject.name = name;
+			foreach (dfEventBinding bound in source.GetComponents<dfEventBinding>())
+				if (bound.DataTarget != null && bound.DataTarget.Component == target && bound.DataTarget.MemberName == method)
+					return;
+			dfEventBinding b = source.gameObject.AddComponent<dfEventBinding>();
+			b.DataSource = new dfComponentMemberInfo { Component = source, MemberName = evt };
+			b.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
+			b.Bind();
+		}
+
+		static T[] MetaControls<T>(string name, GameObject parent, int count) where T : dfControl
+		{
+			T[] controls = new T[count];
+			for (int i = 0; i < count; i++)
+				controls[i] = Control<T>(name + i, parent);
+			return controls;
+		}
+	}
+}
