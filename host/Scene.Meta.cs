@@ -147,6 +147,13 @@ namespace Host
 			score.endlessHolders = MetaControls<dfSprite>("EndlessLine", Scripts, 8);
 			score.endlessLabels = MetaControls<dfLabel>("EndlessCount", Scripts, 8);
 
+			// The restart logo (Try again) sits in a root of its own, which its tweens switch on.
+			GameObject restart = GameObject.FindGameObjectWithTag("Restart");
+			if (restart.transform.parent == null)
+				restart.transform.SetParent(Named("RestartRoot").transform, false);
+			// The knight's shadow, which the way back to the menu hides.
+			if (Player.transform.Find("shadow1") == null)
+				Wiring.Dress(Control<SpriteRenderer>("shadow1", Player));
 			// The combo popups over the play field.
 			Named("Notifier").AddComponent<NotifierLabel>();
 			// The capture buttons of the pause menu, and the back button's map of exit buttons.
@@ -217,6 +224,9 @@ namespace Host
 		{
 			// J64-J66: the score screen's buttons, share buttons, the rating panel, and what their tweens call back.
 			ScoreCalculator score = Scripts.GetComponent<ScoreCalculator>();
+			foreach (dfSprite animated in new[] { score.backgroundSpinner, score.newRecordAward })
+				if (animated.GetComponent<dfSpriteAnimation>() == null)
+					animated.gameObject.AddComponent<dfSpriteAnimation>();
 			MetaBind(score.fwdBtn, "Click", score, "TryAgainButtonPressed", "TryAgainButton");
 			MetaBind(score.backBtn, "Click", score, "MainMenuButtonPressed", "MainMenuButton");
 			MetaBind(score.inputBlocker, "Click", score, "SkipTouch", "ScoreSkip");
@@ -243,6 +253,28 @@ namespace Host
 			ReplayKitManager replay = Find<ReplayKitManager>();
 			MetaBind(replay.recordBtnPauseMenu, "Click", replay, "StartRecording", "RecordVideo");
 			MetaBind(replay.pauseBtnPauseMenu, "Click", replay, "StopRecording", "StopVideo");
+			MetaBind(replay.exitBtn, "Click", replay, "ExitUnavailableMenu", "VideoUnavailableExit");
+			MetaBind(replay.replayOut, "TweenCompleted", replay, "UnavailableTweensDone", null);
+			// J65: a reset equips the default weapon again (a sword prefab, where the scene has none yet).
+			GameplayManager gm = Scripts.GetComponent<GameplayManager>();
+			if (gm.defaultWeapon.GetComponent<WeaponStats>() == null)
+			{
+				GameObject sword = Tagged("DefaultSword", "Weapon");
+				Wiring.Dress(sword.AddComponent<SpriteRenderer>());
+				sword.AddComponent<BoxCollider2D>().size = new Vector2(1.2f, 0.3f);
+				WeaponStats ws = sword.AddComponent<WeaponStats>();
+				ws.radius = 1.2f;
+				ws.defaultSpin = 360f;
+				ws.offset = new Vector3(1.2f, 0f, 0f);
+				sword.AddComponent<RotateSword>().ws = ws;
+				Named("WeaponFX").transform.SetParent(sword.transform, false);	// PowerUpManager's effect attach point
+				Engine.MarkAsset(sword);
+				gm.defaultWeapon = sword;
+			}
+			// and resets the campaign to its first level (one plain wave, where the scene has no levels yet).
+			EnemySpawner spawner = Spawner.GetComponent<EnemySpawner>();
+			if (spawner.levelObjs.Count == 0)
+				spawner.levelObjs.Add(ScriptableObject.CreateInstance<SpawnLevel>());
 		}
 
 		static void FinishOptions()
