@@ -632,6 +632,7 @@ public class OptionsMenu : MonoBehaviour
 			DLog.Log("Setting player prefs");
 			SPrefs.SetFloat("SoundVol", soundSlider.Value/100);
 			SPrefs.SetFloat("MusicVol", musicSlider.Value/100);
+			SPrefs.SetFloat("Sensitivity", sensSlider.Value);
 			
 			DLog.Log("Player pref music vol: " + SPrefs.GetFloat("MusicVol"));
 			

@@ -265,6 +265,7 @@ public class GameplayManager : MonoBehaviour {
 		}
 		
 		manager = GameObject.FindGameObjectWithTag("UIManager").transform;
+		StartCoroutine(ControllerListener());
 	}
 	
 	public void StartGame(){
