@@ -94,7 +94,7 @@ namespace Heyzap
 			}
 			fetching = true;
 			Debug.Log("[Heyzap] " + kind + " fetch");
-			HeyzapService.Later(1, () =>
+			Engine.Later(1, () =>
 			{
 				fetching = false;
 				available = true;
@@ -107,13 +107,13 @@ namespace Heyzap
 			if (!available)
 			{
 				Debug.Log("[Heyzap] " + kind + " show: no ad available");
-				HeyzapService.Later(1, () => Report("failed"));
+				Engine.Later(1, () => Report("failed"));
 				return;
 			}
 			available = false;
 			Debug.Log("[Heyzap] " + kind + " show");
-			HeyzapService.Later(1, () => Report("show"));
-			HeyzapService.Later(2, () =>
+			Engine.Later(1, () => Report("show"));
+			Engine.Later(2, () =>
 			{
 				if (rewarded)
 				{
@@ -140,44 +140,18 @@ namespace Heyzap
 		}
 	}
 
-	// The SDK's state and its frame clock: steps due at a later frame run in Engine.FrameTick.
+	// The SDK's state.
 	internal static class HeyzapService
 	{
 		internal static readonly HeyzapAdUnit incentivized = new HeyzapAdUnit("incentivized", true);
 		internal static readonly HeyzapAdUnit interstitial = new HeyzapAdUnit("interstitial", false);
-		static readonly List<KeyValuePair<int, Action>> steps = new List<KeyValuePair<int, Action>>();
-
 		static HeyzapService()
 		{
-			Engine.FrameTick += Tick;
 			Engine.Resetting += Reset;
-		}
-
-		internal static void Later(int frames, Action step)
-		{
-			steps.Add(new KeyValuePair<int, Action>(Time.frameCount + frames, step));
-		}
-
-		static void Tick()
-		{
-			List<KeyValuePair<int, Action>> due = steps.FindAll(s => s.Key <= Time.frameCount);
-			steps.RemoveAll(s => s.Key <= Time.frameCount);
-			foreach (KeyValuePair<int, Action> step in due)
-			{
-				try
-				{
-					step.Value();
-				}
-				catch (Exception e)
-				{
-					Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
-				}
-			}
 		}
 
 		static void Reset()
 		{
-			steps.Clear();
 			incentivized.Clear();
 			interstitial.Clear();
 		}

@@ -1,7 +1,6 @@
 // Stand-in for Stan's Android Native local notifications (global namespace): keeps and logs the scheduled notifications; the app was not launched from one.
 using System;
 using System.Collections.Generic;
-using SA.Common.Util;
 using UnityEngine;
 
 public class AndroidNotificationBuilder
@@ -70,7 +69,7 @@ public class AndroidNotificationManager : SA.Common.Pattern.Singleton<AndroidNot
 	public void LocadAppLaunchNotificationId()
 	{
 		Debug.Log("[AndroidNotifications] notification: loading the app's launch notification id");
-		NativeCallbacks.NextFrame(() =>
+		Engine.Later(1, () =>
 		{
 			if (this != null && OnNotificationIdLoaded != null)
 			{

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using SA.Common.Models;
-using SA.Common.Util;
 using UnityEngine;
 
 public class GK_Player
@@ -52,7 +51,7 @@ public static class GameCenterManager
 		}
 		initStarted = true;
 		Debug.Log("[GameCenter]: signing in");
-		NativeCallbacks.NextFrame(() =>
+		Engine.Later(1, () =>
 		{
 			player = new GK_Player("G:local", "Local Player");
 			Debug.Log("[GameCenter]: signed in as " + player.Alias);
@@ -66,7 +65,7 @@ public static class GameCenterManager
 	public static void LoadAchievements()
 	{
 		Debug.Log("[GameCenter]: loading achievements");
-		NativeCallbacks.NextFrame(() =>
+		Engine.Later(1, () =>
 		{
 			Result result = player != null ? new Result() : new Result(new Error(1, "The local player is not signed in"));
 			Debug.Log("[GameCenter]: achievements " + (result.IsSucceeded ? "loaded (" + progress.Count + ")" : "not loaded: " + result.Error.Message));

@@ -1,7 +1,6 @@
 // Stand-in for Stan's IOS Native ReplayKit (global namespace): keeps the recording state; stopping a recording reports a saved video; the share dialog is closed without sharing.
 using System;
 using SA.Common.Models;
-using SA.Common.Util;
 using UnityEngine;
 
 public class ReplayKitVideoShareResult
@@ -40,12 +39,12 @@ public class ISN_ReplayKit : SA.Common.Pattern.Singleton<ISN_ReplayKit>
 		if (recording)
 		{
 			Debug.Log("[StansAssets] ReplayKit: already recording");
-			NativeCallbacks.NextFrame(() => Raise(ActionRecordStarted, new Result(new Error(1, "A recording is already running"))));
+			Engine.Later(1, () => Raise(ActionRecordStarted, new Result(new Error(1, "A recording is already running"))));
 			return;
 		}
 		recording = true;
 		Debug.Log("[StansAssets] ReplayKit: recording started" + (microphoneEnabled ? " with microphone" : string.Empty));
-		NativeCallbacks.NextFrame(() => Raise(ActionRecordStarted, new Result()));
+		Engine.Later(1, () => Raise(ActionRecordStarted, new Result()));
 	}
 
 	public void StopRecording()
@@ -53,19 +52,19 @@ public class ISN_ReplayKit : SA.Common.Pattern.Singleton<ISN_ReplayKit>
 		if (!recording)
 		{
 			Debug.Log("[StansAssets] ReplayKit: stop asked, but nothing is recording");
-			NativeCallbacks.NextFrame(() => Raise(ActionRecordStoped, new Result(new Error(2, "No recording is running"))));
+			Engine.Later(1, () => Raise(ActionRecordStoped, new Result(new Error(2, "No recording is running"))));
 			return;
 		}
 		recording = false;
 		hasVideo = true;
 		Debug.Log("[StansAssets] ReplayKit: recording stopped, video saved");
-		NativeCallbacks.NextFrame(() => Raise(ActionRecordStoped, new Result()));
+		Engine.Later(1, () => Raise(ActionRecordStoped, new Result()));
 	}
 
 	public void ShowVideoShareDialog()
 	{
 		Debug.Log("[StansAssets] ReplayKit: share dialog " + (hasVideo ? "shown and closed without sharing" : "not shown, no video"));
-		NativeCallbacks.NextFrame(() =>
+		Engine.Later(1, () =>
 		{
 			if (ActionShareDialogFinished != null)
 			{

@@ -34,6 +34,7 @@ namespace UnityEngine
 		private static readonly List<Object> pendingDestroys = new List<Object>();
 		private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		private static int pendingScene = -1;
+		private static readonly List<KeyValuePair<int, Action>> later = new List<KeyValuePair<int, Action>>();
 
 		private class InvokeEntry
 		{
@@ -83,6 +84,7 @@ namespace UnityEngine
 			CallOnAll("Update");
 			RunInvokes();
 			ResumeCoroutines(false);
+			RunLater();
 			if (FrameTick != null)
 				FrameTick();
 			CallOnAll("LateUpdate");
@@ -115,6 +117,7 @@ namespace UnityEngine
 			invokes.Clear();
 			timedDestroys.Clear();
 			pendingDestroys.Clear();
+			later.Clear();
 			pendingScene = -1;
 			building = 0;
 			BuildingAsset = false;
@@ -506,6 +509,31 @@ namespace UnityEngine
 			foreach (Coroutine co in coroutines)
 				if (co.owner == (object)owner && which(co))
 					co.done = true;
+		}
+
+		// ---------- answers of stand-in services ----------
+
+		/// <summary>Runs a stand-in service's answer some frames later, as a native SDK calls back on a later frame.</summary>
+		internal static void Later(int frames, Action step)
+		{
+			later.Add(new KeyValuePair<int, Action>(frame + frames, step));
+		}
+
+		private static void RunLater()
+		{
+			List<KeyValuePair<int, Action>> due = later.FindAll(s => s.Key <= frame);
+			later.RemoveAll(s => s.Key <= frame);
+			foreach (KeyValuePair<int, Action> step in due)
+			{
+				try
+				{
+					step.Value();
+				}
+				catch (Exception e)
+				{
+					LogException(e, null);
+				}
+			}
 		}
 
 		// ---------- Invoke ----------

@@ -134,7 +134,7 @@ namespace UnityEngine.Purchasing
 		{
 			List<ProductDefinition> definitions = new List<ProductDefinition>(builder.products);
 			Debug.Log("[UnityIAP]: initializing with " + definitions.Count + " products");
-			StoreClock.NextFrame(() =>
+			Engine.Later(1, () =>
 			{
 				if (definitions.Count == 0)
 				{

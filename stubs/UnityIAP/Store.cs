@@ -33,20 +33,20 @@ namespace UnityEngine.Purchasing
 			if (product == null)
 			{
 				Debug.Log("[UnityIAP]: purchase of a null product refused");
-				StoreClock.NextFrame(() => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
+				Engine.Later(1, () => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
 				return;
 			}
 			if (pending != null)
 			{
 				Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " refused, " + pending.definition.id + " is still pending");
-				StoreClock.NextFrame(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
+				Engine.Later(1, () => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
 				return;
 			}
 			pending = product;
 			bool paid = UnityPurchasing.TestPaysNextPurchase;
 			UnityPurchasing.TestPaysNextPurchase = false;
 			Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " started");
-			StoreClock.NextFrame(() =>
+			Engine.Later(1, () =>
 			{
 				pending = null;
 				if (!paid)
@@ -83,7 +83,7 @@ namespace UnityEngine.Purchasing
 			public void RestoreTransactions(Action<bool> callback)
 			{
 				Debug.Log("[UnityIAP]: restoring transactions");
-				StoreClock.NextFrame(() =>
+				Engine.Later(1, () =>
 				{
 					Debug.Log("[UnityIAP]: restore finished, nothing to restore");
 					if (callback != null)
@@ -95,37 +95,4 @@ namespace UnityEngine.Purchasing
 		}
 	}
 
-	// Runs the store's answers at the next Engine.FrameTick; Engine.Resetting drops those still waiting.
-	internal static class StoreClock
-	{
-		static readonly List<KeyValuePair<int, Action>> steps = new List<KeyValuePair<int, Action>>();
-
-		static StoreClock()
-		{
-			Engine.FrameTick += Tick;
-			Engine.Resetting += steps.Clear;
-		}
-
-		internal static void NextFrame(Action step)
-		{
-			steps.Add(new KeyValuePair<int, Action>(Time.frameCount + 1, step));
-		}
-
-		static void Tick()
-		{
-			List<KeyValuePair<int, Action>> due = steps.FindAll(s => s.Key <= Time.frameCount);
-			steps.RemoveAll(s => s.Key <= Time.frameCount);
-			foreach (KeyValuePair<int, Action> step in due)
-			{
-				try
-				{
-					step.Value();
-				}
-				catch (Exception e)
-				{
-					Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
-				}
-			}
-		}
-	}
 }
