@@ -216,7 +216,8 @@ public class dfCheckbox : dfControl
 	}
 }
 
-public class dfSlider : dfControl
+/// <summary>What a slider and a scrollbar share: a value kept on its steps within its range.</summary>
+public abstract class dfValueControl : dfControl
 {
 	protected float minValue;
 	protected float maxValue = 100f;
@@ -244,14 +245,16 @@ public class dfSlider : dfControl
 		set { stepSize = Mathf.Max(0f, value); }
 	}
 
-	/// <summary>How far one arrow key moves the value.</summary>
+	/// <summary>A slider's arrow-key step; a scrollbar's visible part (its value goes up to MaxValue - ScrollSize).</summary>
 	public float ScrollSize
 	{
 		get { return scrollSize; }
-		set { scrollSize = Mathf.Max(0f, value); }
+		set { scrollSize = Mathf.Max(0f, value); Value = rawValue; }
 	}
 
-	/// <summary>Rounded to StepSize and kept within MinValue..MaxValue; a change raises ValueChanged and sends OnValueChanged.</summary>
+	protected virtual float Upper { get { return maxValue; } }
+
+	/// <summary>Rounded to StepSize and kept within MinValue..Upper; a change raises ValueChanged and sends OnValueChanged.</summary>
 	public float Value
 	{
 		get { return rawValue; }
@@ -259,7 +262,7 @@ public class dfSlider : dfControl
 		{
 			if (stepSize > 0f)
 				value = Mathf.Round(value / stepSize) * stepSize;
-			value = Mathf.Clamp(value, minValue, maxValue);
+			value = Mathf.Max(minValue, Mathf.Min(Upper, value));
 			if (value == rawValue)
 				return;
 			rawValue = value;
@@ -274,7 +277,10 @@ public class dfSlider : dfControl
 		get { return IsEnabled && IsVisible || base.CanFocus; }
 		set { base.CanFocus = value; }
 	}
+}
 
+public class dfSlider : dfValueControl
+{
 	/// <summary>Left/Down lower the value by ScrollSize, Right/Up raise it.</summary>
 	public override void OnKeyDown(dfKeyEventArgs args)
 	{
@@ -294,63 +300,9 @@ public class dfSlider : dfControl
 	}
 }
 
-public class dfScrollbar : dfControl
+public class dfScrollbar : dfValueControl
 {
-	protected float minValue;
-	protected float maxValue = 100f;
-	protected float stepSize = 1f;
-	protected float scrollSize = 1f;
-	protected float rawValue;
-
-	public event PropertyChangedEventHandler<float> ValueChanged;
-
-	public float MinValue
-	{
-		get { return minValue; }
-		set { minValue = value; Value = rawValue; }
-	}
-
-	public float MaxValue
-	{
-		get { return maxValue; }
-		set { maxValue = value; Value = rawValue; }
-	}
-
-	public float StepSize
-	{
-		get { return stepSize; }
-		set { stepSize = Mathf.Max(0f, value); }
-	}
-
-	/// <summary>The size of the visible part: the value goes up to MaxValue - ScrollSize.</summary>
-	public float ScrollSize
-	{
-		get { return scrollSize; }
-		set { scrollSize = Mathf.Max(0f, value); Value = rawValue; }
-	}
-
-	public float Value
-	{
-		get { return rawValue; }
-		set
-		{
-			if (stepSize > 0f)
-				value = Mathf.Round(value / stepSize) * stepSize;
-			value = Mathf.Max(minValue, Mathf.Min(maxValue - scrollSize, value));
-			if (value == rawValue)
-				return;
-			rawValue = value;
-			Signal("OnValueChanged", this, value);
-			if (ValueChanged != null)
-				ValueChanged(this, value);
-		}
-	}
-
-	public override bool CanFocus
-	{
-		get { return IsEnabled && IsVisible || base.CanFocus; }
-		set { base.CanFocus = value; }
-	}
+	protected override float Upper { get { return maxValue - scrollSize; } }
 }
 
 public class dfScrollPanel : dfControl

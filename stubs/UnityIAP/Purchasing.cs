@@ -111,7 +111,7 @@ namespace UnityEngine.Purchasing
 		{
 			public void SetPublicKey(string key)
 			{
-				Debug.Log("[UnityIAP]: Google Play public key set (" + (key == null ? 0 : key.Length) + " characters)");
+				Debug.Log("[UnityIAP] Google Play public key set (" + (key == null ? 0 : key.Length) + " characters)");
 			}
 		}
 	}
@@ -133,16 +133,16 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			List<ProductDefinition> definitions = new List<ProductDefinition>(builder.products);
-			Debug.Log("[UnityIAP]: initializing with " + definitions.Count + " products");
+			Debug.Log("[UnityIAP] initializing with " + definitions.Count + " products");
 			Engine.Later(1, () =>
 			{
 				if (definitions.Count == 0)
 				{
-					Debug.Log("[UnityIAP]: initialization failed, no products");
+					Debug.Log("[UnityIAP] initialization failed, no products");
 					listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
 					return;
 				}
-				Debug.Log("[UnityIAP]: initialized");
+				Debug.Log("[UnityIAP] initialized");
 				listener.OnInitialized(new StoreController(listener, definitions), new ExtensionProvider());
 			});
 		}

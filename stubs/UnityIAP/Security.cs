@@ -50,7 +50,7 @@ namespace UnityEngine.Purchasing.Security
 
 		public IPurchaseReceipt[] Validate(string unityIAPReceipt)
 		{
-			Debug.Log("[UnityIAP]: receipt for " + appBundleId + " refused, no store keys to validate it");
+			Debug.Log("[UnityIAP] receipt for " + appBundleId + " refused, no store keys to validate it");
 			throw new IAPSecurityException("No store keys: the receipt cannot be validated");
 		}
 	}

@@ -32,35 +32,35 @@ namespace UnityEngine.Purchasing
 		{
 			if (product == null)
 			{
-				Debug.Log("[UnityIAP]: purchase of a null product refused");
+				Debug.Log("[UnityIAP] purchase of a null product refused");
 				Engine.Later(1, () => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
 				return;
 			}
 			if (pending != null)
 			{
-				Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " refused, " + pending.definition.id + " is still pending");
+				Debug.Log("[UnityIAP] purchase of " + product.definition.id + " refused, " + pending.definition.id + " is still pending");
 				Engine.Later(1, () => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
 				return;
 			}
 			pending = product;
 			bool paid = UnityPurchasing.TestPaysNextPurchase;
 			UnityPurchasing.TestPaysNextPurchase = false;
-			Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " started");
+			Debug.Log("[UnityIAP] purchase of " + product.definition.id + " started");
 			Engine.Later(1, () =>
 			{
 				pending = null;
 				if (!paid)
 				{
-					Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " failed, payment declined");
+					Debug.Log("[UnityIAP] purchase of " + product.definition.id + " failed, payment declined");
 					listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 					return;
 				}
 				transactions++;
 				string transactionId = "standin-" + transactions;
 				product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + transactionId + "\",\"Payload\":\"" + product.definition.storeSpecificId + "\"}";
-				Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " paid (transaction " + transactionId + ")");
+				Debug.Log("[UnityIAP] purchase of " + product.definition.id + " paid (transaction " + transactionId + ")");
 				PurchaseProcessingResult result = listener.ProcessPurchase(new PurchaseEventArgs(product));
-				Debug.Log("[UnityIAP]: purchase of " + product.definition.id + " processed: " + result);
+				Debug.Log("[UnityIAP] purchase of " + product.definition.id + " processed: " + result);
 			});
 		}
 	}
@@ -82,10 +82,10 @@ namespace UnityEngine.Purchasing
 		{
 			public void RestoreTransactions(Action<bool> callback)
 			{
-				Debug.Log("[UnityIAP]: restoring transactions");
+				Debug.Log("[UnityIAP] restoring transactions");
 				Engine.Later(1, () =>
 				{
-					Debug.Log("[UnityIAP]: restore finished, nothing to restore");
+					Debug.Log("[UnityIAP] restore finished, nothing to restore");
 					if (callback != null)
 					{
 						callback(true);
