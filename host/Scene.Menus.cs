@@ -1,0 +1,168 @@
+// The menus' part of scene 1: the main menu (logo intro, Play and Fast play), the set-up screens a run goes through (mode,
+// knight, controls, ability, level), the buttons a player presses on them, and the tween ends that move one screen to the next.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		static partial void BuildMenus()
+		{
+			LogoRotateTweens lrt = MMRoot.GetComponent<LogoRotateTweens>();
+			GameObject menus = Named("Menus");
+			CharSelectMenu chars = menus.AddComponent<CharSelectMenu>();
+			ModeMenu mode = Named("ModeMenu").AddComponent<ModeMenu>();
+			AbilityMenu ability = Find<AbilityMenu>();
+			LevelSelectMenu levels = GameHost.FindAny("LevelSelect").AddComponent<LevelSelectMenu>();
+			GenericButtonPositions nav = menus.AddComponent<GenericButtonPositions>();
+			GameplayManager gm = Scripts.GetComponent<GameplayManager>();
+			// A phone build: touch controls until the player picks others.
+			Find<AppOptions>().currentControls = AppOptions.switchControl.Touch;
+
+			// The menus' texts, by id, in English and Spanish (the game's string tables are not in the repo).
+			DialogContainer dict = Find<DialogContainer>();
+			AddStrings(dict, gameLanguage.english, "730=Store|3170=No internet connection|7910=Play|7920=Fast play|1860=Choose|3360=Mode|"
+				+ "3370=Campaign|3380=Endless|3390=Advanced|1525=Locked|6410=Unlock?|1851=Sir Knight, sword and shield.|1852=Dame Knight, "
+				+ "sword and shield.|3230=Play with a gamepad.|3220=Tilt to move.|1330=Drag the touch stick to move.|2400=Calibrate|2410=Hold "
+				+ "the device as you play.|2420=Calibrate|2450=Calibrating...|1960=Return|1880=Skills|1390=Block|1391=Raise your shield.|"
+				+ "1392=A bolt of lightning.|1393=A shot that flies far.|1394=Teleport and crush.|1395=A bomb that blasts foes.|1396=Dash "
+				+ "through foes.|1410=Bomb|1430=Shot|1470=Dash|1490=Teleport|1026=Unlock this skill|2390=Unlock Teleport|2821=The Forest|"
+				+ "2831=The Town|2841=The Dungeon|2851=The Throne|3341=Level");
+			AddStrings(dict, gameLanguage.spanish, "730=Tienda|7910=Jugar|7920=Juego rapido|1860=Elige|3360=Modo|3370=Campana|3380=Sin fin|"
+				+ "3390=Avanzado|1525=Bloqueado|1851=Caballero.|1852=Dama caballero.|1330=Arrastra el mando.|1880=Habilidades|1392=Un rayo.|"
+				+ "2821=El Bosque");
+
+			// The logo that spins and scales in.
+			dfSprite logo = Control<dfSprite>("Logo", MMRoot);
+			lrt.logoTween = logo.gameObject.AddComponent<LogoInTweenHelper>();
+			lrt.logoSprite = logo;
+
+			// Main menu buttons: they show once the intro has tweened them in.
+			lrt.btnPlay = Button("PlayButton", MMRoot, lrt, "PlayButtonPressed");
+			lrt.btnPlayFast = Button("FastPlayButton", MMRoot, lrt, "FasterPlayButtonPressed");
+
+			// Back and Continue, shared by every set-up screen; the scroll bar whose tweens hand one screen to the next.
+			dfButton back = Button("BackButton", menus, chars, "OnBackButtonHit");
+			dfButton cont = Button("ContinueButton", menus, chars, "OnContButtonHit");
+			dfTweenVector3 backIn = Tween(back), backOut = Tween(back), contIn = Tween(cont), contOut = Tween(cont);
+			dfSprite scroll = Control<dfSprite>("ScrollBar", menus);
+			dfTweenVector3 scrollIn = Tween(scroll), scrollOut = Tween(scroll);
+			Bind(scrollIn, "TweenCompleted", chars, "BringInCharSelectPart2");
+			Bind(scrollOut, "TweenCompleted", chars, "CharSelectOutPart2");
+			nav.btnBack = chars.btnBack = gm.btnBack = mode.btnBack = ability.backButton = back;
+			nav.btnContinue = chars.btnContinue = gm.btnContinue = mode.btnFwd = ability.fwdButton = cont;
+			nav.btnBackTweenIn = chars.btnBackTweenIn = backIn;
+			nav.btnBackTweenOut = chars.btnBackTweenOut = mode.btnBackTweenOut = backOut;
+			nav.btnContTweenIn = chars.btnContTweenIn = chars.contButtonIn = mode.contButtonIn = ability.contButtonIn = levels.contButtonIn = contIn;
+			nav.btnContTweenOut = chars.btnContTweenOut = chars.contButtonOut = mode.contButtonOut = levels.contButtonOut = contOut;
+			chars.scrollBarIn = mode.scrollbarIn = ability.scrollBarIn = scrollIn;
+			chars.scrollBarOut = mode.scrollBarOut = ability.scrollBarOut = scrollOut;
+			chars.scrollBarSprite = chars.scrollBar = mode.scrollbar = ability.scrollBar = scroll;
+
+			// Mode: Campaign, Endless, Advanced; a locked mode offers its coin unlock.
+			GameObject modes = mode.gameObject;
+			mode.btnCampaign = Button("CampaignButton", modes, mode, "CampaignPressed");
+			mode.btnEndless = Button("EndlessButton", modes, mode, "EndlessPressed");
+			mode.btnAdvanced = Button("AdvancedButton", modes, mode, "AdvancedPressed");
+			mode.unlockBuyBtn = Button("ModeUnlockBuyButton", modes, Find<UnlockManager>(), "BuyModeUnlock");
+
+			// Knight: male or female.
+			chars.maleButton = Button("MaleButton", menus, chars, "OnButtonMaleHit");
+			chars.femaleButton = Button("FemaleButton", menus, chars, "OnButtonFemaleHit");
+
+			// Controls: pad, tilt, touch stick; tilt calibration.
+			chars.joystickButton = Button("JoystickButton", menus, chars, "OnJoystickPress");
+			chars.tiltButton = Button("TiltButton", menus, chars, "OnTiltPress");
+			chars.vpadButton = Button("TouchStickButton", menus, chars, "OnVpadPress");
+			chars.calibButton = Button("CalibrateButton", menus, chars, "CalibrateButton");
+			chars.joyAnim = chars.joystickButton.gameObject.AddComponent<dfSpriteAnimation>();
+			chars.tiltAnim = chars.tiltButton.gameObject.AddComponent<dfSpriteAnimation>();
+			chars.touchAnim = chars.vpadButton.gameObject.AddComponent<dfSpriteAnimation>();
+
+			// Ability: six buttons, the locked ones show a sprite that offers the unlock.
+			GameObject skills = ability.gameObject;
+			ability.blockButton = Button("BlockButton", skills, ability, "OnBlockHit");
+			ability.boltButton = Button("BoltButton", skills, ability, "OnBoltHit");
+			ability.bombButton = Button("BombButton", skills, ability, "OnBombHit");
+			ability.shotButton = Button("ShotButton", skills, ability, "OnShotHit");
+			ability.dashButton = Button("DashButton", skills, ability, "OnDashHit");
+			ability.teleportButton = Button("TeleportButton", skills, ability, "OnTeleportHit");
+			// The knight and the slimes of the live demo.
+			GameObject knight = GameHost.FindAny("Character");
+			Wiring.Dress(knight.AddComponent<SpriteRenderer>());
+			ability.UIPlayer = knight.transform;
+			GameObject slime = Named("MenuSlime");
+			CinemaSlime cs = slime.AddComponent<CinemaSlime>();
+			Wiring.Dress(cs.sr = slime.AddComponent<SpriteRenderer>());
+			cs.anim = slime.AddComponent<Animator>();
+			cs.healthscript = slime.AddComponent<HealthScript>();
+			cs.damageScript = slime.AddComponent<Damage>();
+			cs.cir2d = slime.AddComponent<CircleCollider2D>();
+			cs.shadow = Named("shadow");
+			cs.shadow.transform.SetParent(slime.transform, false);
+			Wiring.Dress(cs.shadow.AddComponent<SpriteRenderer>());
+			ability.uiSlime = slime.transform;
+			prefabs.Add(slime);
+
+			// Level (premium): the four worlds.
+			levels.btnForest = Button("ForestButton", levels.gameObject, levels, "ButtonForest");
+			levels.btnTown = Button("TownButton", levels.gameObject, levels, "ButtonTown");
+			levels.btnDungeon = Button("DungeonButton", levels.gameObject, levels, "ButtonDungeon");
+			levels.btnThrone = Button("ThroneButton", levels.gameObject, levels, "ButtonThrone");
+		}
+
+		private static readonly List<GameObject> prefabs = new List<GameObject>();
+
+		static partial void FinishMenus()
+		{
+			// The prefabs were wired as scene objects; from here on they are assets that spawning copies.
+			foreach (GameObject p in prefabs)
+				Engine.MarkAsset(p);
+			prefabs.Clear();
+			PlayerControl pc = Player.GetComponent<PlayerControl>();
+			AbilityMenu ability = Find<AbilityMenu>();
+			ability.boltPrefab = pc.lightningBolt;
+			ability.bombPrefab = pc.bombPrefab;
+			ability.shotPrefab = pc.playerShotPrefab;
+			GiftTimer gift = Find<GiftTimer>();
+			gift.giftAnimTweenBase = gift.giftAvailAnim;
+		}
+
+		/// <summary>Adds "id=text|..." to a language's string table.</summary>
+		static void AddStrings(DialogContainer dict, gameLanguage language, string table)
+		{
+			if (dict.languages.Length <= (int)language)
+				System.Array.Resize(ref dict.languages, System.Enum.GetValues(typeof(gameLanguage)).Length);
+			Dictionary<int, string> strings = dict.languages[(int)language] = dict.languages[(int)language] ?? new Dictionary<int, string>();
+			foreach (string entry in table.Split('|'))
+				strings[int.Parse(entry.Substring(0, entry.IndexOf('=')))] = entry.Substring(entry.IndexOf('=') + 1);
+		}
+
+		/// <summary>A button that shows only when its menu brings it in, bound from its Click to the handler.</summary>
+		static dfButton Button(string name, GameObject parent, Component target, string method)
+		{
+			dfButton b = Control<dfButton>(name, parent);
+			b.IsVisible = false;
+			Bind(b, "Click", target, method);
+			return b;
+		}
+
+		/// <summary>A tween that moves the control it sits on.</summary>
+		static dfTweenVector3 Tween(dfControl on)
+		{
+			dfTweenVector3 t = on.gameObject.AddComponent<dfTweenVector3>();
+			t.Target = new dfComponentMemberInfo { Component = on, MemberName = "RelativePosition" };
+			t.Length = 0.3f;
+			return t;
+		}
+
+		/// <summary>A dfEventBinding as the scene would hold it: the source's event runs the target's method.</summary>
+		static void Bind(Component source, string evt, Component target, string method)
+		{
+			dfEventBinding b = source.gameObject.AddComponent<dfEventBinding>();
+			b.DataSource = new dfComponentMemberInfo { Component = source, MemberName = evt };
+			b.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
+		}
+	}
+}
