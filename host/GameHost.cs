@@ -81,7 +81,16 @@ namespace Host
 			string line;
 			while (!Application.QuitRequested && (line = input.ReadLine()) != null)
 				if (!Execute(line))
-					break;
+					return;
+			Quit();
+		}
+
+		/// <summary>The app closes: Unity's last message to every active script.</summary>
+		private static void Quit()
+		{
+			foreach (GameObject go in Engine.SceneObjects())
+				if (go.activeInHierarchy)
+					go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
 		}
 
 		/// <summary>One typed command; false on quit.</summary>
@@ -127,10 +136,14 @@ namespace Host
 					case "show":
 						Show(string.Join(" ", a.Skip(1)));
 						break;
+					case "select":
+						Select(string.Join(" ", a.Skip(1).Take(a.Length - 2)), int.Parse(a[a.Length - 1]));
+						break;
 					case "quit":
+						Quit();
 						return false;
 					default:
-						output.WriteLine("Unknown command: " + cmd + " (frames N, seconds S, press NAME, key K down|up, axis NAME V, tilt X Y, touch X Y [up], joystick NAME|none, prefs, show NAME, quit)");
+						output.WriteLine("Unknown command: " + cmd + " (frames N, seconds S, press NAME, select NAME INDEX, key K down|up, axis NAME V, tilt X Y, touch X Y [up], joystick NAME|none, prefs, show NAME, quit)");
 						break;
 				}
 			}
@@ -176,6 +189,17 @@ namespace Host
 			}
 			output.WriteLine("'" + name + "' has no control to press.");
 			return false;
+		}
+
+		/// <summary>A player's pick of an item in the list (dfDropdown) on the named object.</summary>
+		private void Select(string name, int index)
+		{
+			GameObject go = GameObject.Find(name);
+			dfDropdown list = go != null ? go.GetComponent<dfDropdown>() : null;
+			if (list == null || !list.IsVisible)
+				output.WriteLine("No list shown named '" + name + "' to pick from.");
+			else
+				list.SelectedIndex = index;
 		}
 
 		private void Show(string name)

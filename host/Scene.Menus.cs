@@ -17,8 +17,10 @@ namespace Host
 			LevelSelectMenu levels = GameHost.FindAny("LevelSelect").AddComponent<LevelSelectMenu>();
 			GenericButtonPositions nav = menus.AddComponent<GenericButtonPositions>();
 			GameplayManager gm = Scripts.GetComponent<GameplayManager>();
-			// A phone build: touch controls until the player picks others.
-			Find<AppOptions>().currentControls = AppOptions.switchControl.Touch;
+			// A phone build: touch controls until the player picks others; menus that are not on screen are switched off.
+			AppOptions options = Find<AppOptions>();
+			options.currentControls = AppOptions.switchControl.Touch;
+			options.disableMenusOpt = true;
 
 			// The menus' texts, by id, in English and Spanish (the game's string tables are not in the repo).
 			DialogContainer dict = Find<DialogContainer>();
@@ -38,9 +40,14 @@ namespace Host
 			lrt.logoTween = logo.gameObject.AddComponent<LogoInTweenHelper>();
 			lrt.logoSprite = logo;
 
-			// Main menu buttons: they show once the intro has tweened them in.
-			lrt.btnPlay = Button("PlayButton", MMRoot, lrt, "PlayButtonPressed");
-			lrt.btnPlayFast = Button("FastPlayButton", MMRoot, lrt, "FasterPlayButtonPressed");
+			// Main menu buttons: they show once the intro has tweened them in, and are off while a run is on.
+			GameObject mainButtons = Named("MainMenuButtons");
+			mainButtons.transform.SetParent(MMRoot.transform, false);
+			lrt.btnPlay = Button("PlayButton", mainButtons, lrt, "PlayButtonPressed");
+			lrt.btnPlayFast = Button("FastPlayButton", mainButtons, lrt, "FasterPlayButtonPressed");
+			ActiveUIControl auic = Find<ActiveUIControl>() ?? Named("ActiveUIControl").AddComponent<ActiveUIControl>();
+			auic.mainMenuObjects = new List<GameObject> { mainButtons };
+			auic.toDisableOnGameStart = new List<GameObject> { mainButtons };
 
 			// Back and Continue, shared by every set-up screen; the scroll bar whose tweens hand one screen to the next.
 			dfButton back = Button("BackButton", menus, chars, "OnBackButtonHit");
@@ -65,7 +72,15 @@ namespace Host
 			mode.btnCampaign = Button("CampaignButton", modes, mode, "CampaignPressed");
 			mode.btnEndless = Button("EndlessButton", modes, mode, "EndlessPressed");
 			mode.btnAdvanced = Button("AdvancedButton", modes, mode, "AdvancedPressed");
-			mode.unlockBuyBtn = Button("ModeUnlockBuyButton", modes, Find<UnlockManager>(), "BuyModeUnlock");
+			UnlockManager unlock = Find<UnlockManager>();
+			mode.unlockRoot = Control<dfSprite>("ModeUnlockPanel", modes);
+			mode.unlockRoot.IsVisible = false;
+			mode.unlockBuyBtn = Button("ModeUnlockBuyButton", mode.unlockRoot.gameObject, unlock, "BuyModeUnlock");
+			unlock.modeExitBtn = Button("ModeUnlockExitButton", mode.unlockRoot.gameObject, mode, "PurchaseOut");
+			mode.unlockBuyBtn.IsVisible = unlock.modeExitBtn.IsVisible = true;
+			mode.unlockOut = mode.unlockRoot.gameObject.AddComponent<dfTweenFloat>();
+			Wiring.Dress(mode.unlockOut);
+			Bind(mode.unlockOut, "TweenCompleted", mode, "UnlockTweensDone");
 
 			// Knight: male or female.
 			chars.maleButton = Button("MaleButton", menus, chars, "OnButtonMaleHit");
@@ -75,7 +90,17 @@ namespace Host
 			chars.joystickButton = Button("JoystickButton", menus, chars, "OnJoystickPress");
 			chars.tiltButton = Button("TiltButton", menus, chars, "OnTiltPress");
 			chars.vpadButton = Button("TouchStickButton", menus, chars, "OnVpadPress");
-			chars.calibButton = Button("CalibrateButton", menus, chars, "CalibrateButton");
+			chars.calibPanel = Control<dfSprite>("CalibrationPanel", menus);
+			chars.calibPanel.IsVisible = false;
+			chars.calibButton = Button("CalibrateButton", chars.calibPanel.gameObject, chars, "CalibrateButton");
+			chars.calibButton.IsVisible = true;
+			chars.returnButton = Button("CalibrateReturnButton", chars.calibPanel.gameObject, chars, "ReturnButton");
+			dfSprite cover = Control<dfSprite>("CalibrationCover", menus);
+			Wiring.Dress(cover.gameObject.AddComponent<dfTweenFloat>());
+			Wiring.Dress(cover.gameObject.AddComponent<dfTweenFloat>());
+			chars.fullCover = cover.transform;
+			prefabs.Add(cover.gameObject);
+			chars.joyDisabledSprite = Locked("JoystickOff", menus, chars, "OnJoyDisabledPress");
 			chars.joyAnim = chars.joystickButton.gameObject.AddComponent<dfSpriteAnimation>();
 			chars.tiltAnim = chars.tiltButton.gameObject.AddComponent<dfSpriteAnimation>();
 			chars.touchAnim = chars.vpadButton.gameObject.AddComponent<dfSpriteAnimation>();
@@ -88,6 +113,20 @@ namespace Host
 			ability.shotButton = Button("ShotButton", skills, ability, "OnShotHit");
 			ability.dashButton = Button("DashButton", skills, ability, "OnDashHit");
 			ability.teleportButton = Button("TeleportButton", skills, ability, "OnTeleportHit");
+			ability.blockDisabled = Locked("BlockLocked", skills, ability, "DisabledBlock");
+			ability.bombDisabled = Locked("BombLocked", skills, ability, "DisabledBomb");
+			ability.shotDisabled = Locked("ShotLocked", skills, ability, "DisabledShot");
+			ability.dashDisabled = Locked("DashLocked", skills, ability, "DisabledDash");
+			ability.teleportDisabled = Locked("TeleportLocked", skills, ability, "DisabledTeleport");
+			GameObject panel = (ability.unlockSprite = Control<dfSprite>("AbilityUnlockPanel", skills)).gameObject;
+			ability.unlockSprite.IsVisible = false;
+			ability.buyButton = Button("TeleportUnlockBuyButton", panel, unlock, "BuySkipAbility");
+			ability.buyButtonCenter = Button("AbilityUnlockBuyButton", panel, unlock, "BuySkipAbility");
+			ability.premiumBtnSprite = Control<dfSprite>("TeleportPremium", panel);
+			ability.premiumBtn = Button("TeleportPremiumButton", ability.premiumBtnSprite.gameObject, ability, "PremiumTeleportButton");
+			ability.premiumBtn.IsVisible = true;
+			ability.unlockExitBtn = Button("AbilityUnlockExitButton", panel, ability, "DismissUnlock");
+			ability.unlockTeleExitBtn = Button("TeleportUnlockExitButton", panel, ability, "DismissUnlock");
 			// The knight and the slimes of the live demo.
 			GameObject knight = GameHost.FindAny("Character");
 			Wiring.Dress(knight.AddComponent<SpriteRenderer>());
@@ -125,6 +164,12 @@ namespace Host
 			ability.boltPrefab = pc.lightningBolt;
 			ability.bombPrefab = pc.bombPrefab;
 			ability.shotPrefab = pc.playerShotPrefab;
+			// Options: picking a language in the list re-reads every menu's texts.
+			OptionsMenu options = Find<OptionsMenu>();
+			options.langDropdown.name = "LanguageList";
+			options.langDropdown.Items = new string[System.Enum.GetValues(typeof(gameLanguage)).Length];
+			options.langDropdown.SelectedIndex = 0;
+			Bind(options.langDropdown, "SelectedIndexChanged", options, "ChangeLanguage");
 			GiftTimer gift = Find<GiftTimer>();
 			gift.giftAnimTweenBase = gift.giftAvailAnim;
 		}
@@ -146,6 +191,15 @@ namespace Host
 			b.IsVisible = false;
 			Bind(b, "Click", target, method);
 			return b;
+		}
+
+		/// <summary>The greyed sprite of a locked choice; a tap on it offers the unlock.</summary>
+		static dfSprite Locked(string name, GameObject parent, Component target, string method)
+		{
+			dfSprite s = Control<dfSprite>(name, parent);
+			s.IsVisible = false;
+			Bind(s, "Click", target, method);
+			return s;
 		}
 
 		/// <summary>A tween that moves the control it sits on.</summary>

@@ -942,14 +942,14 @@ public class AbilityMenu : MonoBehaviour {
 			switch(AppOptions.playerSpecial){
 			case 1:
 				StartCoroutine(BlockDemo());
-				SPrefs.SetInt("DefaultAbility", 1);
+				SPrefs.SetInt("DefaultAbility", 0);
 				blockSprite.SpriteName = blockEnStr;
 				LockDownSelection(blockButton,blockSprite);
 				Typewriter(blockStr);
 				break;
 			case 2:
 				StartCoroutine(BoltDemo());
-				SPrefs.SetInt("DefaultAbility", 2);
+				SPrefs.SetInt("DefaultAbility", 1);
 				LockDownSelection(boltButton,boltSprite);
 				Typewriter(boltStr);
 				break;
@@ -962,21 +962,21 @@ public class AbilityMenu : MonoBehaviour {
 				break;
 			case 4:
 				StartCoroutine(BombDemo());
-				SPrefs.SetInt("DefaultAbility", 4);
+				SPrefs.SetInt("DefaultAbility", 2);
 				bombSprite.SpriteName = bombEnStr;
 				LockDownSelection(bombButton,bombSprite);
 				Typewriter(bombStr);
 				break;
 			case 5:
 				StartCoroutine(DashDemo());
-				SPrefs.SetInt("DefaultAbility", 5);
+				SPrefs.SetInt("DefaultAbility", 4);
 				dashSprite.SpriteName = dashEnStr;
 				LockDownSelection(dashButton,dashSprite);
 				Typewriter(dashStr);
 				break;
 			case 6:
 				StartCoroutine(TeleportDemo());
-				SPrefs.SetInt("DefaultAbility", 6);
+				SPrefs.SetInt("DefaultAbility", 5);
 				teleportSprite.SpriteName = teleEnStr;
 				LockDownSelection(teleportButton,teleportSprite);
 				Typewriter(teleStr);

@@ -254,6 +254,7 @@ public class GameplayManager : MonoBehaviour {
 			SPrefs.SetInt("FirstTime",1);
 		}
 		
+		GameCenterManager.Init();
 		
 		tm = GameObject.FindGameObjectWithTag("InControl").GetComponent<InControl.TouchManager>();
 		stick = tm.transform.GetChild(1).gameObject;
