@@ -149,6 +149,13 @@ namespace Host
 			levels.btnTown = Button("TownButton", levels.gameObject, levels, "ButtonTown");
 			levels.btnDungeon = Button("DungeonButton", levels.gameObject, levels, "ButtonDungeon");
 			levels.btnThrone = Button("ThroneButton", levels.gameObject, levels, "ButtonThrone");
+			// The foe each world shows behind its button.
+			levels.forestMonster = MenuMonster("MenuForestSlime", typeof(HealthScript));
+			levels.townMonster = MenuMonster("MenuTownKnight", typeof(KnightDieState));
+			GargoyleDieState gargoyle = MenuMonster("MenuDungeonGargoyle", typeof(GargoyleDieState), typeof(FlashRed)).GetComponent<GargoyleDieState>();
+			gargoyle.flashRed = gargoyle.GetComponent<FlashRed>();
+			levels.throneMonster = MenuMonster("MenuThroneWizard", typeof(TeleportingWizardDieState));
+			levels.dungeonMonster = gargoyle.transform;
 		}
 
 		private static readonly List<GameObject> prefabs = new List<GameObject>();
@@ -191,6 +198,20 @@ namespace Host
 			b.IsVisible = false;
 			Bind(b, "Click", target, method);
 			return b;
+		}
+
+		/// <summary>A menu-only foe: the parts its death needs, and IsMenuMonster so it scores nothing.</summary>
+		static Transform MenuMonster(string name, params System.Type[] parts)
+		{
+			GameObject go = Named(name);
+			go.tag = "Enemy";
+			go.AddComponent<IsMenuMonster>();
+			go.AddComponent<EnemySounds>();
+			go.AddComponent<HitByAbility>();
+			foreach (System.Type t in parts)
+				go.AddComponent(t);
+			prefabs.Add(go);
+			return go.transform;
 		}
 
 		/// <summary>The greyed sprite of a locked choice; a tap on it offers the unlock.</summary>
