@@ -100,6 +100,7 @@ namespace Host
 			BuildEnemies();
 			BuildStores();
 			BuildMeta();
+			BuildPickups();
 			Wiring.WireScene();
 			// The points the menu camera drifts between, around the arena.
 			MenuCameraPosition drift = cam.GetComponent<MenuCameraPosition>();
@@ -114,6 +115,7 @@ namespace Host
 			FinishEnemies();
 			FinishStores();
 			FinishMeta();
+			FinishPickups();
 		}
 
 		// Each area of the game adds its objects, prefabs and bindings in its own file (Scene.<Area>.cs): Build* before the
@@ -128,6 +130,8 @@ namespace Host
 		static partial void FinishStores();
 		static partial void BuildMeta();
 		static partial void FinishMeta();
+		static partial void BuildPickups();
+		static partial void FinishPickups();
 
 		internal static GameObject Tagged(string name, string tag)
 		{

@@ -29,7 +29,7 @@ public class PoolBoss : MonoBehaviour
 		return Spawn(transToSpawn, position, rotation, null);
 	}
 
-	/// <summary>Reuses a despawned copy of the prefab or makes a new one, places it (under the parent if given), activates it and sends OnSpawned.</summary>
+	/// <summary>Reuses a despawned copy of the prefab or makes a new one, places it (under the parent if given), activates it and broadcasts OnSpawned to its tree.</summary>
 	public static Transform Spawn(Transform transToSpawn, Vector3 position, Quaternion rotation, Transform parentTransform)
 	{
 		if (transToSpawn == null)
@@ -60,11 +60,11 @@ public class PoolBoss : MonoBehaviour
 			item.rotation = rotation;
 		}
 		item.gameObject.SetActive(true);
-		item.gameObject.SendMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
+		item.gameObject.BroadcastMessage("OnSpawned", null, SendMessageOptions.DontRequireReceiver);
 		return item;
 	}
 
-	/// <summary>Sends OnDespawned and deactivates the object; a copy of a pool goes back to it (out from under its parent).</summary>
+	/// <summary>Broadcasts OnDespawned to its tree and deactivates the object; a copy of a pool goes back to it (out from under its parent).</summary>
 	public static void Despawn(Transform transToDespawn)
 	{
 		if (transToDespawn == null)
@@ -75,7 +75,7 @@ public class PoolBoss : MonoBehaviour
 		GameObject go = transToDespawn.gameObject;
 		if (!go.activeSelf)
 			return;
-		go.SendMessage("OnDespawned", SendMessageOptions.DontRequireReceiver);
+		go.BroadcastMessage("OnDespawned", null, SendMessageOptions.DontRequireReceiver);
 		go.SetActive(false);
 		if (poolsByItem.ContainsKey(transToDespawn))
 			transToDespawn.SetParent(null);

@@ -1,0 +1,150 @@
+// J45-J49: coins, hearts, trophies and potions picked up by walking onto them, and the held items used from the HUD slots.
+using System.Globalization;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>A run going, as GameStartCo leaves it, and the player's moves around the arena.</summary>
+	public abstract class PickupsPlay : Play
+	{
+		protected HealthScript hp;
+
+		protected void InRun()
+		{
+			ToMainMenu();
+			GameplayManager.inGame = true;
+			hp = Scenes.Player.GetComponent<HealthScript>();
+		}
+
+		protected void Wait(float seconds)
+		{
+			Type("seconds " + seconds.ToString(CultureInfo.InvariantCulture));
+		}
+
+		protected void MovePlayer(Vector3 to)
+		{
+			Scenes.Player.transform.position = to;
+			Scenes.Player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+		}
+
+		/// <summary>Drops a pickup beside the player (as SpawnCop does) and lets it become collectable and be walked into.</summary>
+		protected Transform DropAtPlayer(Transform prefab, float seconds = 1f)
+		{
+			Transform item = PoolBoss.SpawnInPool(prefab, Scenes.Player.transform.position + new Vector3(0.3f, 0f, 0f), Quaternion.identity);
+			Wait(seconds);
+			return item;
+		}
+	}
+
+	public class PickupsTests : PickupsPlay
+	{
+		[Fact]
+		public void CoinIsCollectedIntoTheSavedCoins()
+		{
+			InRun();
+			int before = SPrefs.GetInt("dk_coins");
+			Transform coin = DropAtPlayer(Scenes.Pickups.Coin);
+			int value = coin.GetComponentInChildren<CoinPickup>(true).value;
+			Assert.Contains(value, new[] { 10, 20, 30, 50, 100 });
+			Assert.Equal(before + value, SPrefs.GetInt("dk_coins"));
+			Assert.False(coin.gameObject.activeSelf);
+			Assert.Equal((before + value).ToString(), Scenes.Find<CurrencyDisplay>().display.Text);
+		}
+
+		[Fact]
+		public void CoinDoublerDoublesTheCoinsButThePopupShowsTheCoinWithItsBadge()
+		{
+			InRun();
+			CoinDoublerScript.engaged = true;
+			Transform coin = DropAtPlayer(Scenes.Pickups.Coin);
+			int value = coin.GetComponentInChildren<CoinPickup>(true).value;
+			Assert.Equal(value, SPrefs.GetInt("dk_coins"));
+			Transform popup = GameObject.Find("GoldPopup(Clone)").transform;
+			int shown = value / 2;
+			dfLabel amount = popup.Find(shown >= 100 ? "LargeLabel" : shown >= 30 ? "MedLabel" : "SmallLabel").GetComponent<dfLabel>();
+			Assert.Equal("+" + shown, amount.Text);
+			Assert.True(amount.transform.Find("x2").GetComponent<dfLabel>().IsVisible);
+		}
+
+		[Fact]
+		public void HeartHealsUpToMaxAndFourBigHeartsAddAHeart()
+		{
+			InRun();
+			PlayerHealth ph = Scenes.Player.GetComponent<PlayerHealth>();
+			hp.hp = 5;
+			DropAtPlayer(Scenes.Pickups.Heart);
+			DropAtPlayer(Scenes.Pickups.Heart);
+			Assert.Equal(6, hp.hp);
+			for (int i = 0; i < 4; i++)
+				DropAtPlayer(Scenes.Pickups.BigHeart, 1.5f);
+			Assert.Equal(4, ph.enabledHearts.Length);
+			Assert.Equal(8, hp.maxHP);
+			Assert.Equal(8, hp.hp);
+			Assert.Equal(1000, ScoreCalculator.scoreHolder);
+		}
+
+		[Fact]
+		public void TrophyScoresAndPopsUp()
+		{
+			InRun();
+			Transform trophy = DropAtPlayer(Scenes.Pickups.Trophy);
+			Assert.False(trophy.gameObject.activeSelf);
+			Assert.Equal(500, ScoreCalculator.scoreHolder);
+			Assert.Equal("500", Scenes.Find<NotifierLabel>().labelSmall.Text);
+		}
+
+		[Fact]
+		public void PotionGoesIntoTheFirstFreeSlot()
+		{
+			InRun();
+			Transform potion = DropAtPlayer(Scenes.Pickups.ReachPotion);
+			Assert.False(potion.gameObject.activeSelf);
+			Assert.Equal(2, InventoryManager.heldItems[0]);
+			Assert.Equal("gui_potions_40x44_0008", GameObject.Find("ItemIcon1").GetComponent<dfSprite>().SpriteName);
+		}
+
+		[Fact]
+		public void ThirdPotionStaysOnTheGroundWhileBothSlotsAreFull()
+		{
+			InRun();
+			DropAtPlayer(Scenes.Pickups.SpinPotion);
+			DropAtPlayer(Scenes.Pickups.InvulnPotion);
+			Transform third = DropAtPlayer(Scenes.Pickups.MayhemPotion);
+			Assert.Equal(new[] { 3, 4 }, InventoryManager.heldItems);
+			Assert.True(third.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void HealthPotionUsedFromItsSlotHealsAndScores()
+		{
+			InRun();
+			DropAtPlayer(Scenes.Pickups.HealthPotion);
+			hp.hp = 1;
+			Type("press ItemSlot1");
+			Assert.Equal(5, hp.hp);
+			Assert.Equal(0, InventoryManager.heldItems[0]);
+			Assert.Equal("transparent", GameObject.Find("ItemIcon1").GetComponent<dfSprite>().SpriteName);
+			Assert.Equal(100, ScoreCalculator.scoreHolder);
+		}
+
+		[Fact]
+		public void MayhemBlocksTheOtherSlotAndResurrectionStaysUntilDeath()
+		{
+			InRun();
+			DropAtPlayer(Scenes.Pickups.MayhemPotion);
+			DropAtPlayer(Scenes.Pickups.ResPotion);
+			Type("press ItemSlot1", "frames 5");
+			Assert.True(MayhemTest.inMayhem);
+			Type("press ItemSlot2");
+			Assert.Equal(6, InventoryManager.heldItems[1]);
+			for (int i = 0; i < 30 && MayhemTest.inMayhem; i++)
+				Wait(0.5f);
+			Assert.False(MayhemTest.inMayhem);
+			Type("press ItemSlot2", "frames 5");
+			Assert.Equal(6, InventoryManager.heldItems[1]);
+			Assert.Equal(100, ScoreCalculator.scoreHolder);
+		}
+	}
+}
