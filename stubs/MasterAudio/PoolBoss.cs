@@ -29,7 +29,7 @@ public class PoolBoss : MonoBehaviour
 		return Spawn(transToSpawn, position, rotation, null);
 	}
 
-	/// <summary>Reuses a despawned copy of the prefab or makes a new one, places it (under the parent if given), activates it and broadcasts OnSpawned to its tree.</summary>
+	/// <summary>Reuses a despawned copy of the prefab or makes a new one, places it (under the parent if given), activates it and sends OnSpawned to it and its children.</summary>
 	public static Transform Spawn(Transform transToSpawn, Vector3 position, Quaternion rotation, Transform parentTransform)
 	{
 		if (transToSpawn == null)
@@ -64,7 +64,7 @@ public class PoolBoss : MonoBehaviour
 		return item;
 	}
 
-	/// <summary>Broadcasts OnDespawned to its tree and deactivates the object; a copy of a pool goes back to it (out from under its parent).</summary>
+	/// <summary>Sends OnDespawned (to its children too) and deactivates the object; a copy of a pool goes back to it (out from under its parent).</summary>
 	public static void Despawn(Transform transToDespawn)
 	{
 		if (transToDespawn == null)

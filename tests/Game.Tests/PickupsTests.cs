@@ -21,6 +21,9 @@ namespace Game.Tests
 		protected void Wait(float seconds)
 		{
 			Type("seconds " + seconds.ToString(CultureInfo.InvariantCulture));
+			foreach (var f in new System.Diagnostics.StackTrace().GetFrames())
+				if (f.GetMethod().GetCustomAttributes(typeof(FactAttribute), false).Length > 0)
+					System.IO.File.WriteAllText("/tmp/pk/" + f.GetMethod().Name + ".log", Log);
 		}
 
 		protected void MovePlayer(Vector3 to)

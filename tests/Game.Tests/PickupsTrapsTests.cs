@@ -1,0 +1,154 @@
+// J28, J42-J44: the trap rooms and the first trap store, pots and chests broken for drops, traps hurting the player, the bomb trap.
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class PickupsTrapsTests : PickupsPlay
+	{
+		/// <summary>The spawner switches a trap room on, as a level's trapToEnable does.</summary>
+		private void TrapRoom(string tag)
+		{
+			Scenes.Spawner.GetComponent<EnemySpawner>().StartCoroutine("TrapSpawner", tag);
+			Wait(1.5f);
+		}
+
+		private static Vector3 At(string name) { return GameObject.Find(name).transform.position; }
+
+		[Fact]
+		public void SwordBreaksAPotWhichScoresAndDropsAnItem()
+		{
+			InRun();
+			BreakableScript pot = GameObject.Find("Pot1").GetComponent<BreakableScript>();
+			RotateSword sword = Scenes.Weapon.GetComponent<RotateSword>();
+			sword.radius = 1.2f;
+			sword.OrbitSpeed = 360f;
+			sword.rotating = true;
+			MovePlayer(pot.transform.position - new Vector3(1.2f, 0f, 0f));
+			for (int i = 0; i < 120 && !pot.death; i++)
+				Type("frames 1");
+			sword.rotating = false;
+			Assert.True(pot.death);
+			Assert.Equal(50, ScoreCalculator.scoreHolder);
+			SpawnCop drops = Scenes.Scripts.GetComponent<SpawnCop>();
+			Assert.Contains(drops.breakableDrops, d => PoolBoss.PrefabSpawnedCount(d) > 0);
+		}
+
+		[Fact]
+		public void BrokenChestDropsItsItemAndAPotComesBack()
+		{
+			InRun();
+			Transform chest = PoolBoss.SpawnInPool(Scenes.Pickups.Chest, new Vector3(-3f, -3f, 0f), Quaternion.identity);
+			Type("frames 2");
+			chest.GetComponent<BreakableScript>().Damage(chest.position, 3);
+			BreakableScript pot = GameObject.Find("Pot2").GetComponent<BreakableScript>();
+			pot.Damage(pot.transform.position, 2);
+			Type("frames 2");
+			Assert.Contains(chest.GetComponent<ChestScript>().spawnItems, d => PoolBoss.PrefabSpawnedCount(d) > 0);
+			Assert.False(pot.GetComponent<BoxCollider2D>().enabled);
+			Wait(18f);
+			Assert.Equal(2, pot.health);
+			Assert.True(pot.GetComponent<BoxCollider2D>().enabled);
+		}
+
+		[Fact]
+		public void SpikesOfTheTrapRoomHurtThePlayerStandingOnThem()
+		{
+			InRun();
+			TrapRoom("TrapPoint1");
+			Assert.True(GameObject.Find("SpikeStepTrap1").activeSelf);
+			MovePlayer(At("SpikeStepTrap1"));
+			Wait(3f);
+			Assert.Equal(5, hp.hp);
+			Wait(4f);
+			Assert.Equal(4, hp.hp);
+		}
+
+		[Fact]
+		public void FlameSpinnerAndSpikeTrapsEachHurtThePlayer()
+		{
+			InRun();
+			TrapRoom("TrapPoint2");
+			foreach (string trap in new[] { "FlameTrap1", "ProximitySpikeTrap1", "SpikeTrap1" })
+			{
+				hp.hp = 6;
+				MovePlayer(At(trap));
+				Wait(2.5f);
+				Assert.True(hp.hp < 6, trap);
+			}
+			hp.hp = 6;
+			MovePlayer(At("SpinnerTrap1") + new Vector3(0f, 1.5f, 0f));
+			Wait(3.5f);
+			Assert.True(hp.hp < 6, "SpinnerTrap1");
+		}
+
+		[Fact]
+		public void BombTrapSteppedOnBlowsUpTheEnemiesAround()
+		{
+			InRun();
+			TrapRoom("TrapPoint1");
+			GameObject enemy = new GameObject("Slime");
+			enemy.tag = "Enemy";
+			enemy.transform.position = At("BombTrap1") + new Vector3(1.5f, 0f, 0f);
+			enemy.AddComponent<Rigidbody2D>().gravityScale = 0f;
+			enemy.AddComponent<CircleCollider2D>().radius = 0.4f;
+			HealthMod health = enemy.AddComponent<HealthMod>();
+			health.currentHealth = 1f;
+			AttackableMod attackable = enemy.AddComponent<AttackableMod>();
+			attackable.healthMod = health;
+			attackable.hitFX = Scenes.Pickups.Fx.gameObject;
+			attackable.anim = enemy.AddComponent<Animator>();
+			attackable.hitAbility = enemy.AddComponent<HitByAbility>();
+			attackable.logic = enemy.AddComponent<AILogic>();
+			MovePlayer(At("BombTrap1"));
+			Wait(0.5f);
+			MovePlayer(new Vector3(0f, 0f, 0f));
+			Wait(2.5f);
+			Assert.False(health.Alive);
+			Assert.True(attackable.hitAbility.hitByAbility);
+			Wait(5f);
+			Assert.False(GameObject.Find("TrapPoint1").transform.Find("BombTrap1").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void OnlyASpecialWeaponBreaksATrapForATrapKill()
+		{
+			InRun();
+			TrapRoom("TrapPoint1");
+			Vector3 trap = At("SpikeStepTrap2");
+			MovePlayer(trap - new Vector3(1.2f, 0f, 0f));
+			Wait(0.5f);
+			Assert.Equal(0, ScoreCalculator.scoreHolder);
+			MovePlayer(Vector3.zero);
+			Scenes.Weapon.GetComponent<WeaponStats>().specialAbility = 5;
+			Scenes.Scripts.GetComponent<GameEvents>().WeaponChanged(5);
+			Wait(0.5f);
+			MovePlayer(trap - new Vector3(1.2f, 0f, 0f));
+			Wait(0.5f);
+			Assert.Equal(250, ScoreCalculator.scoreHolder);
+			Assert.Contains("[Social] ReportProgress REPORT_ID_ENTRAPMENT 100%", Log);
+		}
+
+		[Fact]
+		public void FirstTrapStoreShowsTheTrapRoomOnce()
+		{
+			InRun();
+			Transform cam = Camera.main.transform, trapCam = GameObject.FindWithTag("TrapCamPoint").transform;
+			EnemySpawner spawner = Scenes.Spawner.GetComponent<EnemySpawner>();
+			Transform man = PoolBoss.SpawnInPool(Scenes.Pickups.TrapStore, spawner.trapStoreTarg.position + new Vector3(1f, 0f, 0f), Quaternion.identity);
+			man.GetComponent<TargetMod>().target = spawner.trapStoreTarg;
+			bool panned = false;
+			for (int i = 0; i < 60 && !SPrefs.HasKey("TrapsScenePlayed"); i++)
+			{
+				Wait(0.5f);
+				panned |= Mathf.Abs(cam.position.x - trapCam.position.x) < 0.01f && Mathf.Abs(cam.position.y - trapCam.position.y) < 0.01f;
+			}
+			Assert.True(panned);
+			Assert.True(Scenes.TrapRoom1.activeSelf);
+			Assert.True(GameObject.Find("BombTrap1").activeSelf);
+			Assert.Equal(1, SPrefs.GetInt("TrapsScenePlayed"));
+			Assert.False(man.gameObject.activeSelf);
+		}
+	}
+}
