@@ -221,7 +221,8 @@ namespace DG.Tweening
 		{
 			if (tweens.Count == 0)
 				return;
-			float dt = Time.deltaTime;
+			// The game's DOTween settings (read by DOTween.Init) run tweens independent of Time.timeScale: it tweens timeScale up from 0.
+			float dt = Time.unscaledDeltaTime;
 			foreach (Tween t in tweens.ToArray())
 			{
 				if (!t.active || !t.playing || t.completed)

@@ -1,4 +1,5 @@
-// The game's run timer (on the Scripts object): counts play time while timeStarted, shows it in timeDisplay, and starts over on a game reset.
+// The game's run timer (on the Scripts object): counts play time while timeStarted (from the run's start; PauseTimer stops it at a
+// death and starts it again after a revive), shows it in timeDisplay, and starts over on a game reset.
 using UnityEngine;
 
 public class GameStats : MonoBehaviour
@@ -10,11 +11,25 @@ public class GameStats : MonoBehaviour
 	void OnEnable()
 	{
 		GameEvents.gameReset += ResetTimer;
+		GameEvents.gameStart += StartTimer;
+		GameEvents.pauseTimer += PauseTimer;
 	}
 
 	void OnDisable()
 	{
 		GameEvents.gameReset -= ResetTimer;
+		GameEvents.gameStart -= StartTimer;
+		GameEvents.pauseTimer -= PauseTimer;
+	}
+
+	void StartTimer(int level)
+	{
+		timeStarted = true;
+	}
+
+	void PauseTimer()
+	{
+		timeStarted = !timeStarted;
 	}
 
 	void Update()
