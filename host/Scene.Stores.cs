@@ -44,9 +44,15 @@ namespace Host
 			foreach (GameObject reward in Find<UnlockManager>().rewardGameObjects)
 				Engine.MarkAsset(reward);
 			Engine.MarkAsset(Find<StoreScript>().healPotion.gameObject);
+			StoreGuy.GetComponent<storeTrigger>().omTraps = null;
 			Engine.MarkAsset(StoreGuy);
 			if (introStoreGuy != null)
+			{
+				introStoreGuy.GetComponent<storeTrigger>().omTraps = null;
+				introStoreGuy.GetComponent<storeTrigger>().oms = null;
 				Engine.MarkAsset(introStoreGuy);
+			}
+			Object.DestroyImmediate(unset);
 		}
 	}
 
@@ -154,8 +160,9 @@ namespace Host
 
 		/// <summary>
 		/// The shop's goods: prefabs that are also the quest rewards (the shop reads an item's lock from UnlockManager.localUnlocks
-		/// at the index of its prefab in rewardGameObjects, keyed as rewardStorageKeys): abilities 0-4 and 18 (Teleport), the
-		/// modes 5-6, potions 7-11, weapons 12-17. The health potion is always for sale and is no reward.
+		/// at the index of its prefab in rewardGameObjects, keyed as rewardStorageKeys, and a fresh unlock's kind from the quest of
+		/// that index): abilities 0-4 and 18 (Teleport), the modes 5-6, weapons 7-12, potions 13-17. The health potion is always
+		/// for sale and is no reward.
 		/// </summary>
 		internal static void Goods()
 		{
@@ -175,15 +182,36 @@ namespace Host
 				SpecialAbilityData a = Part<SpecialAbilityData>(rewards[abilityIndex[i]], abilityName[i] + "Ability");
 				a.abilityNumber = abilityNumber[i];
 				a.abilityName = abilityName[i];
+				a.unlockKey = um.rewardStorageKeys[abilityIndex[i]];
 				a.spriteName = "ability_" + abilityName[i].ToLowerInvariant();
 				a.costInGold = 1500;
 				store.abilityList.Add(a.gameObject);
 			}
+			// Weapons: the shop equips a copy on the player (tag Weapon), orbiting as the starting sword does.
+			string[] weaponName = { "Axe", "Hammer", "Spear", "Scythe", "GreatSword", "Flail" };
+			store.weaponList = new List<GameObject>();
+			for (int i = 0; i < weaponName.Length; i++)
+			{
+				GameObject w = rewards[7 + i];
+				WeaponStats stats = Part<WeaponStats>(w, weaponName[i]);
+				stats.costInCoins = 1000 + 250 * i;
+				stats.descriptionKey = 9000 + i;
+				stats.nameKey = 9100 + i;
+				stats.radius = 1.2f;
+				stats.defaultSpin = 300f;
+				stats.maxDamage = 2 + i / 2;
+				stats.spriteName = "weapon_" + weaponName[i].ToLowerInvariant();
+				w.tag = "Weapon";
+				Wiring.Dress(Part<SpriteRenderer>(w, null));
+				Part<BoxCollider2D>(w, null).size = new Vector2(1.2f, 0.3f);
+				Part<RotateSword>(w, null);
+				store.weaponList.Add(w);
+			}
 			// Potions by inventory code (the shop indexes potionList by code - 1): 1 Mayhem, 2 Reach, 3 Spin, 4 Invulnerable,
-			// 5 Health (always in the shop as item 1), 6 Resurrection.
+			// 5 Health (item 1 of every shop), 6 Resurrection.
 			string[] potionName = { "MayhemPotion", "ReachPotion", "SpinPotion", "InvulnerablePotion", "HealthPotion", "ResurrectionPotion" };
 			int[] potionCost = { 500, 300, 300, 400, 250, 800 };
-			int[] potionIndex = { 7, 8, 9, 10, -1, 11 };
+			int[] potionIndex = { 13, 14, 15, 16, -1, 17 };
 			store.potionList = new List<GameObject>();
 			for (int i = 0; i < potionName.Length; i++)
 			{
@@ -192,33 +220,12 @@ namespace Host
 				p.inventoryPickupCode = i + 1;
 				p.costInCoins = potionCost[i];
 				p.displayName = potionName[i];
+				p.unlockKey = potionIndex[i] >= 0 ? um.rewardStorageKeys[potionIndex[i]] : "";
 				p.spriteName = "item_" + potionName[i].ToLowerInvariant();
 				store.potionList.Add(p.gameObject);
 			}
 			store.healPotion = store.potionList[4].GetComponent<PickupStats>();
 			store.defaultPotion = store.potionList[1].GetComponent<PickupStats>();
-			// Weapons: the shop equips a copy on the player (tag Weapon), orbiting as the starting sword does.
-			string[] weaponName = { "Axe", "Mace", "Spear", "Scythe", "Hammer", "Flail" };
-			store.weaponList = new List<GameObject>();
-			for (int i = 0; i < weaponName.Length; i++)
-			{
-				GameObject w = rewards[12 + i];
-				WeaponStats stats = Part<WeaponStats>(w, weaponName[i]);
-				stats.costInCoins = 1000 + 250 * i;
-				stats.descriptionKey = 9000 + i;
-				stats.nameKey = 9100 + i;
-				stats.radius = 1.2f;
-				stats.defaultSpin = 300f;
-				stats.minDamage = 1;
-				stats.maxDamage = 2 + i / 2;
-				stats.spriteName = "weapon_" + weaponName[i].ToLowerInvariant();
-				w.tag = "Weapon";
-				Wiring.Dress(Part<SpriteRenderer>(w, null));
-				Part<BoxCollider2D>(w, null).size = new Vector2(1.2f, 0.3f);
-				RotateSword rs = Part<RotateSword>(w, null);
-				rs.enabled = false;
-				store.weaponList.Add(w);
-			}
 			store.defaultWeapon = store.weaponList[0].GetComponent<WeaponStats>();
 			store.defaultAbility = store.abilityList[0].GetComponent<SpecialAbilityData>();
 		}
@@ -333,9 +340,12 @@ namespace Host
 			Button(o.restorePs, "RestorePurchasesButton", null, o, "RestorePurchases");
 		}
 
-		/// <summary>Store levels of the campaign spawn the Old Man (as SpawnLevel.enemyList[0], or where isStoreGuy marks him).</summary>
+		/// <summary>Store levels of the campaign spawn the Old Man (as SpawnLevel.enemyList[0]); so does every few endless levels.</summary>
 		internal static void StoreLevels()
 		{
+			EndlessSpawner endless = Scenes.Find<EndlessSpawner>();
+			if (endless.EndlessData != null && endless.EndlessData.storeNPC == null)
+				endless.EndlessData.storeNPC = Scenes.StoreGuy;
 			EnemySpawner spawner = Scenes.Find<EnemySpawner>();
 			if (spawner.levelObjs == null)
 				return;

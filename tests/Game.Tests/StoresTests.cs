@@ -64,7 +64,7 @@ namespace Game.Tests
 		[Fact]
 		public void ShopSellsPotionsAndWeaponsForCoins()
 		{
-			for (int i = 12; i < 18; i++)
+			for (int i = 7; i < 13; i++)
 				GameStorage.SetValue("Reward" + i, 1);	// the weapons' quests are done
 			InShop(3000);
 			Type("press ShopBuy1", "seconds 3", "press ShopBuy3", "seconds 3", "press ShopExit", "seconds 1");
