@@ -133,6 +133,9 @@ namespace Host
 						foreach (KeyValuePair<string, string> p in PlayerPrefs.All())
 							output.WriteLine("  " + p.Key + " = " + p.Value);
 						break;
+					case "slide":
+						Slide(a[1], F(a[2]));
+						break;
 					case "show":
 						Show(string.Join(" ", a.Skip(1)));
 						break;
@@ -143,7 +146,7 @@ namespace Host
 						Quit();
 						return false;
 					default:
-						output.WriteLine("Unknown command: " + cmd + " (frames N, seconds S, press NAME, select NAME INDEX, key K down|up, axis NAME V, tilt X Y, touch X Y [up], joystick NAME|none, prefs, show NAME, quit)");
+						output.WriteLine("Unknown command: " + cmd + " (frames N, seconds S, press NAME, select NAME INDEX, slide NAME V, key K down|up, axis NAME V, tilt X Y, touch X Y [up], joystick NAME|none, prefs, show NAME, quit)");
 						break;
 				}
 			}
@@ -200,6 +203,17 @@ namespace Host
 				output.WriteLine("No list shown named '" + name + "' to pick from.");
 			else
 				list.SelectedIndex = index;
+		}
+
+		/// <summary>A player's drag of the slider on the named object to a value.</summary>
+		private void Slide(string name, float value)
+		{
+			GameObject go = GameObject.Find(name);
+			dfSlider slider = go != null ? go.GetComponent<dfSlider>() : null;
+			if (slider == null)
+				output.WriteLine("No slider named '" + name + "'.");
+			else if (slider.IsInteractive)
+				slider.Value = value;
 		}
 
 		private void Show(string name)
