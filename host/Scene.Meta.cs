@@ -228,7 +228,7 @@ namespace Host
 				if (animated.GetComponent<dfSpriteAnimation>() == null)
 					animated.gameObject.AddComponent<dfSpriteAnimation>();
 			MetaBind(score.fwdBtn, "Click", score, "TryAgainButtonPressed", "TryAgainButton");
-			MetaBind(score.backBtn, "Click", score, "MainMenuButtonPressed", "MainMenuButton");
+			MetaBind(score.backBtn, "MouseDown", score, "MainMenuButtonPressed", "MainMenuButton");	// the back key presses it too
 			MetaBind(score.inputBlocker, "Click", score, "SkipTouch", "ScoreSkip");
 			MetaBind(score.joystickBtn, "Click", score, "SkipTouch", "ScoreSkipPad");
 			MetaBind(Control<dfButton>("ShareFacebook", score.sharePanel.gameObject), "Click", score, "ShareFBButtonPressed", null);
@@ -330,8 +330,18 @@ namespace Host
 				if (binding.DataSource == null)
 					binding.DataSource = new dfComponentMemberInfo { Component = button, MemberName = "Click" };
 			}
+			// The back key on the set-up screens goes back a screen, on the score screen to the main menu.
 			InControlInputAdapter pad = Find<InControlInputAdapter>();
 			pad.scoreBackButton = Scripts.GetComponent<ScoreCalculator>().backBtn;
+			if (pad.mmBackButton.GetComponent<dfEventBinding>() == null)
+				MetaBind(pad.mmBackButton, "MouseDown", Find<CharSelectMenu>(), "OnBackButtonHit", null);
+			// J72: the quest board's gamepad map: Play below the three quest buttons.
+			UnlockManager unlock = Find<UnlockManager>();
+			MetaBind(unlock.joystickPlayBtn, "Click", unlock, "SkipQuestPresentationButtonHit", "QuestsPlay");
+			dfButton[] quests = { unlock.button1, unlock.button2, unlock.button3 };
+			MetaNavigation(unlock.joystickPlayBtn, null, null, quests[0], null);
+			for (int i = 0; i < 3; i++)
+				MetaNavigation(quests[i], i > 0 ? quests[i - 1] : null, i < 2 ? quests[i + 1] : null, null, unlock.joystickPlayBtn);
 		}
 
 		static void FinishQuests()
@@ -382,6 +392,18 @@ namespace Host
 			b.DataSource = new dfComponentMemberInfo { Component = source, MemberName = evt };
 			b.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
 			b.Bind();
+		}
+
+		/// <summary>A control's gamepad neighbours (pressed with Click).</summary>
+		static void MetaNavigation(dfControl control, dfControl left, dfControl right, dfControl up, dfControl down)
+		{
+			ControlNavigation nav = control.gameObject.AddComponent<ControlNavigation>();
+			nav.SelectOnLeft = left;
+			nav.SelectOnRight = right;
+			nav.SelectOnUp = up;
+			nav.SelectOnDown = down;
+			nav.useOnClick = true;
+			nav.ignoreNull = true;
 		}
 
 		static T[] MetaControls<T>(string name, GameObject parent, int count) where T : dfControl

@@ -32,7 +32,10 @@ namespace UnityEngine
 		private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		private static readonly List<KeyValuePair<Object, float>> timedDestroys = new List<KeyValuePair<Object, float>>();
 		private static readonly List<Object> pendingDestroys = new List<Object>();
-		private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> methodCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+		/// <summary>Every live component, in the order it was made; the per-frame messages go to those whose type has the method.</summary>
+		internal static readonly List<Component> components = new List<Component>();
+		private static readonly Dictionary<string, List<KeyValuePair<MonoBehaviour, MethodInfo>>> receivers = new Dictionary<string, List<KeyValuePair<MonoBehaviour, MethodInfo>>>();
 		private static int pendingScene = -1;
 		private static readonly List<KeyValuePair<int, Action>> later = new List<KeyValuePair<int, Action>>();
 
@@ -111,6 +114,8 @@ namespace UnityEngine
 					c.destroyed = true;
 			}
 			objects.Clear();
+			components.Clear();
+			receivers.Clear();
 			builtDuringBuild.Clear();
 			pendingStart.Clear();
 			coroutines.Clear();
@@ -184,8 +189,15 @@ namespace UnityEngine
 
 		// ---------- lifecycle ----------
 
+		internal static void Registered(Component c)
+		{
+			components.Add(c);
+			receivers.Clear();
+		}
+
 		internal static void ComponentAdded(Component c)
 		{
+			Registered(c);
 			GameObject go = c.gameObject;
 			if (building > 0 || go.isAsset)
 				return;
@@ -294,17 +306,25 @@ namespace UnityEngine
 
 		private static void CallOnAll(string message)
 		{
-			foreach (GameObject go in objects.ToArray())
+			List<KeyValuePair<MonoBehaviour, MethodInfo>> list;
+			if (!receivers.TryGetValue(message, out list))
 			{
-				if (go.isAsset || go.destroyed || !go.activeInHierarchy)
-					continue;
-				foreach (Component c in go.components.ToArray())
+				list = new List<KeyValuePair<MonoBehaviour, MethodInfo>>();
+				foreach (Component c in components)
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb == null || mb.destroyed || !mb.enabledFlag || !started.Contains(mb) || !go.activeInHierarchy)
-						continue;
-					CallMethod(mb, message, null, false);
+					MethodInfo m = mb == null ? null : FindMethod(mb.GetType(), message);
+					if (m != null && m.GetParameters().Length == 0)
+						list.Add(new KeyValuePair<MonoBehaviour, MethodInfo>(mb, m));
 				}
+				receivers[message] = list;
+			}
+			foreach (KeyValuePair<MonoBehaviour, MethodInfo> r in list.ToArray())
+			{
+				MonoBehaviour mb = r.Key;
+				if (mb.destroyed || !mb.enabledFlag || mb.gameObject.isAsset || !started.Contains(mb) || !mb.gameObject.activeInHierarchy)
+					continue;
+				Invoke(mb, r.Value, null, false, message);
 			}
 		}
 
@@ -312,9 +332,11 @@ namespace UnityEngine
 
 		private static MethodInfo FindMethod(Type type, string name)
 		{
-			string key = type.FullName + "::" + name;
+			Dictionary<string, MethodInfo> byName;
+			if (!methodCache.TryGetValue(type, out byName))
+				methodCache[type] = byName = new Dictionary<string, MethodInfo>();
 			MethodInfo found;
-			if (methodCache.TryGetValue(key, out found))
+			if (byName.TryGetValue(name, out found))
 				return found;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 			{
@@ -327,7 +349,7 @@ namespace UnityEngine
 				if (found != null)
 					break;
 			}
-			methodCache[key] = found;
+			byName[name] = found;
 			return found;
 		}
 
@@ -335,8 +357,11 @@ namespace UnityEngine
 		internal static object CallMethod(MonoBehaviour target, string name, object arg, bool returnEnumerator)
 		{
 			MethodInfo m = FindMethod(target.GetType(), name);
-			if (m == null)
-				return null;
+			return m == null ? null : Invoke(target, m, arg, returnEnumerator, name);
+		}
+
+		private static object Invoke(MonoBehaviour target, MethodInfo m, object arg, bool returnEnumerator, string name)
+		{
 			object result;
 			try
 			{
@@ -662,6 +687,8 @@ namespace UnityEngine
 			enabledCalled.Remove(c);
 			started.Remove(c);
 			c.destroyed = true;
+			components.Remove(c);
+			receivers.Clear();
 		}
 
 		// ---------- Instantiate ----------
@@ -738,6 +765,7 @@ namespace UnityEngine
 				Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				copy.Attach(dst);
 				dst.components.Add(copy);
+				Registered(copy);
 				map[c] = copy;
 			}
 			foreach (Transform child in src.transform.children)

@@ -208,34 +208,47 @@ namespace UnityEngine
 		private static List<Collider2D> Live()
 		{
 			List<Collider2D> list = new List<Collider2D>();
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.activeInHierarchy)
-					foreach (Collider2D c in go.GetComponents<Collider2D>())
-						if (c.enabled)
-							list.Add(c);
+			foreach (Component c in Engine.components)
+			{
+				Collider2D col = c as Collider2D;
+				if (col != null && col.enabled && !col.gameObject.isAsset && col.gameObject.activeInHierarchy)
+					list.Add(col);
+			}
 			return list;
 		}
 
 		internal static void Step(float dt)
 		{
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.activeInHierarchy)
-					foreach (Rigidbody2D rb in go.GetComponents<Rigidbody2D>())
-						if (Object.Alive(rb))
-							rb.Integrate(dt);
+			foreach (Component c in Engine.components.ToArray())
+			{
+				Rigidbody2D body = c as Rigidbody2D;
+				if (body != null && Object.Alive(body) && !body.gameObject.isAsset && body.gameObject.activeInHierarchy)
+					body.Integrate(dt);
+			}
 			List<Collider2D> cols = Live();
+			int n = cols.Count;
+			Rigidbody2D[] bodies = new Rigidbody2D[n];
+			Vector2[] centers = new Vector2[n], extents = new Vector2[n];
+			for (int i = 0; i < n; i++)
+			{
+				bodies[i] = cols[i].attachedRigidbody;
+				centers[i] = cols[i].Center;
+				extents[i] = cols[i].Extents;
+			}
 			HashSet<long> now = new HashSet<long>();
-			for (int i = 0; i < cols.Count; i++)
-				for (int j = i + 1; j < cols.Count; j++)
+			for (int i = 0; i < n; i++)
+				for (int j = i + 1; j < n; j++)
 				{
 					Collider2D a = cols[i], b = cols[j];
-					Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == null && rb == null || ra != null && ra == rb)
+					Rigidbody2D ra = bodies[i], rb = bodies[j];
+					if ((object)ra == null && (object)rb == null || (object)ra == rb)
+						continue;
+					if (Mathf.Abs(centers[i].x - centers[j].x) > extents[i].x + extents[j].x || Mathf.Abs(centers[i].y - centers[j].y) > extents[i].y + extents[j].y)
 						continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (!trigger && !(ra != null && !ra.isKinematic || rb != null && !rb.isKinematic))
 						continue;
-					if (!Overlap(a, b))
+					if (!Playing(a) || !Playing(b) || !Overlap(a, b))
 						continue;
 					long key = Key(a, b);
 					now.Add(key);
