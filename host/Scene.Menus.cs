@@ -143,6 +143,8 @@ namespace Host
 			Wiring.Dress(cs.shadow.AddComponent<SpriteRenderer>());
 			ability.uiSlime = slime.transform;
 			prefabs.Add(slime);
+			ability.uiDumbNut = MenuNut("MenuDumbNut", true);
+			ability.uiDarkNut = MenuNut("MenuDarkNut", false);
 
 			// Level (premium): the four worlds.
 			levels.btnForest = Button("ForestButton", levels.gameObject, levels, "ButtonForest");
@@ -212,6 +214,21 @@ namespace Host
 				go.AddComponent(t);
 			prefabs.Add(go);
 			return go.transform;
+		}
+
+		/// <summary>A darknut for the ability demos: a dumb one stands and takes the hit, the other charges the knight.</summary>
+		static Transform MenuNut(string name, bool dumb)
+		{
+			Transform t = MenuMonster(name, typeof(BikeAI), typeof(Rigidbody2D));
+			BikeAI nut = t.GetComponent<BikeAI>();
+			nut.dumbNut = dumb;
+			Wiring.Dress(nut.sr = t.gameObject.AddComponent<SpriteRenderer>());
+			nut.anim = t.gameObject.AddComponent<Animator>();
+			nut.healthscript = t.gameObject.AddComponent<HealthScript>();
+			nut.dmgScript = t.gameObject.AddComponent<Damage>();
+			t.gameObject.AddComponent<CircleCollider2D>();
+			t.GetComponent<Rigidbody2D>().gravityScale = 0f;
+			return t;
 		}
 
 		/// <summary>The greyed sprite of a locked choice; a tap on it offers the unlock.</summary>
