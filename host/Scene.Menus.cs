@@ -31,9 +31,13 @@ namespace Host
 				+ "1392=A bolt of lightning.|1393=A shot that flies far.|1394=Teleport and crush.|1395=A bomb that blasts foes.|1396=Dash "
 				+ "through foes.|1410=Bomb|1430=Shot|1470=Dash|1490=Teleport|1026=Unlock this skill|2390=Unlock Teleport|2821=The Forest|"
 				+ "2831=The Town|2841=The Dungeon|2851=The Throne|3341=Level");
-			AddStrings(dict, gameLanguage.spanish, "730=Tienda|7910=Jugar|7920=Juego rapido|1860=Elige|3360=Modo|3370=Campana|3380=Sin fin|"
-				+ "3390=Avanzado|1525=Bloqueado|1851=Caballero.|1852=Dama caballero.|1330=Arrastra el mando.|1880=Habilidades|1392=Un rayo.|"
-				+ "2821=El Bosque");
+			AddStrings(dict, gameLanguage.spanish, "730=Tienda|3170=Sin conexion|7910=Jugar|7920=Juego rapido|1860=Elige|3360=Modo|"
+				+ "3370=Campana|3380=Sin fin|3390=Avanzado|1525=Bloqueado|6410=Desbloquear?|1851=Caballero, espada y escudo.|1852=Dama "
+				+ "caballero, espada y escudo.|3230=Juega con mando.|3220=Inclina para moverte.|1330=Arrastra el mando tactil.|2400=Calibrar|"
+				+ "2410=Sujeta el aparato como al jugar.|2420=Calibrar|2450=Calibrando...|1960=Volver|1880=Habilidades|1390=Bloqueo|1391=Alza "
+				+ "el escudo.|1392=Un rayo.|1393=Un disparo lejano.|1394=Teletransporte.|1395=Una bomba.|1396=Embestida.|1410=Bomba|"
+				+ "1430=Disparo|1470=Embestida|1490=Teletransporte|1026=Desbloquea esta habilidad|2390=Desbloquea el teletransporte|"
+				+ "2821=El Bosque|2831=El Pueblo|2841=La Mazmorra|2851=El Trono|3341=Nivel");
 
 			// The logo that spins and scales in.
 			dfSprite logo = Control<dfSprite>("Logo", MMRoot);
@@ -188,7 +192,9 @@ namespace Host
 		{
 			if (dict.languages.Length <= (int)language)
 				System.Array.Resize(ref dict.languages, System.Enum.GetValues(typeof(gameLanguage)).Length);
-			Dictionary<int, string> strings = dict.languages[(int)language] = dict.languages[(int)language] ?? new Dictionary<int, string>();
+			// English is the table the container starts with, so texts others add to it stay once the language is loaded.
+			Dictionary<int, string> strings = dict.languages[(int)language] = dict.languages[(int)language]
+				?? (language == gameLanguage.english ? dict.dialog : new Dictionary<int, string>());
 			foreach (string entry in table.Split('|'))
 				strings[int.Parse(entry.Substring(0, entry.IndexOf('=')))] = entry.Substring(entry.IndexOf('=') + 1);
 		}

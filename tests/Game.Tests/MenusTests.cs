@@ -23,9 +23,9 @@ namespace Game.Tests
 		/// <summary>From the main menu: Play, then Continue on each screen up to the one named (mode, gender, controls, ability).</summary>
 		private void PlayTo(mainMenuState screen)
 		{
-			Type("press PlayButton", "seconds 4");
+			Type("press PlayButton", "seconds 2");
 			for (mainMenuState s = mainMenuState.mode; s < screen; s++)
-				Type(Next, "seconds 4");
+				Type(Next, "seconds 2");
 			Assert.Equal(screen, Scenes.Find<MainMenuScript>().mmState);
 		}
 
@@ -166,7 +166,7 @@ namespace Game.Tests
 		{
 			AtMainMenu(5000);
 			PlayTo(mainMenuState.mode);
-			Type("press EndlessButton", "seconds 2", "press ModeUnlockBuyButton", "seconds 4", "press ModeUnlockExitButton", "seconds 2");
+			Type("press EndlessButton", "seconds 2", "press ModeUnlockBuyButton", "seconds 2", "press ModeUnlockExitButton", "seconds 2");
 			Assert.True(PlayerPrefs.GetInt("dk_coins") < 5000);
 			Assert.Equal(1, GameStorage.GetValue("EndlessUnlock", 0));
 			Type("press EndlessButton");
@@ -225,7 +225,7 @@ namespace Game.Tests
 			AtMainMenu();
 			DKUnityIAP.hasPremium = true;
 			PlayTo(mainMenuState.ability);
-			Type(Next, "seconds 4", "press DungeonButton", Next, "seconds 1");
+			Type(Next, "seconds 2", "press DungeonButton", Next, "seconds 1");
 			Assert.Equal(3, Pref("DefaultLevel"));
 			Assert.Equal(1, Pref("DefaultsSet"));
 			Assert.Equal(3, Scenes.Spawner.GetComponent<EnemySpawner>().worldToStartWith);
@@ -238,9 +238,9 @@ namespace Game.Tests
 			AtMainMenu();
 			PlayTo(mainMenuState.gender);
 			Assert.Equal(ActiveMenu.Character, MenuState.mState);
-			Type("press BackButton", "seconds 4");
+			Type("press BackButton", "seconds 2");
 			Assert.Equal(ActiveMenu.Mode, MenuState.mState);
-			Type("press BackButton", "seconds 4");
+			Type("press BackButton", "seconds 2");
 			Assert.Equal(ActiveMenu.MainMenu, MenuState.mState);
 			Assert.Equal(mainMenuState.logo, Scenes.Find<MainMenuScript>().mmState);
 			Type("seconds 3");
