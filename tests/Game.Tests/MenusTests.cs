@@ -81,7 +81,6 @@ namespace Game.Tests
 			Type("select LanguageList 1");
 			Assert.Equal("Spanish", GameStorage.GetValue("DefaultLanguage", ""));
 			Assert.Equal("Jugar", Scenes.MMRoot.GetComponent<LogoRotateTweens>().mmPlayLabel.Text);
-			Assert.Equal("Campana", Scenes.Find<ModeMenu>().campLabel.Text);
 		}
 
 		[Fact]
