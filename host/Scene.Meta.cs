@@ -135,13 +135,16 @@ namespace Host
 			ScoreCalculator score = Scripts.GetComponent<ScoreCalculator>();
 			score.monsterKillScore = 100;
 			score.bossKillScore = 1000;
-			score.breakScore = 100;
-			score.trapKillScore = 250;
-			score.itemUsedScore = 200;
-			score.heartGainScore = 200;
 			score.resScore = 500;
-			score.trophyScore = 100;
 			score.comboTime = 2f;
+			if (score.trophyScore == 0)	// the pickups' points, where their part has not set them
+			{
+				score.breakScore = 50;
+				score.trapKillScore = 250;
+				score.itemUsedScore = 100;
+				score.trophyScore = 500;
+				score.heartGainScore = 1000;
+			}
 			// One score line per tally (8 in CalculateFinal), campaign and endless.
 			score.scoreHolders = MetaControls<dfSprite>("ScoreLine", Scripts, 8);
 			score.endlessHolders = MetaControls<dfSprite>("EndlessLine", Scripts, 8);
@@ -357,7 +360,7 @@ namespace Host
 					if (at >= 0)
 						unlock.rewardGameObjects[at] = ability;
 				}
-			MetaBind(unlock.skipButton1, "Click", unlock, "SkipQuestPresentationButtonHit", "QuestsDismiss");
+			MetaBind(unlock.skipButton1, "Click", unlock, "SkipQuestPresentationButtonHit", null);
 			MetaBind(unlock.button1, "Click", unlock, "SkipQuest1", "QuestSkip1");
 			MetaBind(unlock.button2, "Click", unlock, "SkipQuest2", "QuestSkip2");
 			MetaBind(unlock.button3, "Click", unlock, "SkipQuest3", "QuestSkip3");
