@@ -322,6 +322,25 @@ namespace Host
 			back.questSkipExit = Find<UnlockManager>().exitButton;
 			back.questsPresentExit = Find<UnlockManager>().skipButton1;
 			back.scoreEndExit = Scripts.GetComponent<ScoreCalculator>().backBtn;
+			back.pauseQuestsExit = Find<UnlockManager>().questsExitActualBtn;
+			MetaBind(back.pauseQuestsExit, "Click", Find<UnlockManager>(), "PauseQuestsTapOut", "PauseQuestsExit");
+			back.noAdAvailableExit = Control<dfButton>("NoVideoOk", Find<UnlockManager>().noAdHolderSprite.gameObject);
+			MetaBind(back.noAdAvailableExit, "Click", Find<UnlockManager>(), "DismissNoAdLoaded", null);
+			// and the other parts' exit buttons, where the scene has them.
+			back.modeUnlockExit = Find<UnlockManager>().modeExitBtn;
+			back.abilityUnlockExit = Find<AbilityMenu>().unlockExitBtn;
+			back.teleUnlockExit = Find<AbilityMenu>().unlockTeleExitBtn;
+			back.itemStoreNotEnoughExit = Find<StoreScript>().ButtonReturn;
+			back.deathIAPExit = Find<StoreScript>().IAPExitButton;
+			back.coinDoubleExit = Find<CoinDoublerScript>().exitBtn;
+			string[] named = { "itemStoreExit", "ShopExit", "goldStoreExit", "GoldStoreExit", "deathNotEnoughExit", "ContinueNotEnoughBack",
+				"premiumUpsellExit", "PremiumUpsellClose", "endAdExit", "AdResultOk", "pauseButton", "PauseButton", "pauseExit", "ResumeButton" };
+			for (int i = 0; i < named.Length; i += 2)
+			{
+				GameObject exit = GameHost.FindAny(named[i + 1]);
+				if (exit != null && exit.GetComponent<dfButton>() != null)
+					typeof(AndroidBackButtonHandler).GetField(named[i]).SetValue(back, exit.GetComponent<dfButton>());
+			}
 			foreach (System.Reflection.FieldInfo f in typeof(AndroidBackButtonHandler).GetFields())
 			{
 				if (f.FieldType != typeof(dfButton))
