@@ -86,11 +86,10 @@ namespace Host
 			foreach (string tag in new[] { "UICameraRoot", "TrapCamPoint", "UIPlayer", "InvTarg1", "InvTarg2", "HeartTarg1", "HeartTarg2", "HeartTarg3", "FinalCam", "CameraRoot" })
 				Tagged(tag, tag);
 			Named("AbilityGroup").AddComponent<AbilityMenu>();
-			// The unlock keys, indexed by quest id; 18 is the premium reward (Teleport), Bolt is the starting ability, Endless comes
-			// from a campaign quest (the endless quests 5, 15, 17 need it).
+			// The unlock keys, indexed by quest id; 18 is the premium reward (Teleport), Bolt is the starting ability.
 			Named("UnlockManager").AddComponent<UnlockManager>().rewardStorageKeys = new[]
 			{
-				"BoltUnlock", "EndlessUnlock", "ShotUnlock", "BombUnlock", "DashUnlock", "BlockUnlock", "AdvancedUnlock", "Reward7", "Reward8",
+				"BoltUnlock", "BlockUnlock", "ShotUnlock", "BombUnlock", "DashUnlock", "EndlessUnlock", "AdvancedUnlock", "Reward7", "Reward8",
 				"Reward9", "Reward10", "Reward11", "Reward12", "Reward13", "Reward14", "Reward15", "Reward16", "Reward17", "TeleUnlock"
 			};
 			foreach (string name in new[] { "Character", "DemoPlacement2", "DemoPlacement3", "LevelSelect", "PauseMenuPanel" })

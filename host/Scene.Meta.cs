@@ -9,15 +9,16 @@ namespace Host
 	public static partial class Scenes
 	{
 		// The 19 unlock quests, by questID (the index of rewardStorageKeys): what the listener counts for each id, the
-		// skip price level, and the reward kind (StoreScript: 1 weapon, 2 item, 3 ability; 0 a mode).
+		// skip price level, and the reward kind (StoreScript: 1 weapon, 2 item, 3 ability; 0 a mode). Endless mode is quest 5's
+		// reward: bought with coins at its skip price (UnlockManager.BuyModeUnlock), as skipping the quest would.
 		static readonly (string text, questType type, int level, int category, string reward)[] metaQuests =
 		{
 			("Reach level 3 of the campaign", questType.level, 0, 3, "Bolt"),
-			("Buy an item from the old man", questType.item, 0, 0, "Endless mode"),
+			("Buy an item from the old man", questType.item, 0, 3, "Block"),
 			("Slay 20 slimes", questType.kill, 0, 3, "Shot"),
 			("Score 10000 points", questType.score, 1, 3, "Bomb"),
 			("Drink a health potion", questType.item, 1, 3, "Dash"),
-			("Reach level 5 in endless mode", questType.level, 1, 3, "Block"),
+			("Reach level 5 in endless mode", questType.level, 1, 0, "Endless mode"),
 			("Slay 5 chargers", questType.kill, 1, 0, "Advanced mode"),
 			("Break 5 objects", questType.score, 2, 1, "Axe"),
 			("Defeat the Slime King", questType.kill, 2, 1, "Hammer"),
@@ -29,7 +30,7 @@ namespace Host
 			("Drink a mayhem potion", questType.item, 3, 2, "Reach potion"),
 			("Reach level 10 in endless mode", questType.level, 3, 2, "Spin potion"),
 			("Be saved by a resurrection potion", questType.item, 3, 2, "Invulnerability potion"),
-			("Reach a red combo in endless mode", questType.score, 3, 2, "Health potion"),
+			("Reach a red combo in endless mode", questType.score, 3, 2, "Resurrection potion"),
 			("Defeat the Lich", questType.kill, 3, 3, "Teleport"),
 		};
 
@@ -369,16 +370,6 @@ namespace Host
 		static void FinishQuests()
 		{
 			UnlockManager unlock = Find<UnlockManager>();
-			// The unlock art of abilities: the store's ability entries (rewardGameObjects[18] is the premium Teleport).
-			StoreScript store = Find<StoreScript>();
-			if (store != null && store.abilityList != null)
-				foreach (GameObject ability in store.abilityList)
-				{
-					SpecialAbilityData data = ability != null ? ability.GetComponent<SpecialAbilityData>() : null;
-					int at = data != null ? System.Array.IndexOf(unlock.rewardStorageKeys, data.unlockKey) : -1;
-					if (at >= 0)
-						unlock.rewardGameObjects[at] = ability;
-				}
 			MetaBind(unlock.skipButton1, "Click", unlock, "SkipQuestPresentationButtonHit", null);
 			MetaBind(unlock.button1, "Click", unlock, "SkipQuest1", "QuestSkip1");
 			MetaBind(unlock.button2, "Click", unlock, "SkipQuest2", "QuestSkip2");

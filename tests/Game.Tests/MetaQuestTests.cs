@@ -51,8 +51,8 @@ namespace Game.Tests
 			Assert.True(qcl.questCompleteBanner.IsVisible);
 			Assert.Equal(1, GameStorage.GetValue("QuestsCompleted", 0));
 			Assert.Equal(1, GameStorage.GetValue("LastQuest", 0));
-			// The reward, Endless mode, is unlocked where the unlock state is read (on the next run's reset, or start).
-			Assert.Equal(1, GameStorage.GetValue("EndlessUnlock", 0));
+			// The reward, the Block ability, is unlocked where the unlock state is read (on the next run's reset, or start).
+			Assert.Equal(1, GameStorage.GetValue("BlockUnlock", 0));
 		}
 
 		[Fact]
@@ -61,7 +61,7 @@ namespace Game.Tests
 			ToMainMenu();
 			QuestCompletionListener qcl = Scenes.Find<QuestCompletionListener>();
 			qcl.StartListener();
-			Scenes.Scripts.GetComponent<GameEvents>().BoughtItem();	// quest 1: Endless mode
+			Scenes.Scripts.GetComponent<GameEvents>().BoughtItem();	// quest 1: the Block ability
 			Scenes.Spawner.GetComponent<EnemySpawner>().levelNumber = 2;	// quest 0: its Bolt is owned, so a chest instead
 			Type("seconds 1.5");
 			UnlockManager um = Unlocks;
@@ -80,7 +80,7 @@ namespace Game.Tests
 			SPrefs.SetInt("dk_coins", 150);
 			Type("press QuestSkip2", "seconds 0.5", "press QuestSkipBuy", "seconds 4");
 			Assert.Equal(50, SPrefs.GetInt("dk_coins"));
-			Assert.Equal(1, GameStorage.GetValue("EndlessUnlock", 0));
+			Assert.Equal(1, GameStorage.GetValue("BlockUnlock", 0));
 			Assert.Equal(1, GameStorage.GetValue("NewUnlock", 0));
 			// The board moves up: quest 2 into the second slot, quest 3 (time-locked) into the third.
 			Assert.Equal(new[] { 0, 2, 3 }, Array.ConvertAll(Unlocks.availableQuests, q => q.questID));
