@@ -94,6 +94,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SkippingWithTooFewCoinsUnlocksNothing()
+		{
+			ToMainMenu();
+			SPrefs.SetInt("dk_coins", 99);
+			Type("press QuestSkip2", "seconds 0.5", "press QuestSkipBuy", "seconds 2");
+			Assert.Equal(99, SPrefs.GetInt("dk_coins"));
+			Assert.Equal(0, GameStorage.GetValue("BlockUnlock", 0));
+			Assert.Equal(0, GameStorage.GetValue("QuestsCompleted", 0));
+			Assert.False(Unlocks.questSkipPanel.IsInteractive);	// the store's not-enough-coins offer is in front
+		}
+
+		[Fact]
 		public void DailyGiftGivesCoinsNextRunAndComesBackWhenItsTimeHasPassed()
 		{
 			ToMainMenu();
