@@ -11,11 +11,11 @@ namespace Host
 		public static class Pickups
 		{
 			public static Transform Fx, Coin, Heart, BigHeart, Trophy, HealthPotion, ReachPotion, SpinPotion, ResPotion, InvulnPotion, MayhemPotion;
-			public static Transform Pot, Chest, ChestAnchor, TrapStore, GoldPopup;
+			public static Transform Pot, Chest, TrapStore, GoldPopup;
 			public static Transform SpikeStepTrap, ProximitySpikeTrap, SpikeTrap, FlameTrap, SpinnerTrap, BombTrap;
 		}
 
-		/// <summary>The trap rooms the spawners and the trap store switch on (found by their tags), and the arena's pots.</summary>
+		/// <summary>The trap rooms the spawners and the trap store switch on (found by their tags TrapPoint1/TrapPoint2).</summary>
 		public static GameObject TrapRoom1, TrapRoom2;
 
 		static partial void BuildPickups()
@@ -76,8 +76,8 @@ namespace Host
 
 			// Breakables: a pot (drops from SpawnCop's breakable list, comes back after a while) and the boss chest (drops its own item).
 			BreakableScript pot = Breakable("Pot", 2);
-			pot.randomRespawnTimeMin = 10f;
-			pot.randomRespawnTimeMax = 15f;
+			pot.randomRespawnTimeMin = 6f;
+			pot.randomRespawnTimeMax = 9f;
 			pot.gameObject.AddComponent<DeathSpawn>().isBreakable = true;
 			pot.ds = pot.GetComponent<DeathSpawn>();
 			Pickups.Pot = Prefab(pot.gameObject);
@@ -89,7 +89,7 @@ namespace Host
 			loot.spawnItems = new[] { Pickups.ResPotion, Pickups.MayhemPotion, Pickups.InvulnPotion };
 			GameObject anchor = new GameObject("ChestAnchor");
 			new GameObject("Slot").transform.SetParent(anchor.transform, false);
-			loot.anchor = Pickups.ChestAnchor = Prefab(anchor);
+			loot.anchor = Prefab(anchor);
 			Pickups.Chest = Prefab(chest.gameObject);
 
 			SpawnCop drops = Scripts.GetComponent<SpawnCop>();
@@ -105,7 +105,7 @@ namespace Host
 
 			// HUD: the two item slots (the buttons use the held item), the targets pickups fly to, the hearts panel, the popups.
 			InventoryManager inv = Find<InventoryManager>();
-			for (int slot = 1; slot <= 2; slot++)
+			for (int slot = 1; slot <= 2 && inv.button1 == null; slot++)
 			{
 				dfButton button = Control<dfButton>("ItemSlot" + slot, ui);
 				dfSprite icon = Control<dfSprite>("ItemIcon" + slot, button.gameObject);
@@ -128,8 +128,10 @@ namespace Host
 			inv.spawnedHeartUI = Prefab(Control<dfSprite>("HeartFlying", null).gameObject);
 			inv.potionFX = inv.potionFXnoUI = inv.resurrectFX = Pickups.Fx;
 			foreach (string tag in new[] { "InvTarg1", "InvTarg2", "HeartTarg1", "HeartTarg2", "HeartTarg3" })
-				GameObject.FindWithTag(tag).AddComponent<dfSprite>();
-			Named("BigHeartPanel").AddComponent<BigHeartPanel>().transform.SetParent(ui.transform, false);
+				if (GameObject.FindWithTag(tag).GetComponent<dfSprite>() == null)
+					GameObject.FindWithTag(tag).AddComponent<dfSprite>();
+			if (Find<BigHeartPanel>() == null)
+				Named("BigHeartPanel").AddComponent<BigHeartPanel>().transform.SetParent(ui.transform, false);
 			if (Find<CurrencyDisplay>() == null)
 			{
 				CurrencyDisplay coins = Control<dfSprite>("CoinPanel", ui).gameObject.AddComponent<CurrencyDisplay>();
@@ -143,8 +145,8 @@ namespace Host
 			pum.player = Player;
 			pum.weapon = Weapon;
 			pum.healFX = Pickups.Fx;
-			Weapon.GetComponent<WeaponStats>().reachOffset = 2f;
-			new GameObject("WeaponFX").transform.SetParent(Weapon.transform, false);
+			if (Weapon.transform.childCount == 0)
+				new GameObject("WeaponFX").transform.SetParent(Weapon.transform, false);
 
 			// Stand-in texts for the ids these parts read (the game's string tables are not in the repo).
 			DialogContainer dict = Find<DialogContainer>();
@@ -161,7 +163,12 @@ namespace Host
 		static partial void FinishPickups()
 		{
 			NotifierLabel popups = Find<NotifierLabel>();
-			popups.notifierGold = Pickups.GoldPopup;
+			if (!Engine.IsAsset(popups.notifierGold.gameObject))
+				popups.notifierGold = Pickups.GoldPopup;
+			// The endless spawner's trap rounds pick one of the trap rooms of the current world.
+			EndlessData endless = Spawner.GetComponent<EndlessSpawner>().EndlessData;
+			if (endless != null && (endless.forestTraps == null || endless.forestTraps.Count == 0))
+				endless.forestTraps = endless.townTraps = endless.dungeonTraps = endless.throneTraps = new List<string> { "TrapPoint1", "TrapPoint2" };
 			MayhemTest mayhem = Find<MayhemTest>();
 			mayhem.ObjectToMove = mayhem.mayhemGuide.transform;
 			mayhem.zoomLevel = 3f;
@@ -248,18 +255,23 @@ namespace Host
 			ClipEvent.On(bomb.bombAnim, "BombTrigger", 0.3f, bombTrap, "EnableBomb");
 			Pickups.BombTrap = Prefab(bombTrap);
 
-			TrapRoom1 = Tagged("TrapPoint1", "TrapPoint1");
-			TrapRoom1.transform.position = new Vector3(0f, 6f, 0f);
-			Place(Pickups.SpikeStepTrap, "SpikeStepTrap1", TrapRoom1, new Vector3(-2.5f, 6f, 0f));
-			Place(Pickups.BombTrap, "BombTrap1", TrapRoom1, new Vector3(0f, 6f, 0f));
-			Place(Pickups.SpikeStepTrap, "SpikeStepTrap2", TrapRoom1, new Vector3(2.5f, 6f, 0f));
-			TrapRoom2 = Tagged("TrapPoint2", "TrapPoint2");
-			TrapRoom2.transform.position = new Vector3(0f, -6f, 0f);
-			Place(Pickups.FlameTrap, "FlameTrap1", TrapRoom2, new Vector3(-4f, -6f, 0f));
-			Place(Pickups.SpinnerTrap, "SpinnerTrap1", TrapRoom2, new Vector3(0f, -6f, 0f));
-			Place(Pickups.ProximitySpikeTrap, "ProximitySpikeTrap1", TrapRoom2, new Vector3(4f, -6f, 0f));
-			Place(Pickups.SpikeTrap, "SpikeTrap1", TrapRoom2, new Vector3(-2f, -8f, 0f));
+			// The first room lies where the trap store's camera shows it (TrapCamPoint), the second across the arena.
+			Transform cam = GameObject.FindWithTag("TrapCamPoint").transform;
+			if (cam.position == Vector3.zero)
+				cam.position = new Vector3(0f, 6f, 0f);
+			TrapRoom1 = Room("TrapPoint1", cam.position, Pickups.SpikeStepTrap, Pickups.BombTrap, Pickups.SpikeStepTrap);
+			TrapRoom2 = Room("TrapPoint2", new Vector3(0f, -6f, 0f), Pickups.FlameTrap, Pickups.SpinnerTrap, Pickups.ProximitySpikeTrap, Pickups.SpikeTrap);
 			Scripts.GetComponent<GameplayManager>().traps1 = TrapRoom1;
+		}
+
+		/// <summary>A trap room: its traps in a row, 3 apart, named after the trap and its number in the room.</summary>
+		static GameObject Room(string tag, Vector3 at, params Transform[] traps)
+		{
+			GameObject room = Tagged(tag, tag);
+			room.transform.position = at;
+			for (int i = 0; i < traps.Length; i++)
+				Place(traps[i], traps[i].name + (i + 1), room, at + new Vector3(3f * i - 1.5f * (traps.Length - 1), 0f, 0f));
+			return room;
 		}
 
 		/// <summary>A trap's root (tagged Trap, with its time-out), inactive until its room is switched on, with the breakable
@@ -310,10 +322,11 @@ namespace Host
 		static void BuildTrapStore()
 		{
 			Transform cam = GameObject.FindWithTag("TrapCamPoint").transform;
-			cam.position = new Vector3(0f, 6f, 0f);
-			Transform storePoint = Part("StorePoint", cam.gameObject).transform;
-			storePoint.position = new Vector3(3f, 2.5f, 0f);
-			Part("PlayerPoint", cam.gameObject).transform.position = new Vector3(0f, 2.5f, 0f);
+			if (cam.Find("StorePoint") == null)
+				Part("StorePoint", cam.gameObject).transform.localPosition = new Vector3(3f, -3.5f, 0f);
+			if (cam.Find("PlayerPoint") == null)
+				Part("PlayerPoint", cam.gameObject).transform.localPosition = new Vector3(0f, -3.5f, 0f);
+			Transform storePoint = cam.Find("StorePoint");
 			Spawner.GetComponent<EnemySpawner>().trapStoreTarg = storePoint;
 			Spawner.GetComponent<EndlessSpawner>().trapStoreTarg = storePoint;
 

@@ -21,9 +21,6 @@ namespace Game.Tests
 		protected void Wait(float seconds)
 		{
 			Type("seconds " + seconds.ToString(CultureInfo.InvariantCulture));
-			foreach (var f in new System.Diagnostics.StackTrace().GetFrames())
-				if (f.GetMethod().GetCustomAttributes(typeof(FactAttribute), false).Length > 0)
-					System.IO.File.WriteAllText("/tmp/pk/" + f.GetMethod().Name + ".log", Log);
 		}
 
 		protected void MovePlayer(Vector3 to)
@@ -64,7 +61,7 @@ namespace Game.Tests
 			Transform coin = DropAtPlayer(Scenes.Pickups.Coin);
 			int value = coin.GetComponentInChildren<CoinPickup>(true).value;
 			Assert.Equal(value, SPrefs.GetInt("dk_coins"));
-			Transform popup = GameObject.Find("GoldPopup(Clone)").transform;
+			Transform popup = GameObject.Find(Scenes.Find<NotifierLabel>().notifierGold.name + "(Clone)").transform;
 			int shown = value / 2;
 			dfLabel amount = popup.Find(shown >= 100 ? "LargeLabel" : shown >= 30 ? "MedLabel" : "SmallLabel").GetComponent<dfLabel>();
 			Assert.Equal("+" + shown, amount.Text);
@@ -72,7 +69,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HeartHealsUpToMaxAndFourBigHeartsAddAHeart()
+		public void HeartHealsUpToMaxAndFourBigHeartsAddAHeartUpToSix()
 		{
 			InRun();
 			PlayerHealth ph = Scenes.Player.GetComponent<PlayerHealth>();
@@ -85,7 +82,13 @@ namespace Game.Tests
 			Assert.Equal(4, ph.enabledHearts.Length);
 			Assert.Equal(8, hp.maxHP);
 			Assert.Equal(8, hp.hp);
-			Assert.Equal(1000, ScoreCalculator.scoreHolder);
+			Assert.Equal(Scenes.Find<ScoreCalculator>().heartGainScore, ScoreCalculator.scoreHolder);
+			ph.HealthAdd();
+			ph.HealthAdd();
+			hp.hp = 9;
+			DropAtPlayer(Scenes.Pickups.BigHeart, 1.5f);
+			Assert.Equal(6, ph.enabledHearts.Length);
+			Assert.Equal(11, hp.hp);
 		}
 
 		[Fact]
@@ -94,8 +97,9 @@ namespace Game.Tests
 			InRun();
 			Transform trophy = DropAtPlayer(Scenes.Pickups.Trophy);
 			Assert.False(trophy.gameObject.activeSelf);
-			Assert.Equal(500, ScoreCalculator.scoreHolder);
-			Assert.Equal("500", Scenes.Find<NotifierLabel>().labelSmall.Text);
+			int points = Scenes.Find<ScoreCalculator>().trophyScore;
+			Assert.Equal(points, ScoreCalculator.scoreHolder);
+			Assert.Equal(points.ToString(), Scenes.Find<NotifierLabel>().labelSmall.Text);
 		}
 
 		[Fact]
@@ -105,7 +109,7 @@ namespace Game.Tests
 			Transform potion = DropAtPlayer(Scenes.Pickups.ReachPotion);
 			Assert.False(potion.gameObject.activeSelf);
 			Assert.Equal(2, InventoryManager.heldItems[0]);
-			Assert.Equal("gui_potions_40x44_0008", GameObject.Find("ItemIcon1").GetComponent<dfSprite>().SpriteName);
+			Assert.Equal("gui_potions_40x44_0008", Scenes.Find<InventoryManager>().inventoryItem1.SpriteName);
 		}
 
 		[Fact]
@@ -125,11 +129,11 @@ namespace Game.Tests
 			InRun();
 			DropAtPlayer(Scenes.Pickups.HealthPotion);
 			hp.hp = 1;
-			Type("press ItemSlot1");
+			Type("press " + Scenes.Find<InventoryManager>().button1.name);
 			Assert.Equal(5, hp.hp);
 			Assert.Equal(0, InventoryManager.heldItems[0]);
-			Assert.Equal("transparent", GameObject.Find("ItemIcon1").GetComponent<dfSprite>().SpriteName);
-			Assert.Equal(100, ScoreCalculator.scoreHolder);
+			Assert.Equal("transparent", Scenes.Find<InventoryManager>().inventoryItem1.SpriteName);
+			Assert.Equal(Scenes.Find<ScoreCalculator>().itemUsedScore, ScoreCalculator.scoreHolder);
 		}
 
 		[Fact]
@@ -138,16 +142,17 @@ namespace Game.Tests
 			InRun();
 			DropAtPlayer(Scenes.Pickups.MayhemPotion);
 			DropAtPlayer(Scenes.Pickups.ResPotion);
-			Type("press ItemSlot1", "frames 5");
+			string slot1 = "press " + Scenes.Find<InventoryManager>().button1.name, slot2 = "press " + Scenes.Find<InventoryManager>().button2.name;
+			Type(slot1, "frames 5");
 			Assert.True(MayhemTest.inMayhem);
-			Type("press ItemSlot2");
+			Type(slot2);
 			Assert.Equal(6, InventoryManager.heldItems[1]);
 			for (int i = 0; i < 30 && MayhemTest.inMayhem; i++)
 				Wait(0.5f);
 			Assert.False(MayhemTest.inMayhem);
-			Type("press ItemSlot2", "frames 5");
+			Type(slot2, "frames 5");
 			Assert.Equal(6, InventoryManager.heldItems[1]);
-			Assert.Equal(100, ScoreCalculator.scoreHolder);
+			Assert.Equal(Scenes.Find<ScoreCalculator>().itemUsedScore, ScoreCalculator.scoreHolder);
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Game.Tests
 				Type("frames 1");
 			sword.rotating = false;
 			Assert.True(pot.death);
-			Assert.Equal(50, ScoreCalculator.scoreHolder);
+			Assert.Equal(Scenes.Find<ScoreCalculator>().breakScore, ScoreCalculator.scoreHolder);
 			SpawnCop drops = Scenes.Scripts.GetComponent<SpawnCop>();
 			Assert.Contains(drops.breakableDrops, d => PoolBoss.PrefabSpawnedCount(d) > 0);
 		}
@@ -47,7 +47,7 @@ namespace Game.Tests
 			Type("frames 2");
 			Assert.Contains(chest.GetComponent<ChestScript>().spawnItems, d => PoolBoss.PrefabSpawnedCount(d) > 0);
 			Assert.False(pot.GetComponent<BoxCollider2D>().enabled);
-			Wait(18f);
+			Wait(12f);
 			Assert.Equal(2, pot.health);
 			Assert.True(pot.GetComponent<BoxCollider2D>().enabled);
 		}
@@ -70,7 +70,7 @@ namespace Game.Tests
 		{
 			InRun();
 			TrapRoom("TrapPoint2");
-			foreach (string trap in new[] { "FlameTrap1", "ProximitySpikeTrap1", "SpikeTrap1" })
+			foreach (string trap in new[] { "FlameTrap1", "ProximitySpikeTrap3", "SpikeTrap4" })
 			{
 				hp.hp = 6;
 				MovePlayer(At(trap));
@@ -78,9 +78,9 @@ namespace Game.Tests
 				Assert.True(hp.hp < 6, trap);
 			}
 			hp.hp = 6;
-			MovePlayer(At("SpinnerTrap1") + new Vector3(0f, 1.5f, 0f));
+			MovePlayer(At("SpinnerTrap2") + new Vector3(0f, 1.5f, 0f));
 			Wait(3.5f);
-			Assert.True(hp.hp < 6, "SpinnerTrap1");
+			Assert.True(hp.hp < 6, "SpinnerTrap2");
 		}
 
 		[Fact]
@@ -90,7 +90,7 @@ namespace Game.Tests
 			TrapRoom("TrapPoint1");
 			GameObject enemy = new GameObject("Slime");
 			enemy.tag = "Enemy";
-			enemy.transform.position = At("BombTrap1") + new Vector3(1.5f, 0f, 0f);
+			enemy.transform.position = At("BombTrap2") + new Vector3(1.5f, 0f, 0f);
 			enemy.AddComponent<Rigidbody2D>().gravityScale = 0f;
 			enemy.AddComponent<CircleCollider2D>().radius = 0.4f;
 			HealthMod health = enemy.AddComponent<HealthMod>();
@@ -101,14 +101,14 @@ namespace Game.Tests
 			attackable.anim = enemy.AddComponent<Animator>();
 			attackable.hitAbility = enemy.AddComponent<HitByAbility>();
 			attackable.logic = enemy.AddComponent<AILogic>();
-			MovePlayer(At("BombTrap1"));
+			MovePlayer(At("BombTrap2"));
 			Wait(0.5f);
 			MovePlayer(new Vector3(0f, 0f, 0f));
 			Wait(2.5f);
 			Assert.False(health.Alive);
 			Assert.True(attackable.hitAbility.hitByAbility);
 			Wait(5f);
-			Assert.False(GameObject.Find("TrapPoint1").transform.Find("BombTrap1").gameObject.activeSelf);
+			Assert.False(GameObject.Find("TrapPoint1").transform.Find("BombTrap2").gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -116,7 +116,7 @@ namespace Game.Tests
 		{
 			InRun();
 			TrapRoom("TrapPoint1");
-			Vector3 trap = At("SpikeStepTrap2");
+			Vector3 trap = At("SpikeStepTrap3");
 			MovePlayer(trap - new Vector3(1.2f, 0f, 0f));
 			Wait(0.5f);
 			Assert.Equal(0, ScoreCalculator.scoreHolder);
@@ -126,7 +126,7 @@ namespace Game.Tests
 			Wait(0.5f);
 			MovePlayer(trap - new Vector3(1.2f, 0f, 0f));
 			Wait(0.5f);
-			Assert.Equal(250, ScoreCalculator.scoreHolder);
+			Assert.Equal(Scenes.Find<ScoreCalculator>().trapKillScore, ScoreCalculator.scoreHolder);
 			Assert.Contains("[Social] ReportProgress REPORT_ID_ENTRAPMENT 100%", Log);
 		}
 
@@ -146,7 +146,7 @@ namespace Game.Tests
 			}
 			Assert.True(panned);
 			Assert.True(Scenes.TrapRoom1.activeSelf);
-			Assert.True(GameObject.Find("BombTrap1").activeSelf);
+			Assert.True(GameObject.Find("BombTrap2").activeSelf);
 			Assert.Equal(1, SPrefs.GetInt("TrapsScenePlayed"));
 			Assert.False(man.gameObject.activeSelf);
 		}
