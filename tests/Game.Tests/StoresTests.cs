@@ -145,7 +145,7 @@ namespace Game.Tests
 			ToMainMenu();
 			Type("press GoldStoreButton", "seconds 1", "press GoldBuyPremium", "seconds 1");
 			GoldStoreScript gold = Scenes.Find<GoldStoreScript>();
-			Assert.Contains("[UnityIAP]: purchase of premiumunlock failed, payment declined", Log);
+			Assert.Contains("[UnityIAP] purchase of premiumunlock failed, payment declined", Log);
 			Assert.True(gold.errorLabel.IsVisible);
 			Assert.False(DKUnityIAP.hasPremium);
 			Assert.False(GameStorage.GetValue("HasPremium", false));
@@ -186,7 +186,7 @@ namespace Game.Tests
 			{
 				Application.platform = RuntimePlatform.LinuxPlayer;
 			}
-			Assert.Contains("[UnityIAP]: restoring transactions", Log);
+			Assert.Contains("[UnityIAP] restoring transactions", Log);
 			Assert.Contains("result of restore transactions: True", Log);
 			Assert.False(DKUnityIAP.hasPremium);
 			Assert.Equal(0, GameStorage.GetValue("TeleUnlock", 0));
@@ -198,7 +198,7 @@ namespace Game.Tests
 			ToMainMenu();
 			DKUnityIAP.hasPremium = true;	// bought earlier: what premium unlocks
 			Type("press RestorePurchasesButton", "seconds 8");
-			Assert.DoesNotContain("[UnityIAP]: restoring transactions", Log);
+			Assert.DoesNotContain("[UnityIAP] restoring transactions", Log);
 			Assert.Contains("result of restore transactions: True", Log);
 			Assert.Equal(1, GameStorage.GetValue("TeleUnlock", 0));
 		}
