@@ -41,6 +41,7 @@ namespace Host
 			StoresScene.Ads();
 			StoresScene.Restore();
 			StoresScene.StoreLevels();
+			StoresScene.BackKey();
 			foreach (GameObject reward in Find<UnlockManager>().rewardGameObjects)
 				Engine.MarkAsset(reward);
 			Engine.MarkAsset(Find<StoreScript>().healPotion.gameObject);
@@ -313,7 +314,11 @@ namespace Host
 			Done(g.thanksIn, g, "BuySuccessTweenInDone");
 			Done(g.thanksOut, g, "BuySuccessTweenOutDone");
 			LogoRotateTweens menu = Scenes.MMRoot.GetComponent<LogoRotateTweens>();
+			menu.usePremiumIndicators = true;	// the main menu shows "get premium" (or "premium owned") beside its buttons
 			Button(menu.btnStore, "GoldStoreButton", null, menu, "StoreButton");
+			GameObject mainButtons = GameHost.FindAny("MainMenuButtons");	// the menu's buttons, off during a run
+			if (mainButtons != null)
+				menu.btnStore.transform.SetParent(mainButtons.transform, false);
 			Button(menu.premiumGetSprite, "PremiumButton", null, g, "PremiumUpsell");
 		}
 
@@ -362,6 +367,30 @@ namespace Host
 				if (level.enemyDelayTimes == null || level.enemyDelayTimes.Count == 0)
 					level.enemyDelayTimes = new List<float> { 1f };
 			}
+		}
+
+		/// <summary>The exits the Android back key clicks while a store panel is up (AndroidBackButtonHandler, by menu state).</summary>
+		internal static void BackKey()
+		{
+			AndroidBackButtonHandler back = (AndroidBackButtonHandler)Wiring.Existing(typeof(AndroidBackButtonHandler));
+			if (back == null)
+				return;
+			StoreScript s = Scenes.Find<StoreScript>();
+			GoldStoreScript g = Scenes.Find<GoldStoreScript>();
+			back.itemStoreExit = Named<dfButton>("ShopExit");
+			back.itemStoreNotEnoughExit = s.ButtonReturn;
+			back.deathIAPExit = s.IAPExitButton;
+			back.notEnoughCoinsExit = back.deathNotEnoughExit = Named<dfButton>("ContinueNotEnoughBack");
+			back.goldStoreExit = Named<dfButton>("GoldStoreExit");
+			back.goldStoreConfirmExit = g.ButtonReturn2;
+			back.premiumUpsellExit = Named<dfButton>("PremiumUpsellClose");
+			back.coinDoubleExit = Scenes.Find<CoinDoublerScript>().exitBtn;
+			back.endAdExit = Named<dfButton>("AdResultOk");
+		}
+
+		private static T Named<T>(string name) where T : Component
+		{
+			return GameHost.FindAny(name).GetComponent<T>();
 		}
 
 		/// <summary>Names the control's object, puts it under its panel (so it is pressable only while the panel shows), and binds its Click.</summary>
