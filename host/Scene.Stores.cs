@@ -155,8 +155,20 @@ namespace Host
 				"6300", "Double your coins!", "6310", "Watch a video to double the coins of this run",
 				"7800", "Heart", "7810", "Heals two hearts",
 			};
+			// The Old Man's lines on his first tour (IntroOldManStore types them out, then lets the tutorial go on).
+			string[] oldMan =
+			{
+				"2340", "Ho there, young knight!", "2355", "Look out, a slime!", "2360", "Your sword spins around you: steer it into the slime!",
+				"2370", "Move with the controls.", "2380", "Good luck out there!", "2371", "Well done!", "2372", "Foes drop coins and potions.",
+				"2373", "Bring your coins to me: I sell potions, weapons and skills.", "2374", "I come by between the waves. Walk into me!",
+				"2375", "Tap a potion's slot to drink it.", "2376", "Your skill is on the button.", "2377", "Use it when you are in trouble!",
+				"2378", "Here, take this potion.", "2379", "Pick it up!", "2381", "Now go and clear the forest!", "2385", "Keep your sword sharp!",
+				"2391", "Careful! A bomb blows up all around it.", "2392", "Walk over an item to pick it up.", "2393", "Walk into me to open my shop!",
+			};
 			for (int i = 0; i < texts.Length; i += 2)
 				en.TryAdd(int.Parse(texts[i]), texts[i + 1]);
+			for (int i = 0; i < oldMan.Length; i += 2)
+				en.TryAdd(int.Parse(oldMan[i]), oldMan[i + 1]);
 		}
 
 		/// <summary>
