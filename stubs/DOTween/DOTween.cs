@@ -221,7 +221,7 @@ namespace DG.Tweening
 		{
 			if (tweens.Count == 0)
 				return;
-			float dt = Time.deltaTime;
+			float dt = Time.unscaledDeltaTime;	// the game's DOTween settings: time-scale independent (its pause menu and death slow-motion tween while timeScale is 0)
 			foreach (Tween t in tweens.ToArray())
 			{
 				if (!t.active || !t.playing || t.completed)

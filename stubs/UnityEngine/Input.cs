@@ -63,7 +63,7 @@ namespace UnityEngine
 		{
 			string n = name.Trim().ToLowerInvariant();
 			KeyCode k;
-			if (n.Length > 1 && Enum.TryParse(name.Trim(), true, out k) && !n.StartsWith("joystick"))
+			if (n.Length > 1 && Enum.TryParse(name.Trim(), true, out k))
 				return KeyName(k);
 			return n;
 		}

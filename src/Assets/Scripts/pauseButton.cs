@@ -1,4 +1,4 @@
-// The in-game pause button: PauseGame opens the pause menu and stops play (Time.timeScale 0, player controls off), and closes it again; isPaused tells the rest of the game.
+// The in-game pause button: PauseGame opens the pause menu with the quest board (UnlockManager.ShowQuestsOnPause) and stops play (Time.timeScale 0, player controls off), and closes both again; isPaused tells the rest of the game.
 using UnityEngine;
 
 public class pauseButton : MonoBehaviour
@@ -10,6 +10,7 @@ public class pauseButton : MonoBehaviour
 	public dfControl questsBtn;		// the pause menu's Quests button: focus goes back to it when the quests close
 	public PlayerControl pc;
 	public GameEvents events;
+	public UnlockManager unlockMan;
 
 	private float timeScaleBefore = 1f;
 	private bool controlsBefore;
@@ -42,6 +43,8 @@ public class pauseButton : MonoBehaviour
 		MenuState.UpdateMenuState(ActiveMenu.Pause);
 		if (events != null)
 			events.ReadyButtons(ActiveMenu.Pause);
+		if (unlockMan != null)
+			unlockMan.ShowQuestsOnPause();
 	}
 
 	void Resume()
@@ -50,6 +53,8 @@ public class pauseButton : MonoBehaviour
 		isPaused = false;
 		Time.timeScale = timeScaleBefore;
 		HideMenu();
+		if (unlockMan != null)
+			unlockMan.PauseQuestsOut();
 		MenuState.UpdateMenuState(ActiveMenu.InGame);
 		if (pc != null && controlsBefore)
 			pc.EnableControls();

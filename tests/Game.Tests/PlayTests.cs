@@ -1,0 +1,186 @@
+// J15-J23: a run with the pad: start, move, sword hits, abilities, getting hit, death, the resurrection potion, pause, the safety net.
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class PlayTests : Play
+	{
+		private GameplayManager Gm { get { return Scenes.Find<GameplayManager>(); } }
+		private HealthScript Hp { get { return Scenes.Player.GetComponent<HealthScript>(); } }
+
+		/// <summary>A pad is plugged in, the menus end in GameplayManager.StartGame, and a tap dismisses the quest board.</summary>
+		private void StartRun(System.Action pickAbility = null)
+		{
+			Type("joystick Xbox Pad");
+			ToMainMenu();
+			if (pickAbility != null)
+				pickAbility();
+			Gm.StartGame();
+			Type("seconds 5", "press skipButton1");
+			for (int i = 0; i < 900 && !GameplayManager.inGame; i++)
+				Type("frames 1");
+			Assert.True(GameplayManager.inGame);
+		}
+
+		private static HealthMod Slime(float x, float y)
+		{
+			return PoolBoss.SpawnInPool(Scenes.TrainingSlimePrefab.transform, new Vector3(x, y, 0f), Quaternion.identity).GetComponent<HealthMod>();
+		}
+
+		/// <summary>Enemies bump into the knight one after another (each a new contact) and go.</summary>
+		private void Bumps(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				HealthMod slime = Slime(Scenes.Player.transform.position.x, Scenes.Player.transform.position.y);
+				Type("seconds 0.3");
+				PoolBoss.Despawn(slime.transform);
+			}
+		}
+
+		[Fact]
+		public void StartingARunBringsInTheHudAndTheControlsAndAppliesTheChestReward()
+		{
+			GameStorage.SetValue("RandRewardAvailable1", 6);	// a resurrection potion won from last run's quest chest
+			StartRun();
+			Assert.Contains("[Analytics] GameplayStarted", Log);
+			Assert.True(Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
+			Assert.True(GameObject.Find("Heart3").GetComponent<dfSprite>().IsVisible);
+			Assert.Equal(6, InventoryManager.heldItems[0]);
+			Assert.Equal(0, GameStorage.GetValue("RandRewardAvailable1", 0));
+			Assert.Equal("Sword(Clone)", GameObject.FindGameObjectWithTag("Weapon").name);
+		}
+
+		[Fact]
+		public void ThePadStickPushesTheKnightUpToItsTopSpeed()
+		{
+			StartRun();
+			Type("axis Horizontal 1", "seconds 2");
+			Rigidbody2D body = Scenes.Player.GetComponent<Rigidbody2D>();
+			Assert.True(Scenes.Player.transform.position.x > 3f);
+			// Held at maxSpeed (5) before each push: far below the ~44 the same force would reach against the drag alone.
+			Assert.InRange(body.velocity.x, 4f, 10f);
+		}
+
+		[Fact]
+		public void TheOrbitingSwordHurtsKnocksBackAndFlashesAnEnemyRed()
+		{
+			StartRun();
+			HealthMod slime = Slime(1.2f, 0f);
+			Vector3 start = slime.transform.position;
+			bool red = false;
+			for (int i = 0; i < 90 && slime.currentHealth == 3f; i++)
+				Type("frames 1");
+			for (int i = 0; i < 10; i++)
+			{
+				Type("frames 1");
+				red |= slime.GetComponent<SpriteRenderer>().color.g < 0.95f;
+			}
+			Assert.Equal(2f, slime.currentHealth);
+			Assert.True(red);
+			Assert.NotEqual(start, slime.transform.position);
+		}
+
+		[Fact]
+		public void TheBoltButtonStrikesTheNearestEnemyThenWaitsForItsCooldown()
+		{
+			StartRun(() => Scenes.Find<AbilityMenu>().OnBoltHit());
+			HealthMod slime = Slime(2f, 2f);
+			Type("press BoltButton", "seconds 0.5", "press BoltButton", "seconds 0.5");
+			Assert.Equal(2f, slime.currentHealth);
+			Assert.Contains("Special not available", Log);
+			Type("seconds 3", "press BoltButton", "seconds 0.5");
+			Assert.Equal(1f, slime.currentHealth);
+		}
+
+		[Theory]
+		[InlineData(3)]	// Shot: a projectile flies at the nearest enemy
+		[InlineData(4)]	// Bomb: bursts after its fuse
+		public void TheShotAndTheBombHurtTheEnemy(int ability)
+		{
+			StartRun(() => { if (ability == 3) Scenes.Find<AbilityMenu>().OnShotHit(); else Scenes.Find<AbilityMenu>().OnBombHit(); });
+			HealthMod slime = Slime(2f, 2f);
+			Type("key JoystickButton0 down", "frames 1", "key JoystickButton0 up", "seconds 2.5");
+			Assert.Equal(2f, slime.currentHealth);
+		}
+
+		[Fact]
+		public void AnEnemyTouchCostsHalfAHeart()
+		{
+			StartRun();
+			Bumps(1);
+			Assert.Equal(5, Hp.hp);
+			Assert.Equal("gui_hud_heart_half", GameObject.Find("Heart3").GetComponent<dfSprite>().SpriteName);
+		}
+
+		[Fact]
+		public void NoDamageWhileBlocking()
+		{
+			StartRun(() => Scenes.Find<AbilityMenu>().OnBlockHit());
+			Type("press BlockButton");
+			Assert.True(PlayerControl.blockButton);
+			Bumps(1);
+			Assert.Equal(6, Hp.hp);
+		}
+
+		[Fact]
+		public void DeclinedContinueEndsTheRunAndBringsInTheResults()
+		{
+			StartRun();
+			Bumps(6);
+			Type("seconds 4");
+			Assert.True(Scenes.Find<StoreScript>().deathIAP.IsVisible);	// the continue offer
+			Scenes.Find<StoreScript>().DeathIAPOut();					// its exit button
+			Type("seconds 3");
+			Assert.Contains("Didn't buy a resurrect so dying!", Log);
+			Assert.True(Gm.playerDead);
+			Assert.True(Scenes.Find<UnlockManager>().resultsRootSprite.IsVisible);
+			Assert.Contains("[MasterAudio] start playlist Score Playlist", Log);
+		}
+
+		[Fact]
+		public void AResurrectionPotionRevivesTheKnight()
+		{
+			GameStorage.SetValue("RandRewardAvailable1", 6);
+			StartRun();
+			Bumps(6);
+			for (int i = 0; i < 900 && !Log.Contains("Ressurection done"); i++)
+				Type("frames 1");
+			Assert.Contains("Ressurection done", Log);
+			Assert.Equal(6, Hp.hp);
+			Assert.Equal(0, InventoryManager.heldItems[0]);
+			Assert.False(Gm.playerDead);
+			Assert.True(Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
+		}
+
+		[Fact]
+		public void ThePadsStartPausesAndTheBackKeyResumes()
+		{
+			StartRun();
+			Type("key JoystickButton7 down", "frames 1", "key JoystickButton7 up", "frames 1");
+			Assert.True(pauseButton.isPaused);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(GameObject.Find("PauseMenuPanel").GetComponent<dfPanel>().IsVisible);
+			Type("key Escape down", "frames 1", "key Escape up", "frames 1");
+			Assert.False(pauseButton.isPaused);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
+		}
+
+		[Fact]
+		public void TheSafetyNetCountsStraysAsKilledAndPutsTheKnightBack()
+		{
+			StartRun();
+			EnemySpawner spawner = Scenes.Spawner.GetComponent<EnemySpawner>();
+			int left = spawner.enemyNumbers;
+			HealthMod stray = Slime(18f, 0f);
+			Scenes.Player.transform.position = new Vector3(-18f, 2f, 0f);
+			Type("frames 3");
+			Assert.False(stray.gameObject.activeSelf);
+			Assert.Equal(left - 1, spawner.enemyNumbers);
+			Assert.Equal(Vector3.zero, Scenes.Player.transform.position);
+		}
+	}
+}
