@@ -10,6 +10,8 @@ namespace Host
 	{
 		/// <summary>A plain enemy prefab (tag Enemy) that spawners or tests can spawn for the sword and the abilities.</summary>
 		public static GameObject TrainingSlimePrefab;
+		/// <summary>The campaign's last Old Man (OldManStoreTraps with finalStore), spawned on the final level: his last words end the game.</summary>
+		public static GameObject FinalOldManPrefab;
 
 		static partial void BuildPlay()
 		{
@@ -75,6 +77,13 @@ namespace Host
 			// A plain enemy for the sword: health, hit reaction, knockback and red flash.
 			TrainingSlimePrefab = Asset(TrainingSlime());
 
+			// The campaign's end: the Old Man walks to the trap room's StorePoint, the knight to its PlayerPoint.
+			Transform speech = Asset(SpeechBubble());
+			FinalOldManPrefab = Asset(FinalOldMan(speech));
+
+			// The first-run tutorial: the Old Man's tour, the slimes, the points the scene moves the knight, the Old Man and the slime between.
+			BuildTutorial(gm, speech);
+
 			// The safety net: four trigger strips well outside the arena (WizardTeleportArea) catch whatever strays off it.
 			for (int i = 0; i < 4; i++)
 			{
@@ -128,6 +137,20 @@ namespace Host
 			// The quest board before a run (and over the pause menu) goes away on a tap anywhere.
 			Bind(unlock.skipButton1, "Click", unlock, "SkipQuestPresentationButtonHit");
 
+			Transform trapCam = GameObject.FindGameObjectWithTag("TrapCamPoint").transform;
+			trapCam.position = new Vector3(0f, 1f, 0f);
+			if (trapCam.Find("StorePoint") == null)
+				Child("StorePoint", trapCam.gameObject).transform.localPosition = new Vector3(1.5f, 0.5f, 0f);
+			if (trapCam.Find("PlayerPoint") == null)
+				Child("PlayerPoint", trapCam.gameObject).transform.localPosition = new Vector3(-1.5f, -0.5f, 0f);
+			Texts(2640, "So... you made it through all of it.", 2650, "The kingdom is safe again, thanks to you.", 2660, "The end!");
+
+			// The tutorial's tweens end its exit, its ability text and the cinema bars.
+			Tutorial tut = Find<Tutorial>();
+			Bind(tut.exitOut, "TweenCompleted", tut, "AfterExitOut");
+			Bind(tut.abilityDescripOut, "TweenCompleted", tut, "AbilityDescTweenDone");
+			Bind(tut.cb.topBarOut, "TweenCompleted", tut.cb, "MoveOutTweensDone");
+
 			// The bus volumes a death saves and a continue restores: none saved before the first death.
 			ph.busVolumes = new float[0];
 
@@ -150,8 +173,8 @@ namespace Host
 				t.SetParent(input, false);
 		}
 
-		/// <summary>Binds a control's event to a handler, as the scene's dfEventBinding does (once, whoever binds it first).</summary>
-		internal static void Bind(dfControl control, string evt, Component target, string method)
+		/// <summary>Binds a control's (or tween's) event to a handler, as the scene's dfEventBinding does (once, whoever binds it first).</summary>
+		internal static void Bind(Component control, string evt, Component target, string method)
 		{
 			foreach (dfEventBinding b in control.GetComponents<dfEventBinding>())
 				if (b.DataTarget != null && b.DataTarget.Component == target && b.DataTarget.MemberName == method)
@@ -255,9 +278,9 @@ namespace Host
 		}
 
 		/// <summary>A slime with the parts AttackableMod uses: health, a state machine, hit effects, red flash and a body to knock back.</summary>
-		private static GameObject TrainingSlime()
+		private static GameObject TrainingSlime(string name = "TrainingSlime")
 		{
-			GameObject go = Tagged("TrainingSlime", "Enemy");
+			GameObject go = Tagged(name, "Enemy");
 			Rigidbody2D body = go.AddComponent<Rigidbody2D>();
 			body.gravityScale = 0f;
 			body.drag = 5f;
@@ -278,6 +301,159 @@ namespace Host
 			return go;
 		}
 
+		/// <summary>The Old Man's speech bubble: a sprite that follows him, its fade-out tween, the dialog label and the ending's two labels.</summary>
+		private static Transform SpeechBubble()
+		{
+			GameObject go = Named("SpeechBubble");
+			go.AddComponent<dfSprite>().Width = 175f;
+			go.AddComponent<dfFollowObject>();
+			Wiring.Dress(go.AddComponent<dfTweenFloat>());
+			GameObject dialog = Child("Dialog", go);
+			dialog.AddComponent<dfLabel>().Size = new Vector2(311f, 140f);
+			Child("FinalSpeechLabel", dialog).AddComponent<dfLabel>().IsVisible = false;
+			Child("FinalSpeechLabel2", dialog).AddComponent<dfLabel>().IsVisible = false;
+			return go.transform;
+		}
+
+		/// <summary>An Old Man who walks along a path to his TargetMod's target.</summary>
+		private static GameObject OldMan(string name)
+		{
+			GameObject go = Named(name);
+			Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+			body.gravityScale = 0f;
+			body.isKinematic = true;
+			go.AddComponent<CircleCollider2D>().isTrigger = true;
+			Wiring.Dress(go.AddComponent<SpriteRenderer>());
+			go.AddComponent<Animator>();
+			go.AddComponent<TargetMod>();
+			go.AddComponent<AIPathing>();
+			go.AddComponent<PathFindMod>().aiPathing = go.GetComponent<AIPathing>();
+			return go;
+		}
+
+		private static GameObject FinalOldMan(Transform speech)
+		{
+			GameObject go = OldMan("FinalOldManStore");
+			OldManStoreTraps om = go.AddComponent<OldManStoreTraps>();
+			om.finalStore = true;
+			om.endTimer = 2f;
+			om.speechBubble = speech;
+			om.anim = go.GetComponent<Animator>();
+			om.pathFindMod = go.GetComponent<PathFindMod>();
+			om.targetMod = go.GetComponent<TargetMod>();
+			om.spawnFX = Effect("StoreSpawnFX").gameObject;
+			GameObject indicator = Named("StoreIndicator");
+			indicator.AddComponent<dfSprite>();
+			Wiring.Dress(indicator.AddComponent<dfTweenFloat>());
+			indicator.AddComponent<dfFollowObject>();
+			om.indicatorPrefab = Asset(indicator.transform);
+			return go;
+		}
+
+		private static void BuildTutorial(GameplayManager gm, Transform speech)
+		{
+			gm.player = Player.transform;
+			gm.charSR = Player.GetComponent<SpriteRenderer>();
+			gm.swordSR = Weapon.GetComponent<SpriteRenderer>();
+			gm.playerSpawnPos = Point("PlayerSpawnPos", -9f, 0f);
+			gm.playerTargetPos = Point("PlayerTargetPos", -2f, 0f);
+			gm.storeSpawnPos = Point("StoreSpawnPos", 9f, 2f);
+			gm.storeTargetPos = Point("StoreTargetPos", 3f, 1.5f);
+			gm.storeDest = Point("StoreDest", 9f, 2f);
+			gm.slimeSpawnPos = Point("SlimeSpawnPos", 7f, -2f);
+			gm.slimeTargetPos = Point("SlimeTargetPos", 1.5f, 0f);
+			GameObject levelSelect = GameObject.Find("LevelSelect");
+			if (levelSelect.GetComponent<LevelSelectMenu>() == null)
+				levelSelect.AddComponent<LevelSelectMenu>();
+
+			GameObject intro = OldMan("IntroOldMan");
+			IntroOldManStore ioms = intro.AddComponent<IntroOldManStore>();
+			ioms.speechBubble = speech;
+			ioms.anim = intro.GetComponent<Animator>();
+			ioms.pathFindMod = intro.GetComponent<PathFindMod>();
+			ioms.targetMod = intro.GetComponent<TargetMod>();
+			gm.storeGuy = Asset(intro.transform);
+
+			// The tutorial's slime: jumps in (JumpPrep, then the AnimDone event) and dies at one hit of the sword or the bolt.
+			GameObject slime = Tagged("CinemaSlime", "Enemy");
+			slime.AddComponent<CircleCollider2D>().radius = 0.4f;
+			Rigidbody2D body = slime.AddComponent<Rigidbody2D>();
+			body.gravityScale = 0f;
+			body.isKinematic = true;
+			CinemaSlime cs = slime.AddComponent<CinemaSlime>();
+			cs.sr = slime.AddComponent<SpriteRenderer>();
+			Wiring.Dress(cs.sr);
+			cs.cir2d = slime.GetComponent<CircleCollider2D>();
+			cs.anim = slime.AddComponent<Animator>();
+			cs.healthscript = slime.AddComponent<HealthScript>();
+			cs.healthscript.maxHP = cs.healthscript.hp = 1;
+			cs.damageScript = slime.AddComponent<Damage>();
+			cs.sounds = slime.AddComponent<EnemySounds>();
+			cs.shadow = Child("SlimeShadow", slime);
+			cs.shadow.AddComponent<SpriteRenderer>();
+			cs.offsets = new Vector3[0];
+			cs.spawnFXUI = cs.deathFX1 = cs.hitFXpixel1 = Effect("SlimePopFX");
+			AnimatorClip prep = slime.AddComponent<AnimatorClip>();
+			prep.trigger = "JumpPrep";
+			prep.animationEvent = "AnimDone";
+			prep.length = 0.3f;
+			gm.introSlime = Asset(slime.transform);
+
+			// The slimes of the tutorial's last part: plain enemies with a screen-edge pointer.
+			GameObject plain = TrainingSlime("TutorialSlime");
+			plain.AddComponent<UIindicator>();
+			Tutorial tut = GameObject.FindGameObjectWithTag("Tutorial").GetComponent<Tutorial>();
+			tut.defaultSlime = Asset(plain.transform);
+			tut.spawn1 = Point("TutorialSpawn1", -4f, 3f);
+			tut.spawn2 = Point("TutorialSpawn2", 0f, 3.5f);
+			tut.spawn3 = Point("TutorialSpawn3", 4f, 3f);
+			tut.endSpawn1 = Point("TutorialEndSpawn1", -5f, -2.5f);
+			tut.endSpawn2 = Point("TutorialEndSpawn2", -5f, 2.5f);
+			tut.endSpawn3 = Point("TutorialEndSpawn3", 5f, -2.5f);
+			tut.endSpawn4 = Point("TutorialEndSpawn4", 5f, 2.5f);
+
+			// Its end buttons: change controls, change ability, exit to the main menu.
+			tut.tutorialButtonsRoot = Control<dfSprite>("TutorialButtons", tut.gameObject);
+			tut.controlButton = Control<dfButton>("TutorialControlButton", tut.tutorialButtonsRoot.gameObject);
+			tut.abilityButton = Control<dfButton>("TutorialAbilityButton", tut.tutorialButtonsRoot.gameObject);
+			tut.exitButtonHolder = Control<dfSprite>("TutorialExitHolder", tut.tutorialButtonsRoot.gameObject);
+			tut.exitButton = Control<dfButton>("TutorialExitButton", tut.exitButtonHolder.gameObject);
+			Bind(tut.controlButton, "Click", tut, "OnControlBtnHit");
+			Bind(tut.abilityButton, "Click", tut, "OnAbilityBtnHit");
+			Bind(tut.exitButton, "Click", tut, "OnExitBtnHit");
+
+			Texts(2340, "Welcome, young knight! Monsters are everywhere.", 2355, "Look out, a slime!", 2360, "Your sword spins around you. Walk into it!",
+				2371, "Nicely done!", 2372, "Here comes another one.", 2373, "Oops! Your sword slipped away.", 2374, "Use your special ability!",
+				2375, "Great shot!", 2376, "Here is your sword back. More slimes!", 2377, "Drink this potion from your item slot!", 2379, "Great job!",
+				2380, "Here come more of them!", 2381, "Defeat them all!", 2385, "Here are some potions for you. Good luck!",
+				2391, "Ouch! Try not to touch them.", 2392, "Keep your distance and let the sword do the work.", 2393, "You got hit, but you made it!",
+				2356, "Drag on the screen to move.", 2357, "Tilt your device to move.", 2358, "Move with the stick.",
+				2382, "Controls", 2383, "Ability", 2384, "Exit tutorial", 1391, "Block", 1392, "Bolt", 1393, "Shot", 1394, "Teleport", 1395, "Bomb", 1396, "Dash",
+				1300, "Tilt", 1330, "Touch stick", 3230, "Gamepad", 1345, "Try out the controls and abilities!", 1690, "Back",
+				3001, "Block: a shield stops every hit for a moment.", 3002, "Bolt: lightning strikes the nearest enemy.", 3003, "Shot: a fireball flies at your foes.",
+				3004, "Dash: rush ahead, sword first.", 3005, "Teleport: vanish and land with a blast.", 3006, "Bomb: drop a bomb that bursts.",
+				3007, "Spin: your sword spins faster.", 3008, "Reach: your sword grows longer.", 3009, "Invulnerable: nothing can hurt you.");
+		}
+
+		private static Transform Point(string name, float x, float y)
+		{
+			GameObject go = Named(name);
+			go.transform.position = new Vector3(x, y, 0f);
+			return go.transform;
+		}
+
+		/// <summary>English texts the scene's string table holds for these ids (the game's texts are not in the repository).</summary>
+		private static void Texts(params object[] idsAndTexts)
+		{
+			DialogContainer dict = Find<DialogContainer>();
+			if (dict.languages.Length == 0)
+				dict.languages = new[] { new Dictionary<int, string>() };
+			if (dict.languages[0] == null)
+				dict.languages[0] = new Dictionary<int, string>();
+			for (int i = 0; i < idsAndTexts.Length; i += 2)
+				dict.languages[0].TryAdd((int)idsAndTexts[i], (string)idsAndTexts[i + 1]);
+		}
+
 		private static GameObject Child(string name, GameObject parent)
 		{
 			GameObject go = Named(name);
@@ -286,12 +462,14 @@ namespace Host
 		}
 	}
 
-	/// <summary>Stands in for an animator controller asset (not in the repo): when the trigger is set, the next state follows after
-	/// the clip's length, so code that waits for that state (the bomb's "BombLightEnd") goes on.</summary>
+	/// <summary>Stands in for an animator controller asset (not in the repo): when the trigger is set, the clip plays for its length,
+	/// then the next state follows and the clip's animation event is sent, so code that waits for either (the bomb's "BombLightEnd",
+	/// the slime's AnimDone) goes on.</summary>
 	public class AnimatorClip : MonoBehaviour
 	{
 		public string trigger;
 		public string nextState;
+		public string animationEvent;
 		public float length = 1f;
 		private float left = -1f;
 
@@ -305,7 +483,12 @@ namespace Host
 				left = length;
 			}
 			else if (left >= 0f && (left -= Time.deltaTime) < 0f)
-				anim.Play(nextState);
+			{
+				if (!string.IsNullOrEmpty(nextState))
+					anim.Play(nextState);
+				if (!string.IsNullOrEmpty(animationEvent))
+					SendMessage(animationEvent);
+			}
 		}
 	}
 }

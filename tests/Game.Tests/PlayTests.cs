@@ -1,4 +1,5 @@
-// J15-J23: a run with the pad: start, move, sword hits, abilities, getting hit, death, the resurrection potion, pause, the safety net.
+// J15-J24, J29: a run with the pad (start, move, sword hits, abilities, getting hit, death, the resurrection potion, pause, the
+// safety net), the first-run tutorial and the campaign's ending.
 using Host;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,19 @@ namespace Game.Tests
 			for (int i = 0; i < 900 && !GameplayManager.inGame; i++)
 				Type("frames 1");
 			Assert.True(GameplayManager.inGame);
+		}
+
+		/// <summary>Runs the game until the log shows the text (at most the given game time).</summary>
+		private void WaitFor(string text, float seconds = 30f)
+		{
+			WaitUntil(() => Log.Contains(text), seconds);
+			Assert.Contains(text, Log);
+		}
+
+		private void WaitUntil(System.Func<bool> done, float seconds = 30f)
+		{
+			for (int i = 0; i < seconds * 60 && !done(); i++)
+				Type("frames 1");
 		}
 
 		private static HealthMod Slime(float x, float y)
@@ -181,6 +195,37 @@ namespace Game.Tests
 			Assert.False(stray.gameObject.activeSelf);
 			Assert.Equal(left - 1, spawner.enemyNumbers);
 			Assert.Equal(Vector3.zero, Scenes.Player.transform.position);
+		}
+
+		[Fact]
+		public void FirstPlayRunsTheTutorialAndItsExitMarksItPlayed()
+		{
+			Type("joystick Xbox Pad");
+			ToMainMenu();
+			Scenes.MMRoot.GetComponent<LogoRotateTweens>().PlayButtonPressed();	// the main menu's Play, the first time
+			WaitFor("Bringing in control graphic");
+			Type("axis Horizontal 1", "seconds 0.8", "axis Horizontal 0");		// walk the sword into the slime
+			WaitFor("Playing d10");
+			WaitUntil(() => Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
+			Type("axis RightTrigger 1", "frames 2", "axis RightTrigger 0");		// the bolt on the second slime
+			WaitFor("TutorialFreePlay", 60f);
+			Assert.Equal(1, PlayerPrefs.GetInt("PlayedTutorial"));
+			Type("press TutorialExitButton", "seconds 1");
+			Assert.Contains("[Firebase] event tutorial_complete", Log);
+			Assert.Equal(1, PlayerPrefs.GetInt("SkipTutorial"));
+			Assert.False(Tutorial.inTutorial);
+		}
+
+		[Fact]
+		public void TheLastOldMansWordsWinTheGame()
+		{
+			StartRun();
+			PoolBoss.SpawnInPool(Scenes.FinalOldManPrefab.transform, new Vector3(6f, 3f, 0f), Quaternion.identity);	// as the final level does
+			WaitFor("GameWon Cheevo");
+			Assert.Contains("[Social] ReportProgress REPORT_ID_COMPLETIONIST 100%", Log);
+			WaitFor("HUD outro");
+			Assert.True(Scenes.Player.GetComponent<Animator>().IsTriggerSet("End"));		// the knight's ending animation
+			Assert.False(Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
 		}
 	}
 }

@@ -648,6 +648,7 @@ public class OldManStoreTraps : MonoBehaviour {
         dzk2.IsVisible = true;
 
         events.GameEndReached();
+        okToProceed = true;
     }
 
 
