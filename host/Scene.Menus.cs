@@ -254,13 +254,5 @@ namespace Host
 			t.Length = 0.3f;
 			return t;
 		}
-
-		/// <summary>A dfEventBinding as the scene would hold it: the source's event runs the target's method.</summary>
-		static void Bind(Component source, string evt, Component target, string method)
-		{
-			dfEventBinding b = source.gameObject.AddComponent<dfEventBinding>();
-			b.DataSource = new dfComponentMemberInfo { Component = source, MemberName = evt };
-			b.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
-		}
 	}
 }

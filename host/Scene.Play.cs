@@ -173,17 +173,6 @@ namespace Host
 				t.SetParent(input, false);
 		}
 
-		/// <summary>Binds a control's (or tween's) event to a handler, as the scene's dfEventBinding does (once, whoever binds it first).</summary>
-		internal static void Bind(Component control, string evt, Component target, string method)
-		{
-			foreach (dfEventBinding b in control.GetComponents<dfEventBinding>())
-				if (b.DataTarget != null && b.DataTarget.Component == target && b.DataTarget.MemberName == method)
-					return;
-			dfEventBinding binding = control.gameObject.AddComponent<dfEventBinding>();
-			binding.DataSource = new dfComponentMemberInfo { Component = control, MemberName = evt };
-			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
-		}
-
 		/// <summary>Makes the object tree a prefab, set up by hand (never in the scene, never wired; Instantiate/PoolBoss copy it).</summary>
 		private static T Asset<T>(T root) where T : Object
 		{

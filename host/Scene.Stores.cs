@@ -411,23 +411,13 @@ namespace Host
 			control.gameObject.name = name;
 			if (panel != null)
 				control.transform.SetParent(panel.transform, false);
-			foreach (dfEventBinding b in control.GetComponents<dfEventBinding>())
-				if (b.DataTarget != null && b.DataTarget.Component == target && b.DataTarget.MemberName == method)
-					return;
-			Bind(control, "Click", target, method);
+			Scenes.Bind(control, "Click", target, method);
 		}
 
 		/// <summary>The tween's end calls the handler the scripts wait for (e.g. storeOut -> StoreOutTweenDone).</summary>
 		private static void Done(dfTweenPlayableBase tween, Component target, string method)
 		{
-			Bind(tween, "TweenCompleted", target, method);
-		}
-
-		private static void Bind(Component source, string ev, Component target, string method)
-		{
-			dfEventBinding b = source.gameObject.AddComponent<dfEventBinding>();
-			b.DataSource = new dfComponentMemberInfo { Component = source, MemberName = ev };
-			b.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
+			Scenes.Bind(tween, "TweenCompleted", target, method);
 		}
 	}
 }

@@ -40,6 +40,17 @@ namespace Host
 			return ls;
 		}
 
+		/// <summary>Binds a control's (or tween's) event to a handler, as the scene's dfEventBinding does (once, whoever binds it first).</summary>
+		internal static void Bind(Component control, string evt, Component target, string method)
+		{
+			foreach (dfEventBinding b in control.GetComponents<dfEventBinding>())
+				if (b.DataTarget != null && b.DataTarget.Component == target && b.DataTarget.MemberName == method)
+					return;
+			dfEventBinding binding = control.gameObject.AddComponent<dfEventBinding>();
+			binding.DataSource = new dfComponentMemberInfo { Component = control, MemberName = evt };
+			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
+		}
+
 		/// <summary>A child object holding one Daikon Forge control of the given kind.</summary>
 		internal static T Control<T>(string name, GameObject parent) where T : Component
 		{
