@@ -392,19 +392,12 @@ namespace Host
 			MetaBind(unlock.skipPanelOut, "TweenCompleted", unlock, "SkipPanelExitDone", null);
 		}
 
-		/// <summary>Binds a control's (or tween's) event to a handler, as the scene's dfEventBinding does (once); renames the
-		/// object to the name a player presses.</summary>
+		/// <summary>Binds as the scene does (Bind), and names the object as a player presses it.</summary>
 		static void MetaBind(Component source, string evt, Component target, string method, string name)
 		{
 			if (name != null)
 				source.gameObject.name = name;
-			foreach (dfEventBinding bound in source.GetComponents<dfEventBinding>())
-				if (bound.DataTarget != null && bound.DataTarget.Component == target && bound.DataTarget.MemberName == method)
-					return;
-			dfEventBinding b = source.gameObject.AddComponent<dfEventBinding>();
-			b.DataSource = new dfComponentMemberInfo { Component = source, MemberName = evt };
-			b.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
-			b.Bind();
+			Bind(source, evt, target, method);
 		}
 
 		/// <summary>A control's gamepad neighbours (pressed with Click).</summary>
