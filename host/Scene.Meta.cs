@@ -278,7 +278,13 @@ namespace Host
 			// and resets the campaign to its first level (one plain wave, where the scene has no levels yet).
 			EnemySpawner spawner = Spawner.GetComponent<EnemySpawner>();
 			if (spawner.levelObjs.Count == 0)
-				spawner.levelObjs.Add(ScriptableObject.CreateInstance<SpawnLevel>());
+			{
+				SpawnLevel empty = ScriptableObject.CreateInstance<SpawnLevel>();
+				foreach (System.Reflection.FieldInfo f in typeof(SpawnLevel).GetFields())
+					if (f.FieldType.IsGenericType)	// serialized lists are never null
+						f.SetValue(empty, System.Activator.CreateInstance(f.FieldType));
+				spawner.levelObjs.Add(empty);
+			}
 		}
 
 		static void FinishOptions()
