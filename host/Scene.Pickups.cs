@@ -94,7 +94,7 @@ namespace Host
 
 			SpawnCop drops = Scripts.GetComponent<SpawnCop>();
 			drops.enemyDrops = new[] { Pickups.Coin, Pickups.Coin, Pickups.Coin, Pickups.Heart, Pickups.Trophy, Pickups.HealthPotion, Pickups.ReachPotion, Pickups.SpinPotion, Pickups.InvulnPotion, Pickups.MayhemPotion };
-			drops.breakableDrops = new[] { Pickups.Coin, Pickups.Coin, Pickups.Heart, Pickups.Trophy };
+			drops.breakableDrops = new[] { Pickups.Heart, Pickups.Coin, Pickups.Trophy, Pickups.Coin, Pickups.Coin };
 			drops.bossDrops = new[] { Pickups.ResPotion, Pickups.MayhemPotion, Pickups.InvulnPotion };
 			drops.bigHeart = Pickups.BigHeart;
 
