@@ -228,10 +228,6 @@ namespace Host
 			endless.startPos = Points("EndlessStart", new[] { new Vector2(-4f, 2f), new Vector2(4f, 2f), new Vector2(-4f, -2f), new Vector2(4f, -2f) });
 		}
 
-		/// <summary>The old man the shops' part of the scene builds (OldManStore, storeTrigger, TargetMod): set in its Build, it
-		/// walks into the endless mode's store rounds; without it a plain stand-in comes and stands by the path's end.</summary>
-		public static GameObject StoreGuy;
-
 		// ---------- spawn points ----------
 
 		static void BuildSpawnPoints(EnemySpawner spawner)
