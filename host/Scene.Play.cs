@@ -1,6 +1,6 @@
 // Play (J15-J24, J29): what a run needs in the game scene: the knight's hearts and sword prefab, the ability buttons and their
-// prefabs (bolt, shot, bomb, teleport blast), the pause button, the safety net around the arena, the effect prefabs, and a
-// plain enemy prefab (TrainingSlime) that the sword and abilities can hit.
+// prefabs (bolt, shot, bomb, teleport blast), the pause button, the safety net around the arena, the effect prefabs, a plain
+// enemy prefab (TrainingSlime) for the sword and abilities, and the tutorial's points, slimes, buttons and texts.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,8 +10,6 @@ namespace Host
 	{
 		/// <summary>A plain enemy prefab (tag Enemy) that spawners or tests can spawn for the sword and the abilities.</summary>
 		public static GameObject TrainingSlimePrefab;
-		/// <summary>The campaign's last Old Man (OldManStoreTraps with finalStore), spawned on the final level: his last words end the game.</summary>
-		public static GameObject FinalOldManPrefab;
 
 		static partial void BuildPlay()
 		{
@@ -24,6 +22,9 @@ namespace Host
 			hs.hp = hs.maxHP = hs.baseMaxHP = 6;
 			hs.isEnemy = false;
 			ph.healthMod = Player.GetComponent<HealthMod>() ?? Player.AddComponent<HealthMod>();
+			ph.healthPanel = Control<dfPanel>("HealthPanel", GameObject.FindGameObjectWithTag("UIManager"));
+			for (int i = 0; i < ph.hearts.Length; i++)
+				ph.hearts[i] = Control<dfSprite>("Heart" + (i + 1), ph.healthPanel.gameObject);
 			pc.mainCollider = Player.GetComponent<CircleCollider2D>();
 			pc.blockTimer = 1.5f;	// how long the Block ability holds the shield up
 			// Sound group names, so the transcript tells what is heard.
@@ -47,42 +48,38 @@ namespace Host
 			ws.defaultSpin = 360f;
 			ws.stunDuration = 0.25f;
 			ws.offset = new Vector3(1.2f, 0f, 0f);
-			ws.hitEffect = Effect("SwordHitFX");
+			ws.hitEffect = PlayScene.Effect("SwordHitFX");
 			RotateSword orbit = sword.AddComponent<RotateSword>();
 			orbit.ws = ws;
 			Wiring.Wire(orbit);	// its heading sprites
-			Child("WeaponFX", sword);
-			if (Weapon.transform.childCount == 0)
-				Child("WeaponFX", Weapon);
-			gm.startingWeapon = gm.defaultWeapon = Asset(sword);
+			PlayScene.Child("WeaponFX", sword);	// PowerUpManager's effect attach point
+			gm.startingWeapon = gm.defaultWeapon = PlayScene.Asset(sword);
 			Weapon.GetComponent<WeaponStats>().hitEffect = ws.hitEffect;
-			gm.invulnHitEffect = Effect("InvulnHitFX");
-			gm.projHitEffect = Effect("ProjHitFX");
+			gm.invulnHitEffect = PlayScene.Effect("InvulnHitFX");
+			gm.projHitEffect = PlayScene.Effect("ProjHitFX");
 
 			// The ability prefabs PlayerControl.SpecialButton spawns, and the blast of a resurrection.
-			pc.lightningBolt = Asset(Bolt());
-			pc.teleportTrigger = Asset(Blast("TelefragBlast", 2f));
-			ph.bombTrigger = Asset(Blast("ResurrectionBlast", 3f));
-			pc.playerShotPrefab = Asset(Shot());
-			pc.bombPrefab = Asset(Bomb());
-			pc.boltFX = Effect("BoltFX");
-			pc.bombFX = Effect("BombFX");
-			pc.dashFX = Effect("DashFX");
-			pc.teleportFX = Effect("TeleportFX");
-			pc.teleportFX2 = Effect("TeleportFX2");
-			ph.deathFX = Effect("DeathFX");
-			ph.resurrectFX = Effect("ResurrectFX");
-			ph.gainFX = Effect("HeartGainFX");
+			pc.lightningBolt = PlayScene.Asset(PlayScene.Bolt());
+			pc.teleportTrigger = PlayScene.Asset(PlayScene.Blast("TelefragBlast", 2f));
+			ph.bombTrigger = PlayScene.Asset(PlayScene.Blast("ResurrectionBlast", 3f));
+			pc.playerShotPrefab = PlayScene.Asset(PlayScene.Shot());
+			pc.bombPrefab = PlayScene.Asset(PlayScene.Bomb());
+			pc.boltFX = PlayScene.Effect("BoltFX");
+			pc.bombFX = PlayScene.Effect("BombFX");
+			pc.dashFX = PlayScene.Effect("DashFX");
+			pc.teleportFX = PlayScene.Effect("TeleportFX");
+			pc.teleportFX2 = PlayScene.Effect("TeleportFX2");
+			ph.deathFX = PlayScene.Effect("DeathFX");
+			ph.resurrectFX = PlayScene.Effect("ResurrectFX");
+			ph.gainFX = PlayScene.Effect("HeartGainFX");
 
 			// A plain enemy for the sword: health, hit reaction, knockback and red flash.
-			TrainingSlimePrefab = Asset(TrainingSlime());
+			TrainingSlimePrefab = PlayScene.Asset(PlayScene.TrainingSlime());
 
-			// The campaign's end: the Old Man walks to the trap room's StorePoint, the knight to its PlayerPoint.
-			Transform speech = Asset(SpeechBubble());
-			FinalOldManPrefab = Asset(FinalOldMan(speech));
-
-			// The first-run tutorial: the Old Man's tour, the slimes, the points the scene moves the knight, the Old Man and the slime between.
-			BuildTutorial(gm, speech);
+			// The first-run tutorial: the slimes, the points the scene moves the knight, the Old Man and the slime between.
+			PlayScene.BuildTutorial(gm);
+			// The campaign's end: the last Old Man's words (the trap store's Old Man on the final level).
+			PlayScene.Texts(2640, "So... you made it through all of it.", 2650, "The kingdom is safe again, thanks to you.", 2660, "The end!");
 
 			// The safety net: four trigger strips well outside the arena (WizardTeleportArea) catch whatever strays off it.
 			for (int i = 0; i < 4; i++)
@@ -103,16 +100,14 @@ namespace Host
 			HUDIntro hud = Find<HUDIntro>();
 			UnlockManager unlock = Find<UnlockManager>();
 
-			// The HUD: hearts top left, the ability buttons bottom, the pause button top right.
-			for (int i = 0; i < ph.hearts.Length; i++)
-				ph.hearts[i] = Control<dfSprite>("Heart" + (i + 1), hud.topLeft.gameObject);
+			// The HUD: the ability buttons bottom, the pause button top right.
 			SpecialAbilityUI ability = Find<SpecialAbilityUI>();
-			string[] names = { "BlockButton", "BoltButton", "ShotButton", "BombButton", "DashButton", "TeleportButton" };
+			string[] names = { "SpecialBlock", "SpecialBolt", "SpecialShot", "SpecialBomb", "SpecialDash", "SpecialTeleport" };
 			ability.buttons = new dfButton[names.Length];
 			for (int i = 0; i < names.Length; i++)
 			{
 				dfButton b = Control<dfButton>(names[i], hud.ability.gameObject);
-				Bind(b, "Click", pc, "SpecialButton");
+				PlayScene.Bind(b, "Click", pc, "SpecialButton");
 				ability.buttons[i] = b;
 			}
 			ability.buttonBlock = ability.buttons[0];
@@ -129,35 +124,20 @@ namespace Host
 			dfPanel pausePanel = panel.GetComponent<dfPanel>() ?? panel.AddComponent<dfPanel>();
 			pausePanel.IsVisible = false;
 			pause.pauseMenu = pausePanel;
-			Bind(Control<dfButton>("PauseButton", hud.topRight.gameObject), "Click", pause, "PauseGame");
-			Bind(Control<dfButton>("ResumeButton", panel), "Click", pause, "PauseGame");
+			PlayScene.Bind(Control<dfButton>("PauseButton", hud.topRight.gameObject), "Click", pause, "PauseGame");
+			PlayScene.Bind(Control<dfButton>("ResumeButton", panel), "Click", pause, "PauseGame");
 			dfButton quests = Control<dfButton>("PauseQuestsButton", panel);
 			pause.questsBtn = quests;
-			Bind(quests, "Click", unlock, "PauseQuestsTapIn");
-			// The quest board before a run (and over the pause menu) goes away on a tap anywhere.
-			Bind(unlock.skipButton1, "Click", unlock, "SkipQuestPresentationButtonHit");
-
-			Transform trapCam = GameObject.FindGameObjectWithTag("TrapCamPoint").transform;
-			trapCam.position = new Vector3(0f, 1f, 0f);
-			if (trapCam.Find("StorePoint") == null)
-				Child("StorePoint", trapCam.gameObject).transform.localPosition = new Vector3(1.5f, 0.5f, 0f);
-			if (trapCam.Find("PlayerPoint") == null)
-				Child("PlayerPoint", trapCam.gameObject).transform.localPosition = new Vector3(-1.5f, -0.5f, 0f);
-			Texts(2640, "So... you made it through all of it.", 2650, "The kingdom is safe again, thanks to you.", 2660, "The end!");
+			PlayScene.Bind(quests, "Click", unlock, "PauseQuestsTapIn");
 
 			// The tutorial's tweens end its exit, its ability text and the cinema bars.
 			Tutorial tut = Find<Tutorial>();
-			Bind(tut.exitOut, "TweenCompleted", tut, "AfterExitOut");
-			Bind(tut.abilityDescripOut, "TweenCompleted", tut, "AbilityDescTweenDone");
-			Bind(tut.cb.topBarOut, "TweenCompleted", tut.cb, "MoveOutTweensDone");
+			PlayScene.Bind(tut.exitOut, "TweenCompleted", tut, "AfterExitOut");
+			PlayScene.Bind(tut.abilityDescripOut, "TweenCompleted", tut, "AbilityDescTweenDone");
+			PlayScene.Bind(tut.cb.topBarOut, "TweenCompleted", tut.cb, "MoveOutTweensDone");
 
 			// The bus volumes a death saves and a continue restores: none saved before the first death.
 			ph.busVolumes = new float[0];
-
-			// The options' sensitivity slider starts at 100 % (PlayerControl.sensitivityMult = Value / 100).
-			OptionsMenu options = Find<OptionsMenu>();
-			if (options != null && options.sensSlider.Value == 0f)
-				options.sensSlider.Value = 100f;
 
 			// InControl's touch controls: the camera first, the stick second (GameplayManager/PlayerControl show and hide child 1).
 			Transform input = GameObject.FindGameObjectWithTag("InControl").transform;
@@ -172,7 +152,11 @@ namespace Host
 			foreach (Transform t in rest)
 				t.SetParent(input, false);
 		}
+	}
 
+	/// <summary>The Play part's builders (apart from Scenes, whose other parts have helpers of their own).</summary>
+	internal static class PlayScene
+	{
 		/// <summary>Binds a control's (or tween's) event to a handler, as the scene's dfEventBinding does (once, whoever binds it first).</summary>
 		internal static void Bind(Component control, string evt, Component target, string method)
 		{
@@ -185,32 +169,32 @@ namespace Host
 		}
 
 		/// <summary>Makes the object tree a prefab, set up by hand (never in the scene, never wired; Instantiate/PoolBoss copy it).</summary>
-		private static T Asset<T>(T root) where T : Object
+		internal static T Asset<T>(T root) where T : Object
 		{
 			Engine.MarkAsset(root as GameObject ?? ((Component)(Object)root).gameObject);
 			return root;
 		}
 
 		/// <summary>A hit or burst effect: shows for a second and goes back to its pool.</summary>
-		private static Transform Effect(string name)
+		internal static Transform Effect(string name)
 		{
-			GameObject fx = Named(name);
+			GameObject fx = Scenes.Named(name);
 			fx.AddComponent<ParticleSystem>();
 			fx.AddComponent<ItemPickupEffect>();
 			return Asset(fx.transform);
 		}
 
 		/// <summary>A damaging trigger (teleport blast, resurrection blast; the bolt's beam): hurts and pushes every enemy it touches once.</summary>
-		private static Transform Blast(string name, float radius)
+		internal static Transform Blast(string name, float radius)
 		{
-			GameObject go = Named(name);
+			GameObject go = Scenes.Named(name);
 			go.AddComponent<CircleCollider2D>().radius = radius;
 			Hurts(go);
 			go.AddComponent<ItemPickupEffect>();
 			return go.transform;
 		}
 
-		private static void Hurts(GameObject go)
+		internal static void Hurts(GameObject go)
 		{
 			go.GetComponent<Collider2D>().isTrigger = true;
 			PlayerBombTrigger trigger = go.AddComponent<PlayerBombTrigger>();
@@ -219,9 +203,9 @@ namespace Host
 		}
 
 		/// <summary>The Bolt ability: a beam along the art's diagonal (PlayerControl turns it by the aim plus angleFix, 45).</summary>
-		private static Transform Bolt()
+		internal static Transform Bolt()
 		{
-			GameObject go = Named("Bolt");
+			GameObject go = Scenes.Named("Bolt");
 			go.AddComponent<ItemPickupEffect>();
 			GameObject beam = Child("BoltBeam", go);
 			beam.transform.localEulerAngles = new Vector3(0f, 0f, -45f);
@@ -233,9 +217,9 @@ namespace Host
 		}
 
 		/// <summary>The Shot ability's projectile: flies at PlayerControl.shotTarget and hurts the first enemy it meets.</summary>
-		private static Transform Shot()
+		internal static Transform Shot()
 		{
-			GameObject go = Named("PlayerShot");
+			GameObject go = Scenes.Named("PlayerShot");
 			Rigidbody2D body = go.AddComponent<Rigidbody2D>();
 			body.gravityScale = 0f;
 			body.isKinematic = true;
@@ -246,7 +230,7 @@ namespace Host
 			Wiring.Dress(sr);
 			PlayerShotMoveScript move = go.AddComponent<PlayerShotMoveScript>();
 			move.speed = 8f;
-			move.target = Named("ShotTarget").transform;
+			move.target = Scenes.Named("ShotTarget").transform;
 			move.target.SetParent(go.transform, false);
 			move.spawnFX = Effect("ShotFX");
 			PlayerBikeShot shot = go.AddComponent<PlayerBikeShot>();
@@ -258,9 +242,9 @@ namespace Host
 		}
 
 		/// <summary>The Bomb ability: a lit bomb that bursts after its fuse animation (1.5 s) and hurts what the burst touches.</summary>
-		private static Transform Bomb()
+		internal static Transform Bomb()
 		{
-			GameObject go = Named("PlayerBomb");
+			GameObject go = Scenes.Named("PlayerBomb");
 			PlayerBombScript bomb = go.AddComponent<PlayerBombScript>();
 			bomb.bomb = Child("Bomb", go);
 			Wiring.Dress(bomb.bomb.AddComponent<SpriteRenderer>());
@@ -278,9 +262,9 @@ namespace Host
 		}
 
 		/// <summary>A slime with the parts AttackableMod uses: health, a state machine, hit effects, red flash and a body to knock back.</summary>
-		private static GameObject TrainingSlime(string name = "TrainingSlime")
+		internal static GameObject TrainingSlime(string name = "TrainingSlime")
 		{
-			GameObject go = Tagged(name, "Enemy");
+			GameObject go = Scenes.Tagged(name, "Enemy");
 			Rigidbody2D body = go.AddComponent<Rigidbody2D>();
 			body.gravityScale = 0f;
 			body.drag = 5f;
@@ -301,60 +285,11 @@ namespace Host
 			return go;
 		}
 
-		/// <summary>The Old Man's speech bubble: a sprite that follows him, its fade-out tween, the dialog label and the ending's two labels.</summary>
-		private static Transform SpeechBubble()
+		internal static void BuildTutorial(GameplayManager gm)
 		{
-			GameObject go = Named("SpeechBubble");
-			go.AddComponent<dfSprite>().Width = 175f;
-			go.AddComponent<dfFollowObject>();
-			Wiring.Dress(go.AddComponent<dfTweenFloat>());
-			GameObject dialog = Child("Dialog", go);
-			dialog.AddComponent<dfLabel>().Size = new Vector2(311f, 140f);
-			Child("FinalSpeechLabel", dialog).AddComponent<dfLabel>().IsVisible = false;
-			Child("FinalSpeechLabel2", dialog).AddComponent<dfLabel>().IsVisible = false;
-			return go.transform;
-		}
-
-		/// <summary>An Old Man who walks along a path to his TargetMod's target.</summary>
-		private static GameObject OldMan(string name)
-		{
-			GameObject go = Named(name);
-			Rigidbody2D body = go.AddComponent<Rigidbody2D>();
-			body.gravityScale = 0f;
-			body.isKinematic = true;
-			go.AddComponent<CircleCollider2D>().isTrigger = true;
-			Wiring.Dress(go.AddComponent<SpriteRenderer>());
-			go.AddComponent<Animator>();
-			go.AddComponent<TargetMod>();
-			go.AddComponent<AIPathing>();
-			go.AddComponent<PathFindMod>().aiPathing = go.GetComponent<AIPathing>();
-			return go;
-		}
-
-		private static GameObject FinalOldMan(Transform speech)
-		{
-			GameObject go = OldMan("FinalOldManStore");
-			OldManStoreTraps om = go.AddComponent<OldManStoreTraps>();
-			om.finalStore = true;
-			om.endTimer = 2f;
-			om.speechBubble = speech;
-			om.anim = go.GetComponent<Animator>();
-			om.pathFindMod = go.GetComponent<PathFindMod>();
-			om.targetMod = go.GetComponent<TargetMod>();
-			om.spawnFX = Effect("StoreSpawnFX").gameObject;
-			GameObject indicator = Named("StoreIndicator");
-			indicator.AddComponent<dfSprite>();
-			Wiring.Dress(indicator.AddComponent<dfTweenFloat>());
-			indicator.AddComponent<dfFollowObject>();
-			om.indicatorPrefab = Asset(indicator.transform);
-			return go;
-		}
-
-		private static void BuildTutorial(GameplayManager gm, Transform speech)
-		{
-			gm.player = Player.transform;
-			gm.charSR = Player.GetComponent<SpriteRenderer>();
-			gm.swordSR = Weapon.GetComponent<SpriteRenderer>();
+			gm.player = Scenes.Player.transform;
+			gm.charSR = Scenes.Player.GetComponent<SpriteRenderer>();
+			gm.swordSR = Scenes.Weapon.GetComponent<SpriteRenderer>();
 			gm.playerSpawnPos = Point("PlayerSpawnPos", -9f, 0f);
 			gm.playerTargetPos = Point("PlayerTargetPos", -2f, 0f);
 			gm.storeSpawnPos = Point("StoreSpawnPos", 9f, 2f);
@@ -366,16 +301,8 @@ namespace Host
 			if (levelSelect.GetComponent<LevelSelectMenu>() == null)
 				levelSelect.AddComponent<LevelSelectMenu>();
 
-			GameObject intro = OldMan("IntroOldMan");
-			IntroOldManStore ioms = intro.AddComponent<IntroOldManStore>();
-			ioms.speechBubble = speech;
-			ioms.anim = intro.GetComponent<Animator>();
-			ioms.pathFindMod = intro.GetComponent<PathFindMod>();
-			ioms.targetMod = intro.GetComponent<TargetMod>();
-			gm.storeGuy = Asset(intro.transform);
-
 			// The tutorial's slime: jumps in (JumpPrep, then the AnimDone event) and dies at one hit of the sword or the bolt.
-			GameObject slime = Tagged("CinemaSlime", "Enemy");
+			GameObject slime = Scenes.Tagged("CinemaSlime", "Enemy");
 			slime.AddComponent<CircleCollider2D>().radius = 0.4f;
 			Rigidbody2D body = slime.AddComponent<Rigidbody2D>();
 			body.gravityScale = 0f;
@@ -402,7 +329,7 @@ namespace Host
 			// The slimes of the tutorial's last part: plain enemies with a screen-edge pointer.
 			GameObject plain = TrainingSlime("TutorialSlime");
 			plain.AddComponent<UIindicator>();
-			Tutorial tut = GameObject.FindGameObjectWithTag("Tutorial").GetComponent<Tutorial>();
+			global::Tutorial tut = GameObject.FindGameObjectWithTag("Tutorial").GetComponent<global::Tutorial>();
 			tut.defaultSlime = Asset(plain.transform);
 			tut.spawn1 = Point("TutorialSpawn1", -4f, 3f);
 			tut.spawn2 = Point("TutorialSpawn2", 0f, 3.5f);
@@ -413,11 +340,11 @@ namespace Host
 			tut.endSpawn4 = Point("TutorialEndSpawn4", 5f, 2.5f);
 
 			// Its end buttons: change controls, change ability, exit to the main menu.
-			tut.tutorialButtonsRoot = Control<dfSprite>("TutorialButtons", tut.gameObject);
-			tut.controlButton = Control<dfButton>("TutorialControlButton", tut.tutorialButtonsRoot.gameObject);
-			tut.abilityButton = Control<dfButton>("TutorialAbilityButton", tut.tutorialButtonsRoot.gameObject);
-			tut.exitButtonHolder = Control<dfSprite>("TutorialExitHolder", tut.tutorialButtonsRoot.gameObject);
-			tut.exitButton = Control<dfButton>("TutorialExitButton", tut.exitButtonHolder.gameObject);
+			tut.tutorialButtonsRoot = Scenes.Control<dfSprite>("TutorialButtons", tut.gameObject);
+			tut.controlButton = Scenes.Control<dfButton>("TutorialControlButton", tut.tutorialButtonsRoot.gameObject);
+			tut.abilityButton = Scenes.Control<dfButton>("TutorialAbilityButton", tut.tutorialButtonsRoot.gameObject);
+			tut.exitButtonHolder = Scenes.Control<dfSprite>("TutorialExitHolder", tut.tutorialButtonsRoot.gameObject);
+			tut.exitButton = Scenes.Control<dfButton>("TutorialExitButton", tut.exitButtonHolder.gameObject);
 			Bind(tut.controlButton, "Click", tut, "OnControlBtnHit");
 			Bind(tut.abilityButton, "Click", tut, "OnAbilityBtnHit");
 			Bind(tut.exitButton, "Click", tut, "OnExitBtnHit");
@@ -435,17 +362,17 @@ namespace Host
 				3007, "Spin: your sword spins faster.", 3008, "Reach: your sword grows longer.", 3009, "Invulnerable: nothing can hurt you.");
 		}
 
-		private static Transform Point(string name, float x, float y)
+		internal static Transform Point(string name, float x, float y)
 		{
-			GameObject go = Named(name);
+			GameObject go = Scenes.Named(name);
 			go.transform.position = new Vector3(x, y, 0f);
 			return go.transform;
 		}
 
 		/// <summary>English texts the scene's string table holds for these ids (the game's texts are not in the repository).</summary>
-		private static void Texts(params object[] idsAndTexts)
+		internal static void Texts(params object[] idsAndTexts)
 		{
-			DialogContainer dict = Find<DialogContainer>();
+			DialogContainer dict = Scenes.Find<DialogContainer>();
 			if (dict.languages.Length == 0)
 				dict.languages = new[] { new Dictionary<int, string>() };
 			if (dict.languages[0] == null)
@@ -454,9 +381,9 @@ namespace Host
 				dict.languages[0].TryAdd((int)idsAndTexts[i], (string)idsAndTexts[i + 1]);
 		}
 
-		private static GameObject Child(string name, GameObject parent)
+		internal static GameObject Child(string name, GameObject parent)
 		{
-			GameObject go = Named(name);
+			GameObject go = Scenes.Named(name);
 			go.transform.SetParent(parent.transform, false);
 			return go;
 		}

@@ -19,7 +19,7 @@ namespace Game.Tests
 			if (pickAbility != null)
 				pickAbility();
 			Gm.StartGame();
-			Type("seconds 5", "press skipButton1");
+			Type("seconds 5", "press QuestsDismiss");
 			for (int i = 0; i < 900 && !GameplayManager.inGame; i++)
 				Type("frames 1");
 			Assert.True(GameplayManager.inGame);
@@ -102,10 +102,10 @@ namespace Game.Tests
 		{
 			StartRun(() => Scenes.Find<AbilityMenu>().OnBoltHit());
 			HealthMod slime = Slime(2f, 2f);
-			Type("press BoltButton", "seconds 0.5", "press BoltButton", "seconds 0.5");
+			Type("press SpecialBolt", "seconds 0.5", "press SpecialBolt", "seconds 0.5");
 			Assert.Equal(2f, slime.currentHealth);
 			Assert.Contains("Special not available", Log);
-			Type("seconds 3", "press BoltButton", "seconds 0.5");
+			Type("seconds 3", "press SpecialBolt", "seconds 0.5");
 			Assert.Equal(1f, slime.currentHealth);
 		}
 
@@ -133,7 +133,7 @@ namespace Game.Tests
 		public void NoDamageWhileBlocking()
 		{
 			StartRun(() => Scenes.Find<AbilityMenu>().OnBlockHit());
-			Type("press BlockButton");
+			Type("press SpecialBlock");
 			Assert.True(PlayerControl.blockButton);
 			Bumps(1);
 			Assert.Equal(6, Hp.hp);
@@ -220,7 +220,9 @@ namespace Game.Tests
 		public void TheLastOldMansWordsWinTheGame()
 		{
 			StartRun();
-			PoolBoss.SpawnInPool(Scenes.FinalOldManPrefab.transform, new Vector3(6f, 3f, 0f), Quaternion.identity);	// as the final level does
+			// The final level (EnemySpawner sets finalLevel from its level data) sends the trap store's Old Man: his last words.
+			Scenes.Spawner.GetComponent<EnemySpawner>().finalLevel = true;
+			PoolBoss.SpawnInPool(Scenes.Pickups.TrapStore, new Vector3(6f, 3f, 0f), Quaternion.identity);
 			WaitFor("GameWon Cheevo");
 			Assert.Contains("[Social] ReportProgress REPORT_ID_COMPLETIONIST 100%", Log);
 			WaitFor("HUD outro");
