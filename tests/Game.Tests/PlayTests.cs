@@ -146,8 +146,7 @@ namespace Game.Tests
 			Bumps(6);
 			Type("seconds 4");
 			Assert.True(Scenes.Find<StoreScript>().deathIAP.IsVisible);	// the continue offer
-			Scenes.Find<StoreScript>().DeathIAPOut();					// its exit button
-			Type("seconds 3");
+			Type("press ContinueNo", "seconds 3");
 			Assert.Contains("Didn't buy a resurrect so dying!", Log);
 			Assert.True(Gm.playerDead);
 			Assert.True(Scenes.Find<UnlockManager>().resultsRootSprite.IsVisible);
@@ -170,15 +169,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThePadsStartPausesAndTheBackKeyResumes()
+		public void ThePadsStartPausesWithTheQuestsAndTheBackKeyResumes()
 		{
 			StartRun();
 			Type("key JoystickButton7 down", "frames 1", "key JoystickButton7 up", "frames 1");
 			Assert.True(pauseButton.isPaused);
 			Assert.Equal(0f, Time.timeScale);
 			Assert.True(GameObject.Find("PauseMenuPanel").GetComponent<dfPanel>().IsVisible);
+			dfSprite quests = Scenes.Find<UnlockManager>().questStartBackground;
+			Type("frames 30");
+			Assert.True(quests.IsVisible);		// the quest board comes in over the pause menu
 			Type("key Escape down", "frames 1", "key Escape up", "frames 1");
 			Assert.False(pauseButton.isPaused);
+			Assert.False(quests.IsVisible);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
 		}
@@ -195,6 +198,20 @@ namespace Game.Tests
 			Assert.False(stray.gameObject.activeSelf);
 			Assert.Equal(left - 1, spawner.enemyNumbers);
 			Assert.Equal(Vector3.zero, Scenes.Player.transform.position);
+		}
+
+		[Fact]
+		public void AContinueBringsAKnightWhoDiedOffTheArenaBackOntoIt()
+		{
+			PlayerPrefs.SetInt("dk_coins", 5000);
+			StartRun();
+			Scenes.Player.transform.position = new Vector3(9f, 0f, 0f);	// past the arena's right edge (5.5)
+			Bumps(6);
+			Type("seconds 4", "press ContinueBuy");
+			WaitFor("Ressurection done");
+			Assert.Equal(2000, PlayerPrefs.GetInt("dk_coins"));
+			Assert.Equal(5f, Scenes.Player.transform.position.x, 2);
+			Assert.Equal(6, Hp.hp);
 		}
 
 		[Fact]
