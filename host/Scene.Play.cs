@@ -107,7 +107,7 @@ namespace Host
 			for (int i = 0; i < names.Length; i++)
 			{
 				dfButton b = Control<dfButton>(names[i], hud.ability.gameObject);
-				PlayScene.Bind(b, "Click", pc, "SpecialButton");
+				Bind(b, "Click", pc, "SpecialButton");
 				ability.buttons[i] = b;
 			}
 			ability.buttonBlock = ability.buttons[0];
@@ -124,17 +124,17 @@ namespace Host
 			dfPanel pausePanel = panel.GetComponent<dfPanel>() ?? panel.AddComponent<dfPanel>();
 			pausePanel.IsVisible = false;
 			pause.pauseMenu = pausePanel;
-			PlayScene.Bind(Control<dfButton>("PauseButton", hud.topRight.gameObject), "Click", pause, "PauseGame");
-			PlayScene.Bind(Control<dfButton>("ResumeButton", panel), "Click", pause, "PauseGame");
+			Bind(Control<dfButton>("PauseButton", hud.topRight.gameObject), "Click", pause, "PauseGame");
+			Bind(Control<dfButton>("ResumeButton", panel), "Click", pause, "PauseGame");
 			dfButton quests = Control<dfButton>("PauseQuestsButton", panel);
 			pause.questsBtn = quests;
-			PlayScene.Bind(quests, "Click", unlock, "PauseQuestsTapIn");
+			Bind(quests, "Click", unlock, "PauseQuestsTapIn");
 
 			// The tutorial's tweens end its exit, its ability text and the cinema bars.
 			Tutorial tut = Find<Tutorial>();
-			PlayScene.Bind(tut.exitOut, "TweenCompleted", tut, "AfterExitOut");
-			PlayScene.Bind(tut.abilityDescripOut, "TweenCompleted", tut, "AbilityDescTweenDone");
-			PlayScene.Bind(tut.cb.topBarOut, "TweenCompleted", tut.cb, "MoveOutTweensDone");
+			Bind(tut.exitOut, "TweenCompleted", tut, "AfterExitOut");
+			Bind(tut.abilityDescripOut, "TweenCompleted", tut, "AbilityDescTweenDone");
+			Bind(tut.cb.topBarOut, "TweenCompleted", tut.cb, "MoveOutTweensDone");
 
 			// The bus volumes a death saves and a continue restores: none saved before the first death.
 			ph.busVolumes = new float[0];
@@ -157,17 +157,6 @@ namespace Host
 	/// <summary>The Play part's builders (apart from Scenes, whose other parts have helpers of their own).</summary>
 	internal static class PlayScene
 	{
-		/// <summary>Binds a control's (or tween's) event to a handler, as the scene's dfEventBinding does (once, whoever binds it first).</summary>
-		internal static void Bind(Component control, string evt, Component target, string method)
-		{
-			foreach (dfEventBinding b in control.GetComponents<dfEventBinding>())
-				if (b.DataTarget != null && b.DataTarget.Component == target && b.DataTarget.MemberName == method)
-					return;
-			dfEventBinding binding = control.gameObject.AddComponent<dfEventBinding>();
-			binding.DataSource = new dfComponentMemberInfo { Component = control, MemberName = evt };
-			binding.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
-		}
-
 		/// <summary>Makes the object tree a prefab, set up by hand (never in the scene, never wired; Instantiate/PoolBoss copy it).</summary>
 		internal static T Asset<T>(T root) where T : Object
 		{
@@ -345,9 +334,9 @@ namespace Host
 			tut.abilityButton = Scenes.Control<dfButton>("TutorialAbilityButton", tut.tutorialButtonsRoot.gameObject);
 			tut.exitButtonHolder = Scenes.Control<dfSprite>("TutorialExitHolder", tut.tutorialButtonsRoot.gameObject);
 			tut.exitButton = Scenes.Control<dfButton>("TutorialExitButton", tut.exitButtonHolder.gameObject);
-			Bind(tut.controlButton, "Click", tut, "OnControlBtnHit");
-			Bind(tut.abilityButton, "Click", tut, "OnAbilityBtnHit");
-			Bind(tut.exitButton, "Click", tut, "OnExitBtnHit");
+			Scenes.Bind(tut.controlButton, "Click", tut, "OnControlBtnHit");
+			Scenes.Bind(tut.abilityButton, "Click", tut, "OnAbilityBtnHit");
+			Scenes.Bind(tut.exitButton, "Click", tut, "OnExitBtnHit");
 
 			Texts(2340, "Welcome, young knight! Monsters are everywhere.", 2355, "Look out, a slime!", 2360, "Your sword spins around you. Walk into it!",
 				2371, "Nicely done!", 2372, "Here comes another one.", 2373, "Oops! Your sword slipped away.", 2374, "Use your special ability!",

@@ -41,6 +41,7 @@ namespace Host
 			StoresScene.Ads();
 			StoresScene.Restore();
 			StoresScene.StoreLevels();
+			StoresScene.BackKey();
 			foreach (GameObject reward in Find<UnlockManager>().rewardGameObjects)
 				Engine.MarkAsset(reward);
 			Engine.MarkAsset(Find<StoreScript>().healPotion.gameObject);
@@ -154,8 +155,20 @@ namespace Host
 				"6300", "Double your coins!", "6310", "Watch a video to double the coins of this run",
 				"7800", "Heart", "7810", "Heals two hearts",
 			};
+			// The Old Man's lines on his first tour (IntroOldManStore types them out, then lets the tutorial go on).
+			string[] oldMan =
+			{
+				"2340", "Ho there, young knight!", "2355", "Look out, a slime!", "2360", "Your sword spins around you: steer it into the slime!",
+				"2370", "Move with the controls.", "2380", "Good luck out there!", "2371", "Well done!", "2372", "Foes drop coins and potions.",
+				"2373", "Bring your coins to me: I sell potions, weapons and skills.", "2374", "I come by between the waves. Walk into me!",
+				"2375", "Tap a potion's slot to drink it.", "2376", "Your skill is on the button.", "2377", "Use it when you are in trouble!",
+				"2378", "Here, take this potion.", "2379", "Pick it up!", "2381", "Now go and clear the forest!", "2385", "Keep your sword sharp!",
+				"2391", "Careful! A bomb blows up all around it.", "2392", "Walk over an item to pick it up.", "2393", "Walk into me to open my shop!",
+			};
 			for (int i = 0; i < texts.Length; i += 2)
 				en.TryAdd(int.Parse(texts[i]), texts[i + 1]);
+			for (int i = 0; i < oldMan.Length; i += 2)
+				en.TryAdd(int.Parse(oldMan[i]), oldMan[i + 1]);
 		}
 
 		/// <summary>
@@ -313,7 +326,11 @@ namespace Host
 			Done(g.thanksIn, g, "BuySuccessTweenInDone");
 			Done(g.thanksOut, g, "BuySuccessTweenOutDone");
 			LogoRotateTweens menu = Scenes.MMRoot.GetComponent<LogoRotateTweens>();
+			menu.usePremiumIndicators = true;	// the main menu shows "get premium" (or "premium owned") beside its buttons
 			Button(menu.btnStore, "GoldStoreButton", null, menu, "StoreButton");
+			GameObject mainButtons = GameHost.FindAny("MainMenuButtons");	// the menu's buttons, off during a run
+			if (mainButtons != null)
+				menu.btnStore.transform.SetParent(mainButtons.transform, false);
 			Button(menu.premiumGetSprite, "PremiumButton", null, g, "PremiumUpsell");
 		}
 
@@ -364,29 +381,43 @@ namespace Host
 			}
 		}
 
+		/// <summary>The exits the Android back key clicks while a store panel is up (AndroidBackButtonHandler, by menu state).</summary>
+		internal static void BackKey()
+		{
+			AndroidBackButtonHandler back = (AndroidBackButtonHandler)Wiring.Existing(typeof(AndroidBackButtonHandler));
+			if (back == null)
+				return;
+			StoreScript s = Scenes.Find<StoreScript>();
+			GoldStoreScript g = Scenes.Find<GoldStoreScript>();
+			back.itemStoreExit = Named<dfButton>("ShopExit");
+			back.itemStoreNotEnoughExit = s.ButtonReturn;
+			back.deathIAPExit = s.IAPExitButton;
+			back.notEnoughCoinsExit = back.deathNotEnoughExit = Named<dfButton>("ContinueNotEnoughBack");
+			back.goldStoreExit = Named<dfButton>("GoldStoreExit");
+			back.goldStoreConfirmExit = g.ButtonReturn2;
+			back.premiumUpsellExit = Named<dfButton>("PremiumUpsellClose");
+			back.coinDoubleExit = Scenes.Find<CoinDoublerScript>().exitBtn;
+			back.endAdExit = Named<dfButton>("AdResultOk");
+		}
+
+		private static T Named<T>(string name) where T : Component
+		{
+			return GameHost.FindAny(name).GetComponent<T>();
+		}
+
 		/// <summary>Names the control's object, puts it under its panel (so it is pressable only while the panel shows), and binds its Click.</summary>
 		private static void Button(dfControl control, string name, dfControl panel, Component target, string method)
 		{
 			control.gameObject.name = name;
 			if (panel != null)
 				control.transform.SetParent(panel.transform, false);
-			foreach (dfEventBinding b in control.GetComponents<dfEventBinding>())
-				if (b.DataTarget != null && b.DataTarget.Component == target && b.DataTarget.MemberName == method)
-					return;
-			Bind(control, "Click", target, method);
+			Scenes.Bind(control, "Click", target, method);
 		}
 
 		/// <summary>The tween's end calls the handler the scripts wait for (e.g. storeOut -> StoreOutTweenDone).</summary>
 		private static void Done(dfTweenPlayableBase tween, Component target, string method)
 		{
-			Bind(tween, "TweenCompleted", target, method);
-		}
-
-		private static void Bind(Component source, string ev, Component target, string method)
-		{
-			dfEventBinding b = source.gameObject.AddComponent<dfEventBinding>();
-			b.DataSource = new dfComponentMemberInfo { Component = source, MemberName = ev };
-			b.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
+			Scenes.Bind(tween, "TweenCompleted", target, method);
 		}
 	}
 }
