@@ -9,15 +9,16 @@ namespace Host
 	public static partial class Scenes
 	{
 		// The 19 unlock quests, by questID (the index of rewardStorageKeys): what the listener counts for each id, the
-		// skip price level, and the reward kind (StoreScript: 1 weapon, 2 item, 3 ability; 0 a mode).
+		// skip price level, and the reward kind (StoreScript: 1 weapon, 2 item, 3 ability; 0 a mode). Endless mode is quest 5's
+		// reward: bought with coins at its skip price (UnlockManager.BuyModeUnlock), as skipping the quest would.
 		static readonly (string text, questType type, int level, int category, string reward)[] metaQuests =
 		{
 			("Reach level 3 of the campaign", questType.level, 0, 3, "Bolt"),
-			("Buy an item from the old man", questType.item, 0, 0, "Endless mode"),
+			("Buy an item from the old man", questType.item, 0, 3, "Block"),
 			("Slay 20 slimes", questType.kill, 0, 3, "Shot"),
 			("Score 10000 points", questType.score, 1, 3, "Bomb"),
 			("Drink a health potion", questType.item, 1, 3, "Dash"),
-			("Reach level 5 in endless mode", questType.level, 1, 3, "Block"),
+			("Reach level 5 in endless mode", questType.level, 1, 0, "Endless mode"),
 			("Slay 5 chargers", questType.kill, 1, 0, "Advanced mode"),
 			("Break 5 objects", questType.score, 2, 1, "Axe"),
 			("Defeat the Slime King", questType.kill, 2, 1, "Hammer"),
@@ -29,7 +30,7 @@ namespace Host
 			("Drink a mayhem potion", questType.item, 3, 2, "Reach potion"),
 			("Reach level 10 in endless mode", questType.level, 3, 2, "Spin potion"),
 			("Be saved by a resurrection potion", questType.item, 3, 2, "Invulnerability potion"),
-			("Reach a red combo in endless mode", questType.score, 3, 2, "Health potion"),
+			("Reach a red combo in endless mode", questType.score, 3, 2, "Resurrection potion"),
 			("Defeat the Lich", questType.kill, 3, 3, "Teleport"),
 		};
 
@@ -135,13 +136,16 @@ namespace Host
 			ScoreCalculator score = Scripts.GetComponent<ScoreCalculator>();
 			score.monsterKillScore = 100;
 			score.bossKillScore = 1000;
-			score.breakScore = 100;
-			score.trapKillScore = 250;
-			score.itemUsedScore = 200;
-			score.heartGainScore = 200;
 			score.resScore = 500;
-			score.trophyScore = 100;
 			score.comboTime = 2f;
+			if (score.trophyScore == 0)	// the pickups' points, where their part has not set them
+			{
+				score.breakScore = 50;
+				score.trapKillScore = 250;
+				score.itemUsedScore = 100;
+				score.trophyScore = 500;
+				score.heartGainScore = 1000;
+			}
 			// One score line per tally (8 in CalculateFinal), campaign and endless.
 			score.scoreHolders = MetaControls<dfSprite>("ScoreLine", Scripts, 8);
 			score.endlessHolders = MetaControls<dfSprite>("EndlessLine", Scripts, 8);
@@ -274,7 +278,13 @@ namespace Host
 			// and resets the campaign to its first level (one plain wave, where the scene has no levels yet).
 			EnemySpawner spawner = Spawner.GetComponent<EnemySpawner>();
 			if (spawner.levelObjs.Count == 0)
-				spawner.levelObjs.Add(ScriptableObject.CreateInstance<SpawnLevel>());
+			{
+				SpawnLevel empty = ScriptableObject.CreateInstance<SpawnLevel>();
+				foreach (System.Reflection.FieldInfo f in typeof(SpawnLevel).GetFields())
+					if (f.FieldType.IsGenericType)	// serialized lists are never null
+						f.SetValue(empty, System.Activator.CreateInstance(f.FieldType));
+				spawner.levelObjs.Add(empty);
+			}
 		}
 
 		static void FinishOptions()
@@ -319,6 +329,25 @@ namespace Host
 			back.questSkipExit = Find<UnlockManager>().exitButton;
 			back.questsPresentExit = Find<UnlockManager>().skipButton1;
 			back.scoreEndExit = Scripts.GetComponent<ScoreCalculator>().backBtn;
+			back.pauseQuestsExit = Find<UnlockManager>().questsExitActualBtn;
+			MetaBind(back.pauseQuestsExit, "Click", Find<UnlockManager>(), "PauseQuestsTapOut", "PauseQuestsExit");
+			back.noAdAvailableExit = Control<dfButton>("NoVideoOk", Find<UnlockManager>().noAdHolderSprite.gameObject);
+			MetaBind(back.noAdAvailableExit, "Click", Find<UnlockManager>(), "DismissNoAdLoaded", null);
+			// and the other parts' exit buttons, where the scene has them.
+			back.modeUnlockExit = Find<UnlockManager>().modeExitBtn;
+			back.abilityUnlockExit = Find<AbilityMenu>().unlockExitBtn;
+			back.teleUnlockExit = Find<AbilityMenu>().unlockTeleExitBtn;
+			back.itemStoreNotEnoughExit = Find<StoreScript>().ButtonReturn;
+			back.deathIAPExit = Find<StoreScript>().IAPExitButton;
+			back.coinDoubleExit = Find<CoinDoublerScript>().exitBtn;
+			string[] named = { "itemStoreExit", "ShopExit", "goldStoreExit", "GoldStoreExit", "deathNotEnoughExit", "ContinueNotEnoughBack",
+				"premiumUpsellExit", "PremiumUpsellClose", "endAdExit", "AdResultOk", "pauseButton", "PauseButton", "pauseExit", "ResumeButton" };
+			for (int i = 0; i < named.Length; i += 2)
+			{
+				GameObject exit = GameHost.FindAny(named[i + 1]);
+				if (exit != null && exit.GetComponent<dfButton>() != null)
+					typeof(AndroidBackButtonHandler).GetField(named[i]).SetValue(back, exit.GetComponent<dfButton>());
+			}
 			foreach (System.Reflection.FieldInfo f in typeof(AndroidBackButtonHandler).GetFields())
 			{
 				if (f.FieldType != typeof(dfButton))
@@ -347,17 +376,7 @@ namespace Host
 		static void FinishQuests()
 		{
 			UnlockManager unlock = Find<UnlockManager>();
-			// The unlock art of abilities: the store's ability entries (rewardGameObjects[18] is the premium Teleport).
-			StoreScript store = Find<StoreScript>();
-			if (store != null && store.abilityList != null)
-				foreach (GameObject ability in store.abilityList)
-				{
-					SpecialAbilityData data = ability != null ? ability.GetComponent<SpecialAbilityData>() : null;
-					int at = data != null ? System.Array.IndexOf(unlock.rewardStorageKeys, data.unlockKey) : -1;
-					if (at >= 0)
-						unlock.rewardGameObjects[at] = ability;
-				}
-			MetaBind(unlock.skipButton1, "Click", unlock, "SkipQuestPresentationButtonHit", "QuestsDismiss");
+			MetaBind(unlock.skipButton1, "Click", unlock, "SkipQuestPresentationButtonHit", null);
 			MetaBind(unlock.button1, "Click", unlock, "SkipQuest1", "QuestSkip1");
 			MetaBind(unlock.button2, "Click", unlock, "SkipQuest2", "QuestSkip2");
 			MetaBind(unlock.button3, "Click", unlock, "SkipQuest3", "QuestSkip3");
@@ -379,19 +398,12 @@ namespace Host
 			MetaBind(unlock.skipPanelOut, "TweenCompleted", unlock, "SkipPanelExitDone", null);
 		}
 
-		/// <summary>Binds a control's (or tween's) event to a handler, as the scene's dfEventBinding does (once); renames the
-		/// object to the name a player presses.</summary>
+		/// <summary>Binds as the scene does (Bind), and names the object as a player presses it.</summary>
 		static void MetaBind(Component source, string evt, Component target, string method, string name)
 		{
 			if (name != null)
 				source.gameObject.name = name;
-			foreach (dfEventBinding bound in source.GetComponents<dfEventBinding>())
-				if (bound.DataTarget != null && bound.DataTarget.Component == target && bound.DataTarget.MemberName == method)
-					return;
-			dfEventBinding b = source.gameObject.AddComponent<dfEventBinding>();
-			b.DataSource = new dfComponentMemberInfo { Component = source, MemberName = evt };
-			b.DataTarget = new dfComponentMemberInfo { Component = target, MemberName = method };
-			b.Bind();
+			Bind(source, evt, target, method);
 		}
 
 		/// <summary>A control's gamepad neighbours (pressed with Click).</summary>
