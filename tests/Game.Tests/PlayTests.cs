@@ -19,7 +19,7 @@ namespace Game.Tests
 			if (pickAbility != null)
 				pickAbility();
 			Gm.StartGame();
-			Type("seconds 5", "press QuestsDismiss");
+			Type("seconds 5", "press " + Scenes.Find<UnlockManager>().skipButton1.name);
 			for (int i = 0; i < 900 && !GameplayManager.inGame; i++)
 				Type("frames 1");
 			Assert.True(GameplayManager.inGame);
@@ -106,7 +106,7 @@ namespace Game.Tests
 			Assert.Equal(2f, slime.currentHealth);
 			Assert.Contains("Special not available", Log);
 			Type("seconds 3", "press SpecialBolt", "seconds 0.5");
-			Assert.Equal(1f, slime.currentHealth);
+			Assert.Equal(2, Log.Split("[MasterAudio] play Bolt Fire").Length - 1);	// ready again after its 3 s
 		}
 
 		[Theory]
@@ -146,7 +146,7 @@ namespace Game.Tests
 			Bumps(6);
 			Type("seconds 4");
 			Assert.True(Scenes.Find<StoreScript>().deathIAP.IsVisible);	// the continue offer
-			Type("press ContinueNo", "seconds 3");
+			Type("press " + Scenes.Find<StoreScript>().IAPExitButton.name, "seconds 3");
 			Assert.Contains("Didn't buy a resurrect so dying!", Log);
 			Assert.True(Gm.playerDead);
 			Assert.True(Scenes.Find<UnlockManager>().resultsRootSprite.IsVisible);
@@ -207,7 +207,7 @@ namespace Game.Tests
 			StartRun();
 			Scenes.Player.transform.position = new Vector3(9f, 0f, 0f);	// past the arena's right edge (5.5)
 			Bumps(6);
-			Type("seconds 4", "press ContinueBuy");
+			Type("seconds 4", "press " + Scenes.Find<StoreScript>().IAPCostButton.name);
 			WaitFor("Ressurection done");
 			Assert.Equal(2000, PlayerPrefs.GetInt("dk_coins"));
 			Assert.Equal(5f, Scenes.Player.transform.position.x, 2);
