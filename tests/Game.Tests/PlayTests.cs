@@ -140,7 +140,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DeclinedContinueEndsTheRunAndBringsInTheResults()
+		public void DeclinedContinueEndsTheRunWithTheResultsAndTheScore()
 		{
 			StartRun();
 			Bumps(6);
@@ -151,6 +151,8 @@ namespace Game.Tests
 			Assert.True(Gm.playerDead);
 			Assert.True(Scenes.Find<UnlockManager>().resultsRootSprite.IsVisible);
 			Assert.Contains("[MasterAudio] start playlist Score Playlist", Log);
+			WaitFor("Campaign scoring");							// then the score screen (ScoreCalculator.CalcScores)
+			Assert.Equal(1, GameStorage.GetValue("TimesPlayed", 0));
 		}
 
 		[Fact]
