@@ -19,7 +19,7 @@ namespace Game.Tests
 			if (pickAbility != null)
 				pickAbility();
 			Gm.StartGame();
-			Type("seconds 5", "press skipButton1");
+			Type("seconds 5", "press " + Scenes.Find<UnlockManager>().skipButton1.name);
 			for (int i = 0; i < 900 && !GameplayManager.inGame; i++)
 				Type("frames 1");
 			Assert.True(GameplayManager.inGame);
@@ -102,11 +102,11 @@ namespace Game.Tests
 		{
 			StartRun(() => Scenes.Find<AbilityMenu>().OnBoltHit());
 			HealthMod slime = Slime(2f, 2f);
-			Type("press BoltButton", "seconds 0.5", "press BoltButton", "seconds 0.5");
+			Type("press SpecialBolt", "seconds 0.5", "press SpecialBolt", "seconds 0.5");
 			Assert.Equal(2f, slime.currentHealth);
 			Assert.Contains("Special not available", Log);
-			Type("seconds 3", "press BoltButton", "seconds 0.5");
-			Assert.Equal(1f, slime.currentHealth);
+			Type("seconds 3", "press SpecialBolt", "seconds 0.5");
+			Assert.Equal(2, Log.Split("[MasterAudio] play Bolt Fire").Length - 1);	// ready again after its 3 s
 		}
 
 		[Theory]
@@ -133,25 +133,26 @@ namespace Game.Tests
 		public void NoDamageWhileBlocking()
 		{
 			StartRun(() => Scenes.Find<AbilityMenu>().OnBlockHit());
-			Type("press BlockButton");
+			Type("press SpecialBlock");
 			Assert.True(PlayerControl.blockButton);
 			Bumps(1);
 			Assert.Equal(6, Hp.hp);
 		}
 
 		[Fact]
-		public void DeclinedContinueEndsTheRunAndBringsInTheResults()
+		public void DeclinedContinueEndsTheRunWithTheResultsAndTheScore()
 		{
 			StartRun();
 			Bumps(6);
 			Type("seconds 4");
 			Assert.True(Scenes.Find<StoreScript>().deathIAP.IsVisible);	// the continue offer
-			Scenes.Find<StoreScript>().DeathIAPOut();					// its exit button
-			Type("seconds 3");
+			Type("press " + Scenes.Find<StoreScript>().IAPExitButton.name, "seconds 3");
 			Assert.Contains("Didn't buy a resurrect so dying!", Log);
 			Assert.True(Gm.playerDead);
 			Assert.True(Scenes.Find<UnlockManager>().resultsRootSprite.IsVisible);
 			Assert.Contains("[MasterAudio] start playlist Score Playlist", Log);
+			WaitFor("Campaign scoring");							// then the score screen (ScoreCalculator.CalcScores)
+			Assert.Equal(1, GameStorage.GetValue("TimesPlayed", 0));
 		}
 
 		[Fact]
@@ -170,15 +171,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThePadsStartPausesAndTheBackKeyResumes()
+		public void ThePadsStartPausesWithTheQuestsAndTheBackKeyResumes()
 		{
 			StartRun();
 			Type("key JoystickButton7 down", "frames 1", "key JoystickButton7 up", "frames 1");
 			Assert.True(pauseButton.isPaused);
 			Assert.Equal(0f, Time.timeScale);
 			Assert.True(GameObject.Find("PauseMenuPanel").GetComponent<dfPanel>().IsVisible);
+			dfSprite quests = Scenes.Find<UnlockManager>().questStartBackground;
+			Type("frames 30");
+			Assert.True(quests.IsVisible);		// the quest board comes in over the pause menu
 			Type("key Escape down", "frames 1", "key Escape up", "frames 1");
 			Assert.False(pauseButton.isPaused);
+			Assert.False(quests.IsVisible);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
 		}
@@ -195,6 +200,20 @@ namespace Game.Tests
 			Assert.False(stray.gameObject.activeSelf);
 			Assert.Equal(left - 1, spawner.enemyNumbers);
 			Assert.Equal(Vector3.zero, Scenes.Player.transform.position);
+		}
+
+		[Fact]
+		public void AContinueBringsAKnightWhoDiedOffTheArenaBackOntoIt()
+		{
+			PlayerPrefs.SetInt("dk_coins", 5000);
+			StartRun();
+			Scenes.Player.transform.position = new Vector3(9f, 0f, 0f);	// past the arena's right edge (5.5)
+			Bumps(6);
+			Type("seconds 4", "press " + Scenes.Find<StoreScript>().IAPCostButton.name);
+			WaitFor("Ressurection done");
+			Assert.Equal(2000, PlayerPrefs.GetInt("dk_coins"));
+			Assert.Equal(5f, Scenes.Player.transform.position.x, 2);
+			Assert.Equal(6, Hp.hp);
 		}
 
 		[Fact]
@@ -220,7 +239,9 @@ namespace Game.Tests
 		public void TheLastOldMansWordsWinTheGame()
 		{
 			StartRun();
-			PoolBoss.SpawnInPool(Scenes.FinalOldManPrefab.transform, new Vector3(6f, 3f, 0f), Quaternion.identity);	// as the final level does
+			// The final level (EnemySpawner sets finalLevel from its level data) sends the trap store's Old Man: his last words.
+			Scenes.Spawner.GetComponent<EnemySpawner>().finalLevel = true;
+			PoolBoss.SpawnInPool(Scenes.Pickups.TrapStore, new Vector3(6f, 3f, 0f), Quaternion.identity);
 			WaitFor("GameWon Cheevo");
 			Assert.Contains("[Social] ReportProgress REPORT_ID_COMPLETIONIST 100%", Log);
 			WaitFor("HUD outro");
