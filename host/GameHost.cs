@@ -88,9 +88,15 @@ namespace Host
 		/// <summary>The app closes: Unity's last message to every active script.</summary>
 		private static void Quit()
 		{
+			SendToAll("OnApplicationQuit", null);
+		}
+
+		/// <summary>Unity's message to every active script (the app closes, loses or regains the focus).</summary>
+		private static void SendToAll(string message, object value)
+		{
 			foreach (GameObject go in Engine.SceneObjects())
 				if (go.activeInHierarchy)
-					go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+					go.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		/// <summary>One typed command; false on quit.</summary>
@@ -142,11 +148,14 @@ namespace Host
 					case "select":
 						Select(string.Join(" ", a.Skip(1).Take(a.Length - 2)), int.Parse(a[a.Length - 1]));
 						break;
+					case "focus":
+						SendToAll("OnApplicationFocus", a.Length < 2 || a[1] != "out");
+						break;
 					case "quit":
 						Quit();
 						return false;
 					default:
-						output.WriteLine("Unknown command: " + cmd + " (frames N, seconds S, press NAME, select NAME INDEX, slide NAME V, key K down|up, axis NAME V, tilt X Y, touch X Y [up], joystick NAME|none, prefs, show NAME, quit)");
+						output.WriteLine("Unknown command: " + cmd + " (frames N, seconds S, press NAME, select NAME INDEX, slide NAME V, key K down|up, axis NAME V, tilt X Y, touch X Y [up], joystick NAME|none, focus in|out, prefs, show NAME, quit)");
 						break;
 				}
 			}

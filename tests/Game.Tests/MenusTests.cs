@@ -87,7 +87,8 @@ namespace Game.Tests
 		public void J05_QuitReportsThePlaysOfTheSession()
 		{
 			AtMainMenu();
-			Type("press FastPlayButton", "seconds 3", "quit");
+			Type("press FastPlayButton", "seconds 3", "focus out", "focus in", "quit");
+			Assert.Contains("[Firebase] event app_open", Log);
 			Assert.Contains("[Firebase] event times_played_session (timesPlayed=1)", Log);
 			Assert.Contains("[Firebase] event AppOpened", Log);
 		}
