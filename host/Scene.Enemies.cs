@@ -70,7 +70,6 @@ namespace Host
 			Scripts.GetComponent<ProjBoss>().maxProjectiles = 6;
 
 			pointer = BuildPointer().transform;
-			Transform chest = BuildBossChest().transform;
 			Transform projectile = BuildProjectile("EnemyShot").transform;
 			Slime = BuildSlime();
 			SubSlime = BuildSubSlime();
@@ -82,20 +81,20 @@ namespace Host
 			Gargoyle = BuildGargoyle();
 			Wizard = BuildWizard(projectile);
 			Transform breakerVol = Asset(BreakerVolume()).transform;
-			BossKnight = BuildBossKnight(chest, breakerVol);
-			BossLich = BuildBossLich(chest, BuildFireball().transform, projectile, breakerVol);
-			BossSlime = BuildBossSlime(chest);
+			BossKnight = BuildBossKnight(breakerVol);
+			BossLich = BuildBossLich(BuildFireball().transform, projectile, breakerVol);
+			BossSlime = BuildBossSlime();
 
 			Campaign = BuildCampaign();
 			spawner.levelObjs = Campaign;
 			BuildEndless(Spawner.GetComponent<EndlessSpawner>());
 		}
 
-		/// <summary>The enemies' texts (the game's string table is not in the repo): the world banner, the bosses' intros and
+		/// <summary>The enemies' texts (the game's string table is not in the repo): the world banner's welcome, the bosses' intros and
 		/// each enemy's name, which the death screen shows for the one that killed the player (NameHolder.nameKey).</summary>
 		static readonly Dictionary<int, string> enemyTexts = new Dictionary<int, string>
 		{
-			{ 7500, "Welcome to" }, { 2821, "the Forest" }, { 2831, "the Town" }, { 2841, "the Dungeon" }, { 2851, "the Throne Room" },
+			{ 7500, "Welcome to" },
 			{ 2330, "A boss approaches!" }, { 2630, "The final battle begins!" },
 			{ 2901, "Slime" }, { 2902, "Charger" }, { 2903, "Gargoyle" }, { 2904, "Ghost" }, { 2905, "Knight" }, { 2906, "Ranged Knight" },
 			{ 2907, "Wizard" }, { 2908, "Boss Slime" }, { 2909, "Boss Knight" }, { 2910, "Boss Lich" }, { 2911, "Ranged Ghost" }
@@ -103,17 +102,15 @@ namespace Host
 
 		static partial void FinishEnemies()
 		{
-			if (StoreGuy != null)
-			{
-				Campaign.Insert(TownStart - 1, StoreLevel("Forest Store", StoreGuy, true));
-				Campaign.Insert(TownStart + 2, StoreLevel("Town Store", StoreGuy, false));
-				Campaign.Insert(DungeonStart + 4, StoreLevel("Dungeon Store", StoreGuy, false));
-				TownStart += 1;
-				DungeonStart += 2;
-				ThroneStart += 3;
-			}
-			if (FinalStoreGuy != null)
-				Campaign.Add(StoreLevel("Final Store", FinalStoreGuy, false));
+			// The old man of the trap store (the first trap room's tour) and of the final store (the ending): Pickups' trap store.
+			foreach (SpawnLevel level in Campaign)
+				if (level.trapsStore || level == finalStore)
+					level.enemyList[0] = Pickups.TrapStore != null ? Pickups.TrapStore.gameObject : null;
+			// The chest a dying boss leaves: Pickups' chest (breakable, with its loot), else a plain breakable one.
+			Transform chest = Pickups.Chest != null ? Pickups.Chest : BuildBossChest().transform;
+			BossSlime.GetComponentInChildren<BossSlimeAI>().chestPrefab = chest;
+			BossKnight.GetComponent<BossKnightDieState>().chestPrefab = chest;
+			BossLich.GetComponent<BossLichDieState>().chestPrefab = chest;
 			// Where the level select starts each world in the campaign.
 			LevelSelectMenu select = Find<LevelSelectMenu>();
 			select.forestNum = ForestStart;
@@ -122,14 +119,7 @@ namespace Host
 			select.throneNum = ThroneStart;
 			// Set only by a dying boss (its chest gates the next world): the scene leaves it empty.
 			Spawner.GetComponent<EnemySpawner>().bossChest = null;
-			EndlessSpawner endless = Spawner.GetComponent<EndlessSpawner>();
-			endless.EndlessData.storeNPC = StoreGuy;
-			if (StoreGuy == null)
-			{
-				GameObject standIn = Named("StoreGuy");
-				standIn.AddComponent<TargetMod>();
-				endless.EndlessData.storeNPC = Seal(standIn);
-			}
+			// The endless store rounds' old man: the shops' Old Man (their Finish sets him where this has not).
 			DialogContainer dict = Find<DialogContainer>();
 			if (dict.languages.Length == 0)
 				dict.languages = new[] { new Dictionary<int, string>() };
@@ -156,25 +146,33 @@ namespace Host
 			ForestStart = levels.Count;
 			levels.Add(Wave("Forest 1", 8, 50, Group(Slime, 3, 1f, 2f)));
 			levels.Add(Wave("Forest 2", 15, 60, Group(Slime, 4, 1f, 2f), Group(Charger, 2, 4f, 5f)));
+			levels.Add(StoreLevel("Forest Store", true));
 			levels.Add(Boss("Forest Boss", BossSlime, 2));
 			TownStart = levels.Count;
 			levels.Add(Wave("Town 1", 15, 60, Group(Knight, 3, 1f, 3f)));
 			levels.Add(Wave("Town 2", 20, 70, Group(Knight, 3, 1f, 3f), Group(RangedKnight, 2, 3f, 5f), Group(Charger, 1, 6f, 6f)));
+			SpawnLevel traps = StoreLevel("Town Trap Store", false);
+			traps.trapsStore = true;
+			levels.Add(traps);
 			levels.Add(Boss("Town Boss", BossKnight, 3));
 			DungeonStart = levels.Count;
 			levels.Add(Wave("Dungeon 1", 15, 60, Group(Ghost, 2, 1f, 4f, true), Group(Gargoyle, 2, 2f, 4f)));
 			levels.Add(Wave("Dungeon 2", 20, 70, Group(Gargoyle, 3, 1f, 3f), Group(Wizard, 2, 3f, 5f), Group(Ghost, 2, 5f, 5f, true)));
+			levels.Add(StoreLevel("Dungeon Store", false));
 			levels.Add(Boss("Dungeon Boss", BossLich, 4));
 			ThroneStart = levels.Count;
 			levels.Add(Wave("Throne 1", 20, 70, Group(Knight, 2, 1f, 3f), Group(Wizard, 2, 2f, 4f), Group(Gargoyle, 2, 3f, 4f)));
 			SpawnLevel swarm = Wave("Throne Swarm", 20, 80, Group(Slime, 6, 0.5f, 1f), Group(Charger, 3, 1f, 2f), Group(RangedKnight, 2, 2f, 4f));
 			swarm.swarmLevel = true;
 			levels.Add(swarm);
+			levels.Add(StoreLevel("Throne Store", false));
 			SpawnLevel final = Boss("Final", BossSlime, 4);
 			final.finalLevel = true;
 			final.changeLevelAfter = false;
 			final.requireKillAll = true;
 			levels.Add(final);
+			finalStore = StoreLevel("Final Store", false);
+			levels.Add(finalStore);
 			return levels;
 		}
 
@@ -189,11 +187,14 @@ namespace Host
 			return level;
 		}
 
-		/// <summary>A store level: the old man walks in from a store start to a store end (the first one from the first store
-		/// spawn, to show the shop) and the next level comes once the player has left the shop.</summary>
-		static SpawnLevel StoreLevel(string name, GameObject guy, bool first)
+		private static SpawnLevel finalStore;
+
+		/// <summary>A store level: the old man (the shops' part puts him in the level) walks in from a store start to a store
+		/// end (the first one from the first store spawn, to show the shop) and the next level comes once the player has left
+		/// the shop.</summary>
+		static SpawnLevel StoreLevel(string name, bool first)
 		{
-			SpawnLevel level = Wave(name, 5, 0, Group(guy, 1, 1f, 1f));
+			SpawnLevel level = Wave(name, 5, 0, Group(null, 1, 1f, 1f));
 			level.storeSpawn = true;
 			level.firstStore = first;
 			level.requireKillAll = true;
@@ -268,15 +269,6 @@ namespace Host
 			endless.startPos = Points("EndlessStart", new[] { new Vector2(-4f, 2f), new Vector2(4f, 2f), new Vector2(-4f, -2f), new Vector2(4f, -2f) });
 		}
 
-		/// <summary>The old man the shops' part of the scene builds (OldManStore, storeTrigger, TargetMod): set in its Build, he
-		/// comes after each world's waves (the first time with his tour) and into the endless mode's store rounds; without him
-		/// the campaign has no store levels and a plain stand-in walks into the endless store rounds.</summary>
-		public static GameObject StoreGuy;
-
-		/// <summary>The old man of the final store (OldManStoreTraps), set by the part that builds him: he comes after the final
-		/// fight and ends the campaign; without him the campaign ends with the final fight.</summary>
-		public static GameObject FinalStoreGuy;
-
 		// ---------- spawn points ----------
 
 		static void BuildSpawnPoints(EnemySpawner spawner)
@@ -304,6 +296,9 @@ namespace Host
 			spawner.dungeonStoreEnds = Points("DungeonStoreEnd", storeEnds);
 			spawner.throneStoreStarts = Points("ThroneStoreStart", storeStarts);
 			spawner.throneStoreEnds = Points("ThroneStoreEnd", storeEnds);
+			// The first store's old man comes in on his own path, to show the player the shop.
+			spawner.firstStoreSpawn = Points("FirstStoreSpawn", new[] { new Vector2(-7f, 1.5f) })[0];
+			spawner.firstStoreTarg = Points("FirstStoreTarget", new[] { new Vector2(-3.5f, 1.5f) })[0];
 		}
 
 		/// <summary>The arena's walls around WizardTeleportArea's floor: tagged Blocker, which ends a boss knight's dash and turns
@@ -502,7 +497,7 @@ namespace Host
 		}
 
 		/// <summary>J39: the boss knight: an intro on the boss label, then patrols, charges and spins its staff; leaves a chest.</summary>
-		static GameObject BuildBossKnight(Transform chest, Transform breakerVol)
+		static GameObject BuildBossKnight(Transform breakerVol)
 		{
 			GameObject go = Body("BossKnight", 0.5f, false, typeof(TargetMod), typeof(HealthMod), typeof(AttackMod), typeof(LineOfSightMod),
 				typeof(AIPathing), typeof(Pathfinding.Seeker), typeof(PathFindMod), typeof(MoveToTargetMod), typeof(FlipArt), typeof(AttackableMod),
@@ -518,7 +513,6 @@ namespace Host
 			boss.trigCir2d.gameObject.AddComponent<BossKnightCircleTrigger>();
 			boss.breakerVol = breakerVol;
 			go.GetComponent<BossKnightAttackState>().dashSpeed = 8f;
-			go.GetComponent<BossKnightDieState>().chestPrefab = chest;
 			go.GetComponent<BossKnightDieState>().staffSpin = Staff(go);
 			go.GetComponent<BossKnightDieState>().staffSR = go.GetComponent<BossKnightDieState>().staffSpin.GetComponent<SpriteRenderer>();
 			go.GetComponent<BossKnightDieState>().deathFXSpawners = Points(go, "deathFXSpawner", new Vector2(0.3f, 0.3f), new Vector2(-0.3f, 0f));
@@ -533,7 +527,7 @@ namespace Host
 		}
 
 		/// <summary>J40: the boss lich: an intro, then teleports about and rains fireballs; leaves a chest.</summary>
-		static GameObject BuildBossLich(Transform chest, Transform fireball, Transform projectile, Transform breakerVol)
+		static GameObject BuildBossLich(Transform fireball, Transform projectile, Transform breakerVol)
 		{
 			GameObject go = Body("BossLich", 0.5f, false, typeof(TargetMod), typeof(HealthMod), typeof(AttackMod), typeof(LineOfSightMod),
 				typeof(FireProjectileMod), typeof(FlipArt), typeof(AttackableMod), typeof(EnemySounds), typeof(DeathSpawn), typeof(FlashRed),
@@ -548,7 +542,6 @@ namespace Host
 			go.GetComponent<BossLichTeleportState>().spawnTester = boss.spawnTester;
 			go.GetComponent<BossLichTeleportState>().breakerVol = breakerVol;
 			go.GetComponent<BossLichAttackState>().fireballPrefab = fireball;
-			go.GetComponent<BossLichDieState>().chestPrefab = chest;
 			go.GetComponent<BossLichDieState>().staffSpin = Staff(go);
 			go.GetComponent<BossLichDieState>().staffSR = go.GetComponent<BossLichDieState>().staffSpin.GetComponent<SpriteRenderer>();
 			go.GetComponent<BossLichDieState>().deathFXSpawners = Points(go, "deathFXSpawner", new Vector2(0.3f, 0.3f), new Vector2(-0.3f, 0f));
@@ -567,7 +560,7 @@ namespace Host
 
 		/// <summary>J31: the boss slime: drops in from above next to the player, spits out sub-slimes, leaps after the player
 		/// and crashes down; leaves a chest. The spawned object is its root; the slime itself is a child that falls to it.</summary>
-		static GameObject BuildBossSlime(Transform chest)
+		static GameObject BuildBossSlime()
 		{
 			GameObject root = Tagged("BossSlime", "Enemy");
 			root.AddComponent<Damage>();
@@ -592,7 +585,6 @@ namespace Host
 			// The final fight brings the other two bosses in with it.
 			ai.bossLich = BossLich.transform;
 			ai.bossKnight = BossKnight.transform;
-			ai.chestPrefab = chest;
 			ai.offsets = new[] { new Vector3(3f, 0f, 0f), new Vector3(-3f, 0f, 0f) };
 			ai.spawnTester = Asset(Tester("SlimeSpawnTester")).transform;
 			ai.subTester = ai.spawnTester;
@@ -625,7 +617,8 @@ namespace Host
 
 		private static Transform pointer;
 
-		/// <summary>The chest a boss leaves: the next level waits until the player breaks it (Pickups' breakables do the rest).</summary>
+		/// <summary>A plain chest for a boss to leave where Pickups' chest is not in the scene: the next level waits until the
+		/// player breaks it.</summary>
 		static GameObject BuildBossChest()
 		{
 			GameObject go = Tagged("BossChest", "Breakable");

@@ -118,8 +118,8 @@ namespace Game.Tests
 			Fight(40f, () => bossKills.Count > 0, worn: true);
 			Type("seconds 4");
 			Assert.Equal(new[] { id }, bossKills);
-			Assert.Equal("A boss approaches!", GameObject.FindGameObjectWithTag("BossLabel").GetComponent<dfLabel>().Text);
-			Assert.NotNull(GameObject.Find("BossChest(Clone)"));
+			Assert.Equal(Scenes.Find<DialogContainer>().dialog[2330], GameObject.FindGameObjectWithTag("BossLabel").GetComponent<dfLabel>().Text);
+			Assert.True(spawner.bossChest.gameObject.activeInHierarchy);
 			Assert.True(ScoreCalculator.scoreHolder >= 1000);
 		}
 
@@ -163,8 +163,9 @@ namespace Game.Tests
 			banner.MoveIn(spawner.worldToStartWith);
 			Type("seconds 2.5");
 			Assert.True(banner.labelWelcome.IsVisible);
-			Assert.Equal("Welcome to", banner.labelWelcome.Text);
-			Assert.Equal("the Town", banner.labelLevelName.Text);
+			Dictionary<int, string> texts = Scenes.Find<DialogContainer>().dialog;
+			Assert.Equal(texts[7500], banner.labelWelcome.Text);
+			Assert.Equal(texts[2831], banner.labelLevelName.Text);
 			Assert.Same(spawner.townSpawners, spawner.spawners);
 			Assert.Contains("Increasing enemy number with: Knight(Clone)", Log);
 			Type("seconds 3");
