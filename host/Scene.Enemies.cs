@@ -24,9 +24,6 @@ namespace Host
 		static partial void BuildEnemies()
 		{
 			EnemySpawner spawner = Spawner.GetComponent<EnemySpawner>();
-			// Every enemy's TargetMod reads the player's HealthMod (targetHealth), which PlayerHealth keeps at its hit points.
-			if (Player.GetComponent<HealthMod>() == null)
-				Player.AddComponent<HealthMod>();
 			// The player's own layer, which the enemies' line of sight looks for (its sword stays out of it and does not block
 			// the view), and its "Character" body that the charger finds by name and sees with its ray.
 			if (Player.layer == 0)
@@ -119,7 +116,6 @@ namespace Host
 			select.throneNum = ThroneStart;
 			// Set only by a dying boss (its chest gates the next world): the scene leaves it empty.
 			Spawner.GetComponent<EnemySpawner>().bossChest = null;
-			// The endless store rounds' old man: the shops' Old Man (their Finish sets him where this has not).
 			DialogContainer dict = Find<DialogContainer>();
 			if (dict.languages.Length == 0)
 				dict.languages = new[] { new Dictionary<int, string>() };
@@ -127,13 +123,6 @@ namespace Host
 				if (table != null)
 					foreach (KeyValuePair<int, string> t in enemyTexts)
 						table.TryAdd(t.Key, t.Value);
-
-			// A kill's score (ScoreCalculator's inspector values), unless the score's own part of the scene has set them.
-			ScoreCalculator score = Scripts.GetComponent<ScoreCalculator>();
-			if (score.monsterKillScore == 0)
-				score.monsterKillScore = 100;
-			if (score.bossKillScore == 0)
-				score.bossKillScore = 1000;
 		}
 
 		// ---------- the campaign ----------
@@ -876,6 +865,10 @@ namespace Host
 				foreach (Component made in Wiring.Wire(todo.Dequeue()))
 					if (made.transform.root == prefab.transform)
 						todo.Enqueue(made);
+			// The effects the wiring made (hit sparks, puffs, bursts) go back to their pool after a moment, as the game's do.
+			foreach (Transform t in prefab.GetComponentsInChildren<Transform>(true))
+				if (t.GetComponents<Component>().Length == 1 && (t.name.Contains("FX") || t.name.Contains("Fx") || t.name.Contains("Effect")))
+					t.gameObject.AddComponent<Despawner>();
 			Engine.MarkAsset(prefab);
 			return prefab;
 		}
