@@ -1,5 +1,5 @@
 // The stores every job rests on: coins through SPrefs, and GameStorage's "game." keys kept across a restart.
-using UnityEngine;
+using Host;
 using Xunit;
 
 namespace Game.Tests
@@ -9,9 +9,8 @@ namespace Game.Tests
 		[Fact]
 		public void CoinsAndGameKeysSurviveARestart()
 		{
-			GameObject scripts = new GameObject("Scripts2");
-			PlayerStats stats = scripts.AddComponent<PlayerStats>();
-			stats.events = scripts.AddComponent<GameEvents>();
+			ToMainMenu();
+			PlayerStats stats = Scenes.Find<PlayerStats>();
 			stats.AddCoins(250);
 			stats.AddCoins(50);
 			GameStorage.SetValue("HasPremium", false);
