@@ -109,7 +109,6 @@ namespace UnityEngine
 			o.name = path;
 			return o;
 		}
-		public static Object Load(string path) { return new Object { name = path }; }
 		/// <summary>A sprite sheet's sub-sprites are art that is not here: none are found.</summary>
 		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
 	}

@@ -128,10 +128,7 @@ namespace UnityEngine
 		public static bool GetButton(string name) { return GetKey(name); }
 		public static bool GetButtonDown(string name) { return GetKeyDown(name); }
 		public static bool GetButtonUp(string name) { return GetKeyUp(name); }
-		public static bool GetMouseButton(int b) { return GetKey("mouse " + b); }
-		public static bool GetMouseButtonDown(int b) { return GetKeyDown("mouse " + b); }
 		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return downThisFrame.Count > 0; } }
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
 		public static float GetAxisRaw(string name) { float v = GetAxis(name); return v > 0f ? 1f : (v < 0f ? -1f : 0f); }
 		public static Vector3 acceleration { get { return accel; } }

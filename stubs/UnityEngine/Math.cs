@@ -334,7 +334,6 @@ namespace UnityEngine
 
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-		public static int NameToLayer(string name) { return name == "Default" ? 0 : -1; }
 	}
 
 	public static class Mathf

@@ -37,7 +37,6 @@ namespace UnityEngine
 				force += f;
 		}
 		public void AddTorque(float t) { if (!isKinematic) torque += t; }
-		public void MovePosition(Vector2 p) { position = p; }
 
 		internal void Integrate(float dt)
 		{
@@ -74,8 +73,6 @@ namespace UnityEngine
 		internal virtual bool Contains(Vector2 p) { return false; }
 		/// <summary>Closest point of the shape to p (p itself when inside).</summary>
 		internal virtual Vector2 Closest(Vector2 p) { return Center; }
-
-		public bool OverlapPoint(Vector2 p) { return Contains(p); }
 	}
 
 	public class CircleCollider2D : Collider2D
@@ -389,11 +386,6 @@ namespace UnityEngine
 			return new RaycastHit2D();
 		}
 
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(start, end - start, (end - start).magnitude, layerMask);
-		}
-
 		/// <summary>2D hit of a camera ray: the collider under the ray's x/y.</summary>
 		public static RaycastHit2D GetRayIntersection(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -408,14 +400,6 @@ namespace UnityEngine
 		{
 			foreach (Collider2D c in Live())
 				if (InMask(c, layerMask) && (c.Closest(point) - point).sqrMagnitude <= radius * radius)
-					return c;
-			return null;
-		}
-
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-		{
-			foreach (Collider2D c in Live())
-				if (InMask(c, layerMask) && c.Contains(point))
 					return c;
 			return null;
 		}

@@ -31,7 +31,6 @@ namespace UnityEngine
 		private readonly Dictionary<string, object> props = new Dictionary<string, object>();
 
 		public void SetTexture(string name, Texture value) { props[name] = value; }
-		public Texture GetTexture(string name) { object v; return props.TryGetValue(name, out v) ? v as Texture : null; }
 		public void SetColor(string name, Color value) { props[name] = value; }
 		public void SetFloat(string name, float value) { props[name] = value; }
 	}
@@ -53,7 +52,6 @@ namespace UnityEngine
 			}
 			set { mat = value; }
 		}
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
@@ -128,7 +126,6 @@ namespace UnityEngine
 			isPlaying = true;
 			Debug.Log("[Audio] " + name + " plays " + (clip != null ? clip.name : "its clip") + " at volume " + volume);
 		}
-		public void PlayOneShot(AudioClip c) { Debug.Log("[Audio] " + name + " plays " + (c != null ? c.name : "a clip")); }
 		public void Stop() { isPlaying = false; }
 	}
 

@@ -95,7 +95,6 @@ namespace UnityEngine
 		}
 
 		public static void ShowLeaderboardUI() { Debug.Log("[Social] ShowLeaderboardUI"); }
-		public static void ShowAchievementsUI() { Debug.Log("[Social] ShowAchievementsUI"); }
 	}
 }
 
