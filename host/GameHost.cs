@@ -41,12 +41,13 @@ namespace Host
 			if (staticSnapshot == null)
 			{
 				staticSnapshot = new Dictionary<FieldInfo, object>();
-				foreach (Type t in SafeTypes(game))
+				// The game's types, and the closed generic bases they derive from (a Singleton<T>'s instance), events included.
+				IEnumerable<Type> types = SafeTypes(game).Where(t => !t.IsGenericTypeDefinition);
+				types = types.Concat(types.Select(t => t.BaseType).Where(b => b != null && b.IsConstructedGenericType && b.Assembly == game)).Distinct();
+				foreach (Type t in types)
 				{
-					if (t.IsGenericTypeDefinition)
-						continue;
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsLiteral && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+						if (!f.IsLiteral && !f.IsInitOnly)
 						{
 							try
 							{

@@ -129,7 +129,7 @@ namespace Host
 		private static bool IsArt(Type t)
 		{
 			return typeof(Sprite).IsAssignableFrom(t) || typeof(Texture).IsAssignableFrom(t) || typeof(AudioClip).IsAssignableFrom(t)
-				|| typeof(Material).IsAssignableFrom(t) || typeof(Shader).IsAssignableFrom(t) || typeof(RuntimeAnimatorController).IsAssignableFrom(t);
+				|| typeof(Material).IsAssignableFrom(t);
 		}
 
 		/// <summary>A renderer made for a reference shows a blank sprite, as a scene's renderer shows its art; a tween made for a

@@ -239,22 +239,9 @@ public abstract class dfValueControl : dfControl
 		set { maxValue = value; Value = rawValue; }
 	}
 
-	public float StepSize
-	{
-		get { return stepSize; }
-		set { stepSize = Mathf.Max(0f, value); }
-	}
-
-	/// <summary>A slider's arrow-key step; a scrollbar's visible part (its value goes up to MaxValue - ScrollSize).</summary>
-	public float ScrollSize
-	{
-		get { return scrollSize; }
-		set { scrollSize = Mathf.Max(0f, value); Value = rawValue; }
-	}
-
 	protected virtual float Upper { get { return maxValue; } }
 
-	/// <summary>Rounded to StepSize and kept within MinValue..Upper; a change raises ValueChanged and sends OnValueChanged.</summary>
+	/// <summary>Rounded to the step size and kept within MinValue..Upper; a change raises ValueChanged and sends OnValueChanged.</summary>
 	public float Value
 	{
 		get { return rawValue; }
@@ -281,7 +268,7 @@ public abstract class dfValueControl : dfControl
 
 public class dfSlider : dfValueControl
 {
-	/// <summary>Left/Down lower the value by ScrollSize, Right/Up raise it.</summary>
+	/// <summary>Left/Down lower the value by the scroll size, Right/Up raise it.</summary>
 	public override void OnKeyDown(dfKeyEventArgs args)
 	{
 		if (!IsPressable())

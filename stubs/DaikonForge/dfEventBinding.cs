@@ -51,11 +51,6 @@ public class dfComponentMemberInfo
 		return null;
 	}
 
-	internal object GetValueAs(Type type)
-	{
-		return ConvertTo(GetValue(), type);
-	}
-
 	internal void SetValue(object value)
 	{
 		MemberInfo m = FindMember();

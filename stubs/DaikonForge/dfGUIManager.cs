@@ -19,19 +19,6 @@ public class dfGUIManager : MonoBehaviour
 		get { return activeControl; }
 	}
 
-	/// <summary>Height of the GUI in pixels; the screen is mapped onto it.</summary>
-	public int FixedHeight
-	{
-		get { return fixedHeight; }
-		set { fixedHeight = Mathf.Max(1, value); }
-	}
-
-	public float UIScale
-	{
-		get { return uiScale; }
-		set { uiScale = Mathf.Max(0.01f, value); }
-	}
-
 	/// <summary>The font of labels that have none of their own.</summary>
 	public dfFontBase DefaultFont
 	{

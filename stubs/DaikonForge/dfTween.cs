@@ -1,29 +1,7 @@
-// Stand-in for Daikon Forge GUI (global namespace): tweens that move a component's field or property on the engine clock, groups of tweens, easing.
+// Stand-in for Daikon Forge GUI (global namespace): tweens that move a component's field or property on the engine clock, groups of tweens.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-
-public enum dfEasingType
-{
-	Linear,
-	QuadEaseIn,
-	QuadEaseOut,
-	QuadEaseInOut,
-	CubicEaseIn,
-	CubicEaseOut,
-	CubicEaseInOut,
-	SineEaseIn,
-	SineEaseOut,
-	SineEaseInOut,
-	ExpoEaseIn,
-	ExpoEaseOut,
-	ExpoEaseInOut,
-	BackEaseIn,
-	BackEaseOut,
-	BackEaseInOut,
-	Bounce,
-	Spring
-}
 
 public enum dfTweenLoopType
 {
@@ -48,26 +26,20 @@ public abstract class dfTweenPlayableBase : MonoBehaviour
 }
 
 /// <summary>
-/// Moves Target (component + member name) from StartValue to EndValue over Length seconds with the easing Function,
-/// after StartDelay, once, looping or ping-ponging; raises TweenStarted / TweenCompleted / TweenStopped / TweenReset.
+/// Moves Target (component + member name) from StartValue to EndValue over Length seconds, evenly,
+/// once, looping or ping-ponging; raises TweenStarted / TweenCompleted / TweenStopped / TweenReset.
 /// </summary>
 public abstract class dfTweenComponent<T> : dfTweenPlayableBase
 {
 	protected string tweenName = "";
 	protected dfComponentMemberInfo target;
-	protected dfEasingType easingType = dfEasingType.Linear;
 	protected float length = 1f;
-	protected float delayBeforeStarting;
 	protected dfTweenLoopType loopType = dfTweenLoopType.Once;
-	protected bool syncStartWhenRun;
-	protected bool syncEndWhenRun;
 	protected bool autoRun;
 	protected T startValue;
 	protected T endValue;
 
 	[NonSerialized] private bool isRunning;
-	[NonSerialized] private bool begun;
-	[NonSerialized] private float delayLeft;
 	[NonSerialized] private float elapsed;
 	[NonSerialized] private int playFrame = -1;
 	[NonSerialized] private T from;
@@ -90,42 +62,16 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
 		set { target = value; }
 	}
 
-	public dfEasingType Function
-	{
-		get { return easingType; }
-		set { easingType = value; }
-	}
-
 	public float Length
 	{
 		get { return length; }
 		set { length = Mathf.Max(0f, value); }
 	}
 
-	public float StartDelay
-	{
-		get { return delayBeforeStarting; }
-		set { delayBeforeStarting = Mathf.Max(0f, value); }
-	}
-
 	public dfTweenLoopType LoopType
 	{
 		get { return loopType; }
 		set { loopType = value; }
-	}
-
-	/// <summary>Start from the target's current value instead of StartValue.</summary>
-	public bool SyncStartValueWhenRun
-	{
-		get { return syncStartWhenRun; }
-		set { syncStartWhenRun = value; }
-	}
-
-	/// <summary>End at the target's value when the tween starts instead of EndValue.</summary>
-	public bool SyncEndValueWhenRun
-	{
-		get { return syncEndWhenRun; }
-		set { syncEndWhenRun = value; }
 	}
 
 	/// <summary>Play on Start.</summary>
@@ -177,13 +123,10 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
 			return;
 		}
 		isRunning = true;
-		begun = false;
 		elapsed = 0f;
-		delayLeft = delayBeforeStarting;
 		playFrame = Time.frameCount;
 		dfRuntime.Add(this);
-		if (delayLeft <= 0f)
-			Begin();
+		Begin();
 	}
 
 	public override void Stop()
@@ -209,10 +152,8 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
 
 	private void Begin()
 	{
-		begun = true;
-		T current = (T)target.GetValueAs(typeof(T));
-		from = syncStartWhenRun ? current : startValue;
-		to = syncEndWhenRun ? current : endValue;
+		from = startValue;
+		to = endValue;
 		target.SetValue(from);
 		if (TweenStarted != null)
 			TweenStarted(this);
@@ -228,16 +169,6 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
 		{
 			Stop();
 			return;
-		}
-		if (!begun)
-		{
-			delayLeft -= deltaTime;
-			if (delayLeft > 0f)
-				return;
-			deltaTime = -delayLeft;
-			Begin();
-			if (!isRunning)
-				return;
 		}
 		elapsed += deltaTime;
 		float t;
@@ -256,7 +187,7 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
 			t = Mathf.Repeat(elapsed, length) / length;
 		else
 			t = Mathf.PingPong(elapsed, length) / length;
-		target.SetValue(Evaluate(from, to, dfEasing.Ease(easingType, t)));
+		target.SetValue(Evaluate(from, to, t));
 	}
 
 	private void Complete()
@@ -406,75 +337,6 @@ public class dfTweenGroup : dfTweenPlayableBase
 		dfRuntime.Remove(this);
 		if (TweenCompleted != null)
 			TweenCompleted(this);
-	}
-}
-
-/// <summary>Easing curves: progress 0..1 in, eased progress out (Back, Spring and Bounce may leave 0..1 on the way).</summary>
-internal static class dfEasing
-{
-	internal static float Ease(dfEasingType type, float t)
-	{
-		const float s = 1.70158f;
-		const float s2 = s * 1.525f;
-		switch (type)
-		{
-			case dfEasingType.QuadEaseIn:
-				return t * t;
-			case dfEasingType.QuadEaseOut:
-				return -t * (t - 2f);
-			case dfEasingType.QuadEaseInOut:
-				return t < 0.5f ? 2f * t * t : -2f * t * t + 4f * t - 1f;
-			case dfEasingType.CubicEaseIn:
-				return t * t * t;
-			case dfEasingType.CubicEaseOut:
-				return (t - 1f) * (t - 1f) * (t - 1f) + 1f;
-			case dfEasingType.CubicEaseInOut:
-				return t < 0.5f ? 4f * t * t * t : (2f * t - 2f) * (2f * t - 2f) * (2f * t - 2f) / 2f + 1f;
-			case dfEasingType.SineEaseIn:
-				return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-			case dfEasingType.SineEaseOut:
-				return Mathf.Sin(t * Mathf.PI / 2f);
-			case dfEasingType.SineEaseInOut:
-				return -(Mathf.Cos(Mathf.PI * t) - 1f) / 2f;
-			case dfEasingType.ExpoEaseIn:
-				return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
-			case dfEasingType.ExpoEaseOut:
-				return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
-			case dfEasingType.ExpoEaseInOut:
-				if (t <= 0f || t >= 1f)
-					return t;
-				return t < 0.5f ? Mathf.Pow(2f, 20f * t - 10f) / 2f : (2f - Mathf.Pow(2f, -20f * t + 10f)) / 2f;
-			case dfEasingType.BackEaseIn:
-				return t * t * ((s + 1f) * t - s);
-			case dfEasingType.BackEaseOut:
-				t -= 1f;
-				return t * t * ((s + 1f) * t + s) + 1f;
-			case dfEasingType.BackEaseInOut:
-				t *= 2f;
-				if (t < 1f)
-					return t * t * ((s2 + 1f) * t - s2) / 2f;
-				t -= 2f;
-				return (t * t * ((s2 + 1f) * t + s2) + 2f) / 2f;
-			case dfEasingType.Bounce:
-				if (t < 1f / 2.75f)
-					return 7.5625f * t * t;
-				if (t < 2f / 2.75f)
-				{
-					t -= 1.5f / 2.75f;
-					return 7.5625f * t * t + 0.75f;
-				}
-				if (t < 2.5f / 2.75f)
-				{
-					t -= 2.25f / 2.75f;
-					return 7.5625f * t * t + 0.9375f;
-				}
-				t -= 2.625f / 2.75f;
-				return 7.5625f * t * t + 0.984375f;
-			case dfEasingType.Spring:
-				return (Mathf.Sin(t * Mathf.PI * (0.2f + 2.5f * t * t * t)) * Mathf.Pow(1f - t, 2.2f) + t) * (1f + 1.2f * (1f - t));
-			default:
-				return t;
-		}
 	}
 }
 

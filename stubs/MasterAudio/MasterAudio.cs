@@ -168,9 +168,6 @@ namespace DarkTonic.MasterAudio
 
 		// ---------- mute, master volume, buses ----------
 
-		/// <summary>True between MuteEverything and UnmuteEverything.</summary>
-		public static bool MixerMuted { get { return mixerMuted; } }
-
 		public static float MasterVolumeLevel { get { return masterVolumeLevel; } }
 
 		public static void MuteEverything()
@@ -246,15 +243,11 @@ namespace DarkTonic.MasterAudio
 				return;
 			}
 			Debug.Log("[MasterAudio] start playlist " + playlistName);
-			foreach (PlaylistController pc in controllers)
-				pc.playlistName = playlistName;
 		}
 
 		public static void StopAllPlaylists()
 		{
 			Debug.Log("[MasterAudio] stop all playlists");
-			foreach (PlaylistController pc in FindObjectsOfType<PlaylistController>())
-				pc.playlistName = null;
 		}
 
 		public static void FadeAllPlaylistsToVolume(float targetVolume, float fadeTime)

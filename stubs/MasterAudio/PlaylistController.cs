@@ -1,4 +1,4 @@
-// Stand-in for Dark Tonic Master Audio's Playlist Controller (DarkTonic.MasterAudio): holds the playlist that plays and its volume; nothing is heard.
+// Stand-in for Dark Tonic Master Audio's Playlist Controller (DarkTonic.MasterAudio): holds its volume; nothing is heard.
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
@@ -6,8 +6,6 @@ namespace DarkTonic.MasterAudio
 	public class PlaylistController : MonoBehaviour
 	{
 		public float _playlistVolume = 1f;
-
-		internal string playlistName;
 
 		/// <summary>Setting it stops a running fade of this controller (MasterAudio.FadePlaylistToVolume ...).</summary>
 		public float PlaylistVolume
@@ -19,8 +17,5 @@ namespace DarkTonic.MasterAudio
 				_playlistVolume = Mathf.Clamp01(value);
 			}
 		}
-
-		/// <summary>The playlist started by MasterAudio.StartPlaylist; null when stopped.</summary>
-		public string PlaylistName { get { return playlistName; } }
 	}
 }

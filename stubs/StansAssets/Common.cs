@@ -65,10 +65,5 @@ namespace SA.Common.Models
 		{
 			get { return Error == null; }
 		}
-
-		public bool IsFailed
-		{
-			get { return Error != null; }
-		}
 	}
 }

@@ -68,16 +68,9 @@ namespace UnityEngine
 		public static int sleepTimeout;
 	}
 
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
-	}
-
 	public static class SystemInfo
 	{
 		public static string operatingSystem = "Linux (console host)";
-		public static string deviceUniqueIdentifier = "console-host";
 	}
 
 	public static class Debug
@@ -92,7 +85,6 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception e) { LogError(e); }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 
 	public class ScriptableObject : Object
@@ -240,6 +232,5 @@ namespace UnityEngine.SceneManagement
 			Debug.Log("[Engine] LoadSceneAsync(" + sceneBuildIndex + ")");
 			return new AsyncOperation(sceneBuildIndex);
 		}
-		public static void LoadScene(int sceneBuildIndex) { Engine.RequestScene(sceneBuildIndex); }
 	}
 }

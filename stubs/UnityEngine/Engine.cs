@@ -21,7 +21,6 @@ namespace UnityEngine
 		public static List<string> SceneNames = new List<string>();
 
 		internal static int frame;
-		internal static float levelLoadTime;
 		internal static int ActiveSceneIndex;
 		internal static bool BuildingAsset;
 		private static int building;
@@ -127,7 +126,6 @@ namespace UnityEngine
 			building = 0;
 			BuildingAsset = false;
 			frame = 0;
-			levelLoadTime = 0f;
 			ActiveSceneIndex = 0;
 			Time.timeNow = Time.fixedNow = Time.unscaledNow = Time.frameUnscaledDelta = 0f;
 			Time.scale = 1f;
@@ -873,7 +871,6 @@ namespace UnityEngine
 				if (!go.isAsset && !go.destroyed && go.transform.parentInternal == null && !go.keepOnLoad)
 					DestroyNow(go);
 			ActiveSceneIndex = index;
-			levelLoadTime = Time.timeNow;
 			Debug.Log("[Engine] loading scene " + index);
 			BeginBuild();
 			try

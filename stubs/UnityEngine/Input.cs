@@ -125,17 +125,10 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return downThisFrame.Contains(KeyName(key)); }
 		public static bool GetKeyUp(string name) { return upThisFrame.Contains(Norm(name)); }
 		public static bool GetKeyUp(KeyCode key) { return upThisFrame.Contains(KeyName(key)); }
-		public static bool GetButton(string name) { return GetKey(name); }
-		public static bool GetButtonDown(string name) { return GetKeyDown(name); }
-		public static bool GetButtonUp(string name) { return GetKeyUp(name); }
-		public static bool anyKey { get { return held.Count > 0; } }
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-		public static float GetAxisRaw(string name) { float v = GetAxis(name); return v > 0f ? 1f : (v < 0f ? -1f : 0f); }
 		public static Vector3 acceleration { get { return accel; } }
 		public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
 		public static int touchCount { get { return touchList.Count; } }
 		public static Touch[] touches { get { return touchList.ToArray(); } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
-		public static Vector3 mousePosition { get; set; }
 	}
 }

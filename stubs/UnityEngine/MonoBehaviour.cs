@@ -25,12 +25,9 @@ namespace UnityEngine
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Engine.CancelInvokes(this, null); }
 		public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
 		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
@@ -82,11 +79,7 @@ namespace UnityEngine
 		public static float time { get { return inFixed ? fixedNow : timeNow; } }
 		public static float deltaTime { get { return inFixed ? fixedStep : frameUnscaledDelta * scale; } }
 		public static float unscaledDeltaTime { get { return frameUnscaledDelta; } }
-		public static float unscaledTime { get { return unscaledNow; } }
 		public static float realtimeSinceStartup { get { return unscaledNow; } }
-		public static float timeSinceLevelLoad { get { return timeNow - Engine.levelLoadTime; } }
-		public static float fixedTime { get { return fixedNow; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static int frameCount { get { return Engine.frame; } }
 		public static float fixedDeltaTime
 		{

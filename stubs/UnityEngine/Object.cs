@@ -7,7 +7,6 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -18,7 +17,6 @@ namespace UnityEngine
 		private readonly int instanceId = ++nextId;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return instanceId; }
 
@@ -117,7 +115,6 @@ namespace UnityEngine
 				return !destroyed;
 			}
 		}
-		public bool isStatic { get; set; }
 
 		public bool CompareTag(string t) { return tag == t; }
 

@@ -16,22 +16,15 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 	}
 
-	public class Sprite : Object
-	{
-		public Texture2D texture;
-	}
-
-	public class Shader : Object { }
+	public class Sprite : Object { }
 
 	public class Material : Object
 	{
 		public Color color = Color.white;
 		public Texture mainTexture;
-		public Shader shader;
 		private readonly Dictionary<string, object> props = new Dictionary<string, object>();
 
 		public void SetTexture(string name, Texture value) { props[name] = value; }
-		public void SetColor(string name, Color value) { props[name] = value; }
 		public void SetFloat(string name, float value) { props[name] = value; }
 	}
 
@@ -39,7 +32,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public string sortingLayerName = "Default";
-		public int sortingOrder;
 		private Material mat;
 
 		public Material material
@@ -59,7 +51,7 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
+		public bool flipX;
 	}
 
 	public class GUITexture : Behaviour { }
@@ -72,12 +64,9 @@ namespace UnityEngine
 		public bool IsName(string name) { return stateName == name || stateName != null && stateName.EndsWith("." + name); }
 	}
 
-	public class RuntimeAnimatorController : Object { }
-
 	public class Animator : Behaviour
 	{
 		public float speed = 1f;
-		public RuntimeAnimatorController runtimeAnimatorController;
 		private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		private string state = "";
 		private float stateStart;
@@ -116,7 +105,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool loop;
 		public bool mute;
 		public bool isPlaying { get; private set; }
@@ -142,9 +130,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public Color backgroundColor = Color.black;
 		private static readonly List<Camera> all = new List<Camera>();
 
 		public Camera() { all.Add(this); }

@@ -224,7 +224,7 @@ namespace Game.Tests
 			InPlay();
 			Transform knight = PoolBoss.SpawnInPool(Scenes.Knight.transform, new Vector3(2f, 0f, 0f), Quaternion.identity);
 			AttackableMod attackable = knight.GetComponent<AttackableMod>();
-			AILogic logic = knight.GetComponent<AILogic>();
+			Knight owner = knight.GetComponent<Knight>();
 			Type("frames 1");
 			CompassPointer pointer = Object.FindObjectOfType<CompassPointer>();
 			Assert.Same(knight, pointer.target);
@@ -234,10 +234,10 @@ namespace Game.Tests
 			attackable.StopInvulnerable();
 			attackable.RegisterHit(1f, 0.5f);
 			Assert.Equal(1f, attackable.healthMod.currentHealth);
-			Assert.IsType<KnightGotHitState>(logic.CurrentState);
+			Assert.True(attackable.stunned);
+			Assert.False(owner.pathFindMod.IsPathfinding || owner.attackState.attacking);
 			Type("seconds 1");
 			Assert.False(attackable.stunned);
-			Assert.IsNotType<KnightGotHitState>(logic.CurrentState);
 			Fight(10f, () => kills.Count > 0);
 			Assert.Equal(new[] { 5 }, kills);
 			Assert.False(pointer.gameObject.activeSelf);

@@ -117,7 +117,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GifRecordingFollowsTheOptionAndVideoCaptureStartsAndStops()
+		public void GifRecordingFollowsTheOptionAndVideoCaptureReportsUnavailable()
 		{
 			ToMainMenu();
 			Type("press OptionsButton", "seconds 1", "press RecordGifsBox");

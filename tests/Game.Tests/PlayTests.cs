@@ -209,7 +209,11 @@ namespace Game.Tests
 			StartRun();
 			Scenes.Player.transform.position = new Vector3(9f, 0f, 0f);	// past the arena's right edge (5.5)
 			Bumps(6);
-			Type("seconds 4", "press " + Scenes.Find<StoreScript>().IAPCostButton.name);
+			Type("seconds 4");
+			StoreScript shop = Scenes.Find<StoreScript>();
+			Assert.Equal("3000", shop.deathCostLabel.Text);
+			Assert.False(shop.IAPVidButton.IsVisible);	// the free video is for premium players
+			Type("press " + shop.IAPCostButton.name);
 			WaitFor("Ressurection done");
 			Assert.Equal(2000, PlayerPrefs.GetInt("dk_coins"));
 			Assert.Equal(5f, Scenes.Player.transform.position.x, 2);

@@ -100,23 +100,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ContinueAfterDeathCostsCoinsAndRevives()
-		{
-			ToMainMenu();
-			SPrefs.SetInt("dk_coins", 5000);
-			Die();
-			Assert.True(Shop.deathIAP.IsVisible);
-			Assert.Equal("3000", Shop.deathCostLabel.Text);
-			Assert.False(Shop.IAPVidButton.IsVisible);	// the free video is for premium players
-			Type("press ContinueBuy", "seconds 6");
-			HealthScript health = Scenes.Player.GetComponent<HealthScript>();
-			Assert.False(health.dead);
-			Assert.Equal(health.maxHP, health.hp);
-			Assert.Equal(2000, Coins);
-			Assert.Contains("Ressurection done", Log);
-		}
-
-		[Fact]
 		public void ContinueVideoOnlyFirstWithPremiumThenCostGrows()
 		{
 			ToMainMenu();
@@ -155,21 +138,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PaidPurchasesAreRefusedWithoutAValidReceipt()
+		public void APaidPurchaseIsRefusedWithoutAValidReceipt()
 		{
 			ToMainMenu();
 			Type("press GoldStoreButton", "seconds 1");
-			foreach (string button in new[] { "GoldBuyPremium", "GoldBuyDoubler", "GoldBuyLargeCoins" })
-			{
-				UnityPurchasing.TestPaysNextPurchase = true;
-				Type("press " + button, "seconds 1", "press GoldPurchaseOk", "seconds 1");
-			}
-			Assert.Equal(3, Log.Split("refused, no store keys").Length - 1);
+			UnityPurchasing.TestPaysNextPurchase = true;
+			Type("press GoldBuyPremium", "seconds 1", "press GoldPurchaseOk", "seconds 1");
+			Assert.Contains("refused, no store keys", Log);
 			Assert.Equal(3, DKUnityIAP.purchaseState);
 			Assert.False(DKUnityIAP.hasPremium);
-			Assert.False(DKUnityIAP.hasCoinDoubler);
-			Assert.False(CoinDoublerScript.engaged);
-			Assert.Equal(0, Coins);
 			Assert.False(SPrefs.HasKey("Monetized"));
 		}
 

@@ -15,11 +15,6 @@ public class AILogic : MonoBehaviour
 	private AIState currentState;
 	private AIState interruptedState;
 
-	public AIState CurrentState
-	{
-		get { return currentState; }
-	}
-
 	void Update()
 	{
 		if (enabled && currentState != null)

@@ -1,6 +1,5 @@
 // The game's event hub (on the Scripts2 object): each method a caller calls raises the static event its listeners subscribe to.
 using System;
-using System.Reflection;
 using UnityEngine;
 
 public class GameEvents : MonoBehaviour
@@ -51,21 +50,6 @@ public class GameEvents : MonoBehaviour
 	public static event Action<int> levelChangeTo;
 	// Subscribed to, but nothing in the game raises it.
 	public static event Action monstersEnabled;
-
-	static GameEvents()
-	{
-		Engine.Resetting += ClearListeners;
-	}
-
-	// Static events outlive a scene; a fresh engine starts with none.
-	static void ClearListeners()
-	{
-		foreach (FieldInfo field in typeof(GameEvents).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-		{
-			if (typeof(Delegate).IsAssignableFrom(field.FieldType))
-				field.SetValue(null, null);
-		}
-	}
 
 	public void MonsterKill(int id) => monsterKilled?.Invoke(id);
 	public void MonsterScorePop(int id, Vector3 position) => monsterScore?.Invoke(id, position);

@@ -5,11 +5,6 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
 	static T instance;
 
-	static Singleton()
-	{
-		Engine.Resetting += () => instance = null;
-	}
-
 	public static T Instance
 	{
 		get
