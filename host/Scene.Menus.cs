@@ -185,6 +185,14 @@ namespace Host
 			Bind(options.langDropdown, "SelectedIndexChanged", options, "ChangeLanguage");
 			GiftTimer gift = Find<GiftTimer>();
 			gift.giftAnimTweenBase = gift.giftAvailAnim;
+			// Screen switching: besides the main menu's buttons, each list holds the root of its screen.
+			ActiveUIControl auic = Find<ActiveUIControl>();
+			auic.gameplayObjects = new List<GameObject> { Find<HUDIntro>().gameObject };
+			auic.gameOverObjects = new List<GameObject> { Scripts.GetComponent<ScoreCalculator>().scoreBackground.gameObject };
+			auic.goldStoreObjects = new List<GameObject> { Find<GoldStoreScript>().storeMainSprite.gameObject };
+			auic.gameStoreObjects = new List<GameObject> { Find<StoreScript>().storeMainSprite.gameObject };
+			auic.toEnableForPause = new List<GameObject> { GameHost.FindAny("PauseMenuPanel") };
+			auic.restartObjs = new List<GameObject> { GameHost.FindAny("RestartRoot") };
 		}
 
 		/// <summary>Adds "id=text|..." to a language's string table.</summary>

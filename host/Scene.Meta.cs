@@ -162,6 +162,9 @@ namespace Host
 			Named("Notifier").AddComponent<NotifierLabel>();
 			// The capture buttons of the pause menu, and the back button's map of exit buttons.
 			Named("ReplayKit").AddComponent<ReplayKitManager>();
+			// J69: the one GIF recorder, on the camera: a run's start records with it, the knight's death saves it.
+			Moments.Recorder gif = GameObject.FindGameObjectWithTag("MainCamera").AddComponent<Moments.Recorder>();
+			Scripts.GetComponent<GameplayManager>().gifRecorder = Player.GetComponent<PlayerHealth>().gifRecorder = gif;
 			Named("BackButton").AddComponent<AndroidBackButtonHandler>();
 		}
 
@@ -241,7 +244,11 @@ namespace Host
 			MetaBind(score.finalCoverIn, "TweenCompleted", score, "FinalCoverInDone", null);
 			MetaBind(score.finalCoverOut, "TweenCompleted", score, "CoverOutDone", null);
 			MetaBind(score.finalActiveCoverOut, "TweenCompleted", score, "FinalActiveOutDone", null);
+			// The rating panel shows only when asked (BringIn); its buttons sit on it.
 			RatingsPanel rating = Find<RatingsPanel>();
+			rating.ratingsRoot.IsVisible = false;
+			foreach (dfButton b in new[] { rating.btnRate, rating.btnLater, rating.btnFeedback, rating.btnExit })
+				b.transform.SetParent(rating.ratingsRoot.transform, false);
 			MetaBind(rating.btnRate, "Click", rating, "ButtonRateHit", "RateNow");
 			MetaBind(rating.btnLater, "Click", rating, "ButtonLaterHit", "RateLater");
 			MetaBind(rating.btnExit, "Click", rating, "ExitMenu", "RateExit");
@@ -302,6 +309,10 @@ namespace Host
 			options.soundSlider.Value = SPrefs.GetFloat("SoundVol", 1f) * 100f;
 			options.sensSlider.Value = 100f;
 			MetaBind(menu.btnSettings, "Click", menu, "OptionsButton", "OptionsButton");
+			// The options panel is off until the options button switches it on; the language list and the tutorial box sit on it.
+			options.langDropdown.transform.SetParent(menu.optionsMenu, false);
+			options.skipTutorial.transform.SetParent(menu.optionsMenu, false);
+			menu.optionsMenu.gameObject.SetActive(false);
 			MetaBind(options.sensSlider, "ValueChanged", options, "SensChange", "SensitivitySlider");
 			MetaBind(options.musicSlider, "ValueChanged", options, "MusicChange", "MusicSlider");
 			MetaBind(options.soundSlider, "ValueChanged", options, "SoundChange", "SoundSlider");

@@ -129,6 +129,8 @@ namespace Host
 			dfButton quests = Control<dfButton>("PauseQuestsButton", panel);
 			pause.questsBtn = quests;
 			Bind(quests, "Click", unlock, "PauseQuestsTapIn");
+			// The quest board sits in the quests' root: the tap in lays its cover just under the board's parent.
+			unlock.questStartBackground.transform.SetParent(unlock.questRootSprite.transform, false);
 
 			// The tutorial's tweens end its exit, its ability text and the cinema bars.
 			Tutorial tut = Find<Tutorial>();

@@ -256,6 +256,7 @@ namespace Host
 			StoreScript s = Scenes.Find<StoreScript>();
 			AdManager ads = Scenes.Find<AdManager>();
 			dfSprite main = s.storeMainSprite;
+			main.name = "ShopPanel";
 			main.IsVisible = false;
 			Button(s.buyButton1, "ShopBuy1", main, s, "OnButton1Hit");
 			Button(s.buyButton2, "ShopBuy2", main, s, "OnButton2Hit");
@@ -303,6 +304,7 @@ namespace Host
 		{
 			GoldStoreScript g = Scenes.Find<GoldStoreScript>();
 			dfSprite main = g.storeMainSprite;
+			main.name = "GoldStorePanel";
 			main.IsVisible = false;
 			Button(g.buyButton1, "GoldBuyPremium", main, g, "OnButton1Hit");
 			Button(g.buyButton2, "GoldBuyDoubler", main, g, "OnButton2Hit");

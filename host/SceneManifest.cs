@@ -154,7 +154,7 @@ namespace Host
 			{ "Tutorial.store", new[] { "IntroOldManStore", "TargetMod" } },
 			{ "Tutorial.transform", new[] { "PlayerSpawnTester" } },
 			{ "UIindicator.pointer", new[] { "CompassPointer" } },
-			{ "UnlockManager.coverSpawn", new[] { "dfSprite" } },
+			{ "UnlockManager.coverPool", new[] { "dfSprite" } },
 			{ "UnlockManager.resultsRewardIcons", new[] { "dfTweenFloat" } },
 			{ "storeTrigger.go", new[] { "GameplayManager", "UIIndicatorCop" } },
 		};

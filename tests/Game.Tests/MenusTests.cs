@@ -75,12 +75,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J04_PickingALanguageReReadsTheMenus()
+		public void J04_PickingALanguageInTheOptionsReReadsTheMenus()
 		{
 			ToMainMenu();
-			Type("select LanguageList 1");
+			Type("select LanguageList 1");	// the options are closed: no list to pick from
+			Assert.Equal("", GameStorage.GetValue("DefaultLanguage", ""));
+			Type("press OptionsButton", "seconds 1", "select LanguageList 1");
 			Assert.Equal("Spanish", GameStorage.GetValue("DefaultLanguage", ""));
 			Assert.Equal("Jugar", Scenes.MMRoot.GetComponent<LogoRotateTweens>().mmPlayLabel.Text);
+			Type("press OptionsExit", "seconds 1", "select LanguageList 0");
+			Assert.Equal("Spanish", GameStorage.GetValue("DefaultLanguage", ""));
 		}
 
 		[Fact]
@@ -233,9 +237,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J14_BackStepsTheMenuStateBackToTheMainMenu()
+		public void J14_ScreensSwitchTheirRootsAndBackStepsTheMenuStateBackToTheMainMenu()
 		{
 			AtMainMenu();
+			GameObject hud = Scenes.Find<HUDIntro>().gameObject, goldStore = Scenes.Find<GoldStoreScript>().storeMainSprite.gameObject;
+			Assert.False(hud.activeSelf);
+			Assert.False(goldStore.activeSelf);
+			Type("press GoldStoreButton", "seconds 1");
+			Assert.True(goldStore.activeSelf);
+			Type("press GoldStoreExit", "seconds 2");
+			Assert.False(goldStore.activeSelf);
 			PlayTo(mainMenuState.gender);
 			Assert.Equal(ActiveMenu.Character, MenuState.mState);
 			Type("press BackButton", "seconds 2");
@@ -245,6 +256,8 @@ namespace Game.Tests
 			Assert.Equal(mainMenuState.logo, Scenes.Find<MainMenuScript>().mmState);
 			Type("seconds 3");
 			Assert.True(Scenes.MMRoot.GetComponent<LogoRotateTweens>().btnPlay.IsVisible);
+			Type("press FastPlayButton", "seconds 3");
+			Assert.True(hud.activeSelf);
 		}
 	}
 }

@@ -14,6 +14,8 @@ namespace Game.Tests
 		public void OptionsAreAppliedSavedAndReadBackNextStart()
 		{
 			ToMainMenu();
+			Type("press SkipTutorialBox");	// the options are closed: nothing happens
+			Assert.False(SPrefs.HasKey("SkipTutorial"));
 			Type("press OptionsButton", "seconds 1", "slide SoundSlider 40", "slide MusicSlider 60", "slide SensitivitySlider 50",
 				"press SkipTutorialBox", "press OptionsExit", "seconds 1");
 			Assert.Contains("[MasterAudio] bus SFX volume 0.4", Log);

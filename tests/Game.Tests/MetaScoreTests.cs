@@ -74,6 +74,8 @@ namespace Game.Tests
 		{
 			GameStorage.SetValue("TimesPlayed", 3);
 			ToMainMenu();
+			Type("press RateLater");	// the panel is not up: nothing happens
+			Assert.Equal(0, GameStorage.GetValue("RatingAskRate", 0));
 			Score.CalcScores();
 			Type("seconds 1", "press ScoreSkip", "seconds 2");
 			RatingsPanel rating = Scenes.Find<RatingsPanel>();

@@ -143,15 +143,19 @@ namespace Game.Tests
 		public void DeclinedContinueEndsTheRunWithTheResultsAndTheScore()
 		{
 			StartRun();
+			GameObject scoreScreen = Scenes.Scripts.GetComponent<ScoreCalculator>().scoreBackground.gameObject;
+			Assert.False(scoreScreen.activeSelf);
 			Bumps(6);
 			Type("seconds 4");
 			Assert.True(Scenes.Find<StoreScript>().deathIAP.IsVisible);	// the continue offer
+			Assert.Matches(@"\[Moments\] save [1-9]\d* frames as \S+\.gif", Log);	// the run's GIF, saved at death
 			Type("press " + Scenes.Find<StoreScript>().IAPExitButton.name, "seconds 3");
 			Assert.Contains("Didn't buy a resurrect so dying!", Log);
 			Assert.True(Gm.playerDead);
 			Assert.True(Scenes.Find<UnlockManager>().resultsRootSprite.IsVisible);
 			Assert.Contains("[MasterAudio] start playlist Score Playlist", Log);
 			WaitFor("Campaign scoring");							// then the score screen (ScoreCalculator.CalcScores)
+			Assert.True(scoreScreen.activeSelf);
 			Assert.Equal(1, GameStorage.GetValue("TimesPlayed", 0));
 		}
 
@@ -171,16 +175,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThePadsStartPausesWithTheQuestsAndTheBackKeyResumes()
+		public void ThePadsStartPausesWithTheQuestsATapBringsUpAndTheBackKeyResumes()
 		{
 			StartRun();
 			Type("key JoystickButton7 down", "frames 1", "key JoystickButton7 up", "frames 1");
 			Assert.True(pauseButton.isPaused);
 			Assert.Equal(0f, Time.timeScale);
 			Assert.True(GameObject.Find("PauseMenuPanel").GetComponent<dfPanel>().IsVisible);
-			dfSprite quests = Scenes.Find<UnlockManager>().questStartBackground;
+			UnlockManager um = Scenes.Find<UnlockManager>();
+			dfSprite quests = um.questStartBackground;
 			Type("frames 30");
 			Assert.True(quests.IsVisible);		// the quest board comes in over the pause menu
+			Type("press PauseQuestsButton", "seconds 1");
+			Assert.Equal(um.startIn.EndValue, quests.Position);	// the list comes up, over a cover, with its exit
+			Type("press PauseQuestsExit", "seconds 1");
+			Assert.Equal(-200f, quests.Position.y);
+			Assert.False(um.questsExitButton.IsVisible);
 			Type("key Escape down", "frames 1", "key Escape up", "frames 1");
 			Assert.False(pauseButton.isPaused);
 			Assert.False(quests.IsVisible);

@@ -54,9 +54,11 @@ namespace Game.Tests
 			Assert.True(StoreScript.storeActive);
 			Assert.Equal(0f, Time.timeScale);
 			Assert.True(Shop.storeMainSprite.IsVisible);
+			Assert.True(Shop.storeMainSprite.gameObject.activeSelf);	// the shop's screen is switched on ...
 
 			Type("press ShopExit", "seconds 2");
 			Assert.False(StoreScript.storeActive);
+			Assert.False(Shop.storeMainSprite.gameObject.activeSelf);	// ... and off again
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(1, spawner.levelNumber);
 		}
