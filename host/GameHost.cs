@@ -209,22 +209,10 @@ namespace Host
 		{
 			GameObject go = GameObject.Find(name);
 			dfDropdown list = go != null ? go.GetComponent<dfDropdown>() : null;
-			if (list == null || !Shown(list))
+			if (list == null || !list.IsPressable())
 				output.WriteLine("No list shown named '" + name + "' to pick from.");
 			else
 				list.SelectedIndex = index;
-		}
-
-		/// <summary>Shown as a press needs it: the control and every control above it visible and enabled.</summary>
-		private static bool Shown(dfControl control)
-		{
-			for (Transform t = control.transform; t != null; t = t.parent)
-			{
-				dfControl c = t.GetComponent<dfControl>();
-				if (c != null && (!c.IsVisible || !c.IsEnabled))
-					return false;
-			}
-			return true;
 		}
 
 		/// <summary>A player's drag of the slider on the named object to a value.</summary>

@@ -284,7 +284,7 @@ public class dfControl : MonoBehaviour
 	}
 
 	/// <summary>Enabled, visible, on an active object, and so are the controls above it.</summary>
-	protected bool IsPressable()
+	public bool IsPressable()
 	{
 		if (!isActiveAndEnabled)
 			return false;
