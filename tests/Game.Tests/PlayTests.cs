@@ -194,6 +194,7 @@ namespace Game.Tests
 			Type("key Escape down", "frames 1", "key Escape up", "frames 1");
 			Assert.False(pauseButton.isPaused);
 			Assert.False(quests.IsVisible);
+			Assert.False(GameHost.FindAny("PauseMenuPanel").activeSelf);	// ActiveUIControl's pause list, off again
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
 		}

@@ -11,6 +11,7 @@ public class pauseButton : MonoBehaviour
 	public PlayerControl pc;
 	public GameEvents events;
 	public UnlockManager unlockMan;
+	public ActiveUIControl auic;	// switches the pause screen's objects on and off
 
 	private float timeScaleBefore = 1f;
 	private bool controlsBefore;
@@ -35,6 +36,8 @@ public class pauseButton : MonoBehaviour
 			controlsBefore = pc.controlsEnabled;
 			pc.DisableControls(true);
 		}
+		if (auic != null)
+			auic.OnPauseEnable();
 		if (pauseMenu != null)
 		{
 			pauseMenu.IsVisible = true;
@@ -53,6 +56,8 @@ public class pauseButton : MonoBehaviour
 		isPaused = false;
 		Time.timeScale = timeScaleBefore;
 		HideMenu();
+		if (auic != null)
+			auic.OnPauseDisable();
 		if (unlockMan != null)
 			unlockMan.PauseQuestsOut();
 		MenuState.UpdateMenuState(ActiveMenu.InGame);
