@@ -75,8 +75,8 @@ public class dfKeyEventArgs : dfControlEventArgs
 /// <summary>
 /// A GUI control: a component that keeps its visibility, state, size and position (in GUI pixels, stored in the
 /// transform's local position scaled by the manager's pixel size, as Daikon Forge does). Nothing is drawn.
-/// Press() is a player's tap: MouseDown, MouseUp, then Click, each raised as an event and sent as a message
-/// (OnMouseDown/OnMouseUp/OnClick) to the other components on the control's own object.
+/// Press() is a player's tap: the focus (if the control can take it), MouseDown, MouseUp, then Click, each raised as an
+/// event and sent as a message (OnMouseDown/OnMouseUp/OnClick) to the other components on the control's own object.
 /// </summary>
 public class dfControl : MonoBehaviour
 {
@@ -235,11 +235,12 @@ public class dfControl : MonoBehaviour
 		dfGUIManager.SetFocus(this);
 	}
 
-	/// <summary>A player's tap on the control (the host's `press NAME`): MouseDown, MouseUp, Click.</summary>
+	/// <summary>A player's tap on the control (the host's `press NAME`): the focus if it can take it, MouseDown, MouseUp, Click.</summary>
 	public void Press()
 	{
 		if (!IsInteractive || !IsPressable())
 			return;
+		Focus();
 		dfMouseEventArgs args = new dfMouseEventArgs(this);
 		OnMouseDown(args);
 		OnMouseUp(args);
