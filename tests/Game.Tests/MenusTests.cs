@@ -199,6 +199,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void J11_APadPluggedInOnTheControlsScreenIsSavedAndTakesTheFocusWhenTheScreenComesBack()
+		{
+			AtMainMenu();
+			PlayTo(mainMenuState.controls);		// the touch stick
+			Type("joystick Xbox Pad", "seconds 1.5");
+			Assert.Equal(0, Pref("DefaultControls"));	// the pad, not tilt
+			Type("press BackButton", "seconds 2", Next, "seconds 2");
+			Assert.Equal(1, AppOptions.controls);
+			Assert.Same(Scenes.Find<CharSelectMenu>().joystickSprite, dfGUIManager.ActiveControl);
+			Assert.DoesNotContain("(in CharSelectMenu", Log);
+		}
+
+		[Fact]
 		public void J12_ALockedAbilityIsBoughtAndChosen()
 		{
 			AtMainMenu(5000);

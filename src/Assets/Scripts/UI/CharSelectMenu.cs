@@ -1744,7 +1744,7 @@ public class CharSelectMenu : MonoBehaviour
         joystickButton.IsInteractive = false;
         joystickSprite.IsVisible = true;
         // 
-        SPrefs.SetInt("DefaultControls", 1);
+        SPrefs.SetInt("DefaultControls", 0);
         AppOptions.controlsSet = true;
         //
         AppOptions.controls = 1;
