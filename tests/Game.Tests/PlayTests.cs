@@ -171,10 +171,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThePadsStartPausesWithTheQuestsAndTheBackKeyResumes()
+		public void TheBackKeyPausesARunWithTheQuestsAndResumesItAndAPadsStartPauses()
 		{
-			StartRun();
-			Type("key JoystickButton7 down", "frames 1", "key JoystickButton7 up", "frames 1");
+			PlayerPrefs.SetInt("PlayedTutorial", 1);
+			PlayerPrefs.Save();
+			Restart();
+			ToMainMenu();
+			Type("seconds 3", "press PlayButton", "seconds 2");
+			for (int i = 0; i < 4; i++)
+				Type("press ContinueButton", "seconds 2");	// mode, knight, touch stick, ability
+			Type("seconds 8", "press " + Scenes.Find<UnlockManager>().skipButton1.name);
+			WaitUntil(() => GameplayManager.inGame);
+			Type("key Escape down", "frames 1", "key Escape up", "frames 1");
 			Assert.True(pauseButton.isPaused);
 			Assert.Equal(0f, Time.timeScale);
 			Assert.True(GameObject.Find("PauseMenuPanel").GetComponent<dfPanel>().IsVisible);
@@ -186,6 +194,8 @@ namespace Game.Tests
 			Assert.False(quests.IsVisible);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
+			Type("joystick Xbox Pad", "seconds 1.5", "key JoystickButton7 down", "frames 1", "key JoystickButton7 up", "frames 1");
+			Assert.True(pauseButton.isPaused);
 		}
 
 		[Fact]

@@ -86,10 +86,11 @@ public class HUDIntro : MonoBehaviour
 		hudRoot.Opacity = 1f;
 	}
 
-	// Start of play: the whole HUD comes in.
+	// Start of play (also a restart, through ResetHUDTweens): the whole HUD comes in and the menu state is InGame.
 	public void EnableHUD()
 	{
 		DLog.Log("HUD intro");
+		MenuState.UpdateMenuState(ActiveMenu.InGame);	// a run is on: the back key pauses it
 		gameObject.SetActive(true);
 		TakePlaces();
 		hudRootVisible();
