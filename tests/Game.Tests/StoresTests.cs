@@ -62,17 +62,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ShopSellsPotionsAndWeaponsForCoins()
+		public void ShopSellsPotionsAndWeaponsForCoinsAndTheNextVisitAnotherWeapon()
 		{
 			for (int i = 7; i < 13; i++)
 				GameStorage.SetValue("Reward" + i, 1);	// the weapons' quests are done
-			InShop(3000);
+			InShop(6000);
 			Type("press ShopBuy1", "seconds 3", "press ShopBuy3", "seconds 3", "press ShopExit", "seconds 1");
 			WeaponStats weapon = GameObject.FindGameObjectWithTag("Weapon").GetComponent<WeaponStats>();
 			Assert.NotEqual("Sword", weapon.name);
 			Assert.Contains((int)PickupType.Health, InventoryManager.heldItems);
-			Assert.Equal(3000 - 250 - weapon.costInCoins, Coins);
+			Assert.Equal(6000 - 250 - weapon.costInCoins, Coins);
 			Assert.Contains("[Analytics] BoughtItem Name=HealthPotion", Log);
+
+			Shop.StoreEnable();	// the next visit: the next store level's Old Man is walked into
+			Type("seconds 1", "press ShopBuy3", "seconds 3", "press ShopExit", "seconds 1");
+			WeaponStats second = GameObject.FindGameObjectWithTag("Weapon").GetComponent<WeaponStats>();
+			Assert.NotEqual(weapon.name, second.name);
+			Assert.Equal(6000 - 250 - weapon.costInCoins - second.costInCoins, Coins);
 		}
 
 		[Fact]

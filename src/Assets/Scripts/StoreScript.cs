@@ -939,7 +939,7 @@ public class StoreScript : MonoBehaviour {
 			itemsLocked[2] = false;
 			itemIcon3.SpriteName = storeWeapon.spriteName;
 			buyLabel3.Text = buyString;
-			buyLabel3.IsInteractive = true;
+			buyButton3.IsInteractive = true;
 			iconButton3.IsInteractive = true;
 			lockIcon3.IsVisible = false;
 			buyPanel3.SpriteName = buyUnlockedString;
