@@ -61,22 +61,16 @@ public class dfKeyEventArgs : dfControlEventArgs
 	public dfKeyEventArgs(dfControl source, KeyCode key, bool control, bool shift, bool alt) : base(source)
 	{
 		KeyCode = key;
-		Control = control;
-		Shift = shift;
-		Alt = alt;
 	}
 
 	public KeyCode KeyCode { get; set; }
-	public bool Control { get; set; }
-	public bool Shift { get; set; }
-	public bool Alt { get; set; }
 }
 
 /// <summary>
 /// A GUI control: a component that keeps its visibility, state, size and position (in GUI pixels, stored in the
 /// transform's local position scaled by the manager's pixel size, as Daikon Forge does). Nothing is drawn.
-/// Press() is a player's tap: the focus (if the control can take it), MouseDown, MouseUp, then Click, each raised as an
-/// event and sent as a message (OnMouseDown/OnMouseUp/OnClick) to the other components on the control's own object.
+/// Press() is a player's tap: the focus (if the control can take it), MouseDown, MouseUp, then Click; MouseDown and Click
+/// are raised as events and sent as messages (OnMouseDown/OnClick) to the other components on the control's own object.
 /// </summary>
 public class dfControl : MonoBehaviour
 {
@@ -93,7 +87,6 @@ public class dfControl : MonoBehaviour
 	private Vector3 positionLocal;
 
 	public event MouseEventHandler MouseDown;
-	public event MouseEventHandler MouseUp;
 	public event MouseEventHandler Click;
 	public event KeyPressHandler KeyDown;
 
@@ -257,12 +250,9 @@ public class dfControl : MonoBehaviour
 			MouseDown(this, args);
 	}
 
+	/// <summary>The press ends (a button leaves its pressed state).</summary>
 	public virtual void OnMouseUp(dfMouseEventArgs args)
 	{
-		args = args ?? new dfMouseEventArgs(this);
-		Signal("OnMouseUp", this, args);
-		if (MouseUp != null)
-			MouseUp(this, args);
 	}
 
 	public virtual void OnClick(dfMouseEventArgs args)
