@@ -92,7 +92,7 @@ namespace Host
 				"BoltUnlock", "BlockUnlock", "ShotUnlock", "BombUnlock", "DashUnlock", "EndlessUnlock", "AdvancedUnlock", "Reward7", "Reward8",
 				"Reward9", "Reward10", "Reward11", "Reward12", "Reward13", "Reward14", "Reward15", "Reward16", "Reward17", "TeleUnlock"
 			};
-			foreach (string name in new[] { "Character", "DemoPlacement2", "DemoPlacement3", "LevelSelect", "PauseMenuPanel" })
+			foreach (string name in new[] { "DemoPlacement2", "DemoPlacement3", "LevelSelect", "PauseMenuPanel" })
 				Named(name);
 
 			BuildMenus();

@@ -28,7 +28,7 @@ namespace Host
 			// the view), and its "Character" body that the charger finds by name and sees with its ray.
 			if (Player.layer == 0)
 				Player.layer = PlayerLayer;
-			GameObject character = GameObject.Find("Character") ?? Named("Character");
+			GameObject character = Named("Character");
 			character.transform.SetParent(Player.transform, false);
 			character.transform.localPosition = Vector3.zero;
 			character.layer = PlayerLayer;
@@ -103,8 +103,8 @@ namespace Host
 			foreach (SpawnLevel level in Campaign)
 				if (level.trapsStore || level == finalStore)
 					level.enemyList[0] = Pickups.TrapStore != null ? Pickups.TrapStore.gameObject : null;
-			// The chest a dying boss leaves: Pickups' chest (breakable, with its loot), else a plain breakable one.
-			Transform chest = Pickups.Chest != null ? Pickups.Chest : BuildBossChest().transform;
+			// The chest a dying boss leaves: Pickups' chest (breakable, with its loot and the boss drop).
+			Transform chest = Pickups.Chest;
 			BossSlime.GetComponentInChildren<BossSlimeAI>().chestPrefab = chest;
 			BossKnight.GetComponent<BossKnightDieState>().chestPrefab = chest;
 			BossLich.GetComponent<BossLichDieState>().chestPrefab = chest;
@@ -165,11 +165,11 @@ namespace Host
 			return levels;
 		}
 
-		/// <summary>A boss level: the boss comes once (the wave ends before it could come again), the other enemies are cut
-		/// down as it starts, and the next world comes when it is dead.</summary>
+		/// <summary>A boss level: the boss comes once, within its first second (the 3-second wave ends while it lives, so it
+		/// cannot come again), the other enemies are cut down as it starts, and the next world comes when it is dead.</summary>
 		static SpawnLevel Boss(string name, GameObject boss, int nextWorld)
 		{
-			SpawnLevel level = Wave(name, 3, 0, Group(boss, 1, 0.5f, 10f));
+			SpawnLevel level = Wave(name, 3, 0, Group(boss, 1, 0.5f, 1f));
 			level.isBossLevel = true;
 			level.changeLevelAfter = true;
 			level.levelKey = nextWorld;
@@ -247,10 +247,7 @@ namespace Host
 			data.maxEnemies = new[] { 4, 2, 2, 2, 2, 2, 2 };
 			data.totalEnemies = new[] { 8, 4, 4, 4, 4, 4, 4 };
 			data.bossList = new List<GameObject> { BossSlime, BossKnight, BossLich };
-			data.forestTraps = new List<string> { "TrapPoint1" };
-			data.townTraps = new List<string> { "TrapPoint1" };
-			data.dungeonTraps = new List<string> { "TrapPoint1" };
-			data.throneTraps = new List<string> { "TrapPoint1" };
+			data.forestTraps = data.townTraps = data.dungeonTraps = data.throneTraps = new List<string> { "TrapPoint1", "TrapPoint2" };
 			data.enemyLvl1List = data.enemyLvl2List = data.enemyLvl3List = data.enemyLvl4List = data.enemyLvl5List = new List<GameObject>();
 			data.level = new List<int>();
 			endless.EndlessData = data;
@@ -380,6 +377,7 @@ namespace Host
 			HealthScript hs = go.GetComponent<HealthScript>();
 			hs.maxHP = hs.hp = 2;
 			Sounds(go, "Charger");
+			go.GetComponent<EnemySounds>().dashSound = "Charger Dash";
 			return Seal(go);
 		}
 
@@ -605,18 +603,6 @@ namespace Host
 		}
 
 		private static Transform pointer;
-
-		/// <summary>A plain chest for a boss to leave where Pickups' chest is not in the scene: the next level waits until the
-		/// player breaks it.</summary>
-		static GameObject BuildBossChest()
-		{
-			GameObject go = Tagged("BossChest", "Breakable");
-			Wiring.Dress(go.AddComponent<SpriteRenderer>());
-			go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.6f);
-			go.AddComponent<DeathSpawn>().isBoss = true;
-			go.AddComponent<BreakableScript>().health = 3;
-			return Seal(go);
-		}
 
 		/// <summary>An enemy shot (Projectile): flies at where the player was and hurts on touch.</summary>
 		static GameObject BuildProjectile(string name)

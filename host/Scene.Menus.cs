@@ -131,8 +131,9 @@ namespace Host
 			ability.premiumBtn.IsVisible = true;
 			ability.unlockExitBtn = Button("AbilityUnlockExitButton", panel, ability, "DismissUnlock");
 			ability.unlockTeleExitBtn = Button("TeleportUnlockExitButton", panel, ability, "DismissUnlock");
-			// The knight and the slimes of the live demo.
-			GameObject knight = GameHost.FindAny("Character");
+			// The knight of the live demo (the one tagged UIPlayer, at whom the demo's charger runs; the player's own body under
+			// Player is the one "Character") and the slimes.
+			GameObject knight = GameObject.FindWithTag("UIPlayer");
 			Wiring.Dress(knight.AddComponent<SpriteRenderer>());
 			ability.UIPlayer = knight.transform;
 			GameObject slime = Named("MenuSlime");

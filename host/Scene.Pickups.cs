@@ -74,7 +74,8 @@ namespace Host
 			Pickups.InvulnPotion = Potion<InvulnerablePotion>("InvulnerablePotion", p => p.pickupFXPrefab = Pickups.Fx);
 			Pickups.MayhemPotion = Potion<MayhemPotion>("MayhemPotion", p => p.pickupFXPrefab = Pickups.Fx);
 
-			// Breakables: a pot (drops from SpawnCop's breakable list, comes back after a while) and the boss chest (drops its own item).
+			// Breakables: a pot (drops from SpawnCop's breakable list, comes back after a while) and the boss chest (drops its own
+			// item, and SpawnCop's boss drop: the world's big heart until the player has it).
 			BreakableScript pot = Breakable("Pot", 2);
 			pot.randomRespawnTimeMin = 6f;
 			pot.randomRespawnTimeMax = 9f;
@@ -82,7 +83,8 @@ namespace Host
 			pot.ds = pot.GetComponent<DeathSpawn>();
 			Pickups.Pot = Prefab(pot.gameObject);
 			BreakableScript chest = Breakable("Chest", 3);
-			chest.bSpawnItem = false;
+			chest.gameObject.AddComponent<DeathSpawn>().isBoss = true;
+			chest.ds = chest.GetComponent<DeathSpawn>();
 			chest.gameObject.AddComponent<ChestDeathSpawn>();
 			ChestScript loot = chest.gameObject.AddComponent<ChestScript>();
 			loot.bs = chest;
@@ -105,7 +107,7 @@ namespace Host
 
 			// HUD: the two item slots (the buttons use the held item), the targets pickups fly to, the hearts panel, the popups.
 			InventoryManager inv = Find<InventoryManager>();
-			for (int slot = 1; slot <= 2 && inv.button1 == null; slot++)
+			for (int slot = 1; slot <= 2; slot++)
 			{
 				dfButton button = Control<dfButton>("ItemSlot" + slot, ui);
 				dfSprite icon = Control<dfSprite>("ItemIcon" + slot, button.gameObject);
@@ -165,10 +167,6 @@ namespace Host
 			NotifierLabel popups = Find<NotifierLabel>();
 			if (!Engine.IsAsset(popups.notifierGold.gameObject))
 				popups.notifierGold = Pickups.GoldPopup;
-			// The endless spawner's trap rounds pick one of the trap rooms of the current world.
-			EndlessData endless = Spawner.GetComponent<EndlessSpawner>().EndlessData;
-			if (endless != null && (endless.forestTraps == null || endless.forestTraps.Count == 0))
-				endless.forestTraps = endless.townTraps = endless.dungeonTraps = endless.throneTraps = new List<string> { "TrapPoint1", "TrapPoint2" };
 			MayhemTest mayhem = Find<MayhemTest>();
 			mayhem.ObjectToMove = mayhem.mayhemGuide.transform;
 			mayhem.zoomLevel = 3f;
@@ -255,12 +253,13 @@ namespace Host
 			ClipEvent.On(bomb.bombAnim, "BombTrigger", 0.3f, bombTrap, "EnableBomb");
 			Pickups.BombTrap = Prefab(bombTrap);
 
-			// The first room lies where the trap store's camera shows it (TrapCamPoint), the second across the arena.
+			// Both rooms lie on the arena's floor (-6..5.5, -3..3), where the player and the enemies walk, clear of the pots: the
+			// first across its upper half, where the trap store's camera shows it (TrapCamPoint), the second across its lower half.
 			Transform cam = GameObject.FindWithTag("TrapCamPoint").transform;
 			if (cam.position == Vector3.zero)
-				cam.position = new Vector3(0f, 6f, 0f);
+				cam.position = new Vector3(0f, 1f, 0f);
 			TrapRoom1 = Room("TrapPoint1", cam.position, Pickups.SpikeStepTrap, Pickups.BombTrap, Pickups.SpikeStepTrap);
-			TrapRoom2 = Room("TrapPoint2", new Vector3(0f, -6f, 0f), Pickups.FlameTrap, Pickups.SpinnerTrap, Pickups.ProximitySpikeTrap, Pickups.SpikeTrap);
+			TrapRoom2 = Room("TrapPoint2", new Vector3(0f, -1f, 0f), Pickups.FlameTrap, Pickups.SpinnerTrap, Pickups.ProximitySpikeTrap, Pickups.SpikeTrap);
 			Scripts.GetComponent<GameplayManager>().traps1 = TrapRoom1;
 		}
 
