@@ -535,6 +535,8 @@ namespace Host
 			Shooter(go, projectile);
 			FireProjectileMod fire = go.GetComponent<FireProjectileMod>();
 			fire.respectHealthStage = true;
+			// Its missile burst is a fan of shots (ArcFiringRoutine), which ends the attack; a plain shot would leave it firing for good.
+			fire.arcFire = true;
 			fire.arcOffsets = new[] { -30, -15, 0, 15, 30 };
 			Health(go, 6f);
 			Attackable(go);
