@@ -1,5 +1,6 @@
-// J25-J41: the campaign's waves and worlds, endless and advanced spawning, and each enemy: spawned from its pool, it waits for
-// the go-ahead, comes at the player, and when the spinning sword kills it, its kill reaches GameEvents and the score.
+// J25-J41: the campaign's waves and worlds (the charger in the second wave after the set-up screens, each boss from its level's
+// wave and its chest's big heart), endless and advanced spawning, and each enemy: spawned from its pool, it waits for the
+// go-ahead, comes at the player, and when the spinning sword kills it, its kill reaches GameEvents and the score.
 using System.Collections.Generic;
 using Host;
 using UnityEngine;
@@ -20,8 +21,6 @@ namespace Game.Tests
 			ToMainMenu();
 			spawner = Scenes.Spawner.GetComponent<EnemySpawner>();
 			Scenes.Player.transform.position = Vector3.zero;
-			HealthScript hearts = Scenes.Player.GetComponent<HealthScript>();
-			hearts.hp = 30;
 			RotateSword sword = Scenes.Weapon.GetComponent<RotateSword>();
 			sword.OrbitSpeed = 400f;
 			sword.radius = 1.2f;
@@ -31,8 +30,31 @@ namespace Game.Tests
 			Scenes.Find<MenuCameraPosition>().Stop();
 			LogoRotateTweens.menuOn = false;
 			Scenes.Scripts.GetComponent<TileFadeOut>().GameplayReset();
+			HeartsToSpare();
 			GameEvents.monsterKilled += id => kills.Add(id);
 			GameEvents.bossKillEvent += (id, at) => bossKills.Add(id);
+		}
+
+		/// <summary>A run started as a player starts it: Play and Continue through the mode, knight, controls and ability screens
+		/// (the ability screen's demo knight goes off), the quest board dismissed; the campaign's first wave comes.</summary>
+		private void AfterTheSetUpScreens()
+		{
+			ToMainMenu();
+			Type("seconds 3", "press OptionsButton", "press SkipTutorialBox", "press OptionsExit", "press PlayButton", "seconds 2");
+			for (int i = 0; i < 4; i++)
+				Type("press ContinueButton", "seconds 2");
+			Type("seconds 8", "press skipButton1");
+			spawner = Scenes.Spawner.GetComponent<EnemySpawner>();
+			HeartsToSpare();
+			GameEvents.monsterKilled += id => kills.Add(id);
+		}
+
+		/// <summary>The player's hearts raised (after the game's reset, which gives it its own back), so that a test's fight, a
+		/// plain chase without dodging, does not end in its death.</summary>
+		private static void HeartsToSpare()
+		{
+			HealthScript hearts = Scenes.Player.GetComponent<HealthScript>();
+			hearts.maxHP = hearts.hp = 30;
 		}
 
 		/// <summary>The campaign from a level, as GameStartCo starts it.</summary>
@@ -47,7 +69,7 @@ namespace Game.Tests
 		/// <summary>The player goes after the nearest enemy (or steps back from it) to keep it at sword's length, then after the
 		/// pots and chests, until done or the time is up; while a boss makes its entrance (okToEngage off) the player's controls
 		/// are off and it stays put.</summary>
-		private void Fight(float seconds, System.Func<bool> done, bool worn = false)
+		private void Fight(float seconds, System.Func<bool> done)
 		{
 			Transform player = Scenes.Player.transform;
 			for (int frame = 0; frame < seconds * 60 && !done(); frame++)
@@ -59,8 +81,6 @@ namespace Game.Tests
 				foreach (GameObject e in targets)
 					if (e.GetComponentInChildren<Collider2D>() != null && (nearest == null || (e.transform.position - player.position).sqrMagnitude < (nearest.position - player.position).sqrMagnitude))
 						nearest = e.transform;
-				if (worn)
-					WearDownBosses();
 				if (nearest != null && EnemySpawner.okToEngage)
 				{
 					Vector3 to = nearest.position - player.position;
@@ -73,23 +93,8 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Bosses worn down to their last blow, so a fight with one is short.</summary>
-		private static void WearDownBosses()
-		{
-			foreach (GameObject e in GameObject.FindGameObjectsWithTag("Enemy"))
-			{
-				AttackableMod a = e.GetComponent<AttackableMod>();
-				if (a != null && a.isBoss && a.healthMod.currentHealth > 1f)
-					a.healthMod.currentHealth = 1f;
-				BossSlimeAI slime = e.GetComponentInChildren<BossSlimeAI>();
-				if (slime != null && slime.healthscript.hp > 1)
-					slime.healthscript.hp = 1;
-			}
-		}
-
 		[Theory]
 		[InlineData("Slime", 1)]
-		[InlineData("Charger", 2)]
 		[InlineData("Gargoyle", 3)]
 		[InlineData("Ghost", 4)]
 		[InlineData("Knight", 5)]
@@ -106,50 +111,42 @@ namespace Game.Tests
 			Assert.True(ScoreCalculator.scoreHolder > 0);
 		}
 
+		/// <summary>Each boss level's wave brings its boss, who makes its entrance and is fought down; its chest, broken, drops
+		/// the world's big heart (a quarter heart on the HUD) and the next world comes.</summary>
 		[Theory]
-		[InlineData("BossSlime", 1)]
-		[InlineData("BossKnight", 2)]
-		[InlineData("BossLich", 3)]
-		public void EachBossIntroFightAndChest(string boss, int id)
+		[InlineData(1, 1)]	// the Forest Boss: the boss slime, then the town
+		[InlineData(2, 2)]	// the Town Boss: the boss knight, then the dungeon
+		[InlineData(3, 3)]	// the Dungeon Boss: the lich, then the throne room
+		public void EachBossComesWithItsLevelAndItsChestDropsTheBigHeart(int world, int id)
 		{
 			InPlay();
-			GameObject prefab = (GameObject)typeof(Scenes).GetField(boss).GetValue(null);
-			PoolBoss.SpawnInPool(prefab.transform, new Vector3(4.5f, 2.5f, 0f), Quaternion.identity);
-			Fight(40f, () => bossKills.Count > 0, worn: true);
-			Type("seconds 4");
+			int[] starts = { Scenes.ForestStart, Scenes.TownStart, Scenes.DungeonStart, Scenes.ThroneStart };
+			int bossLevel = starts[world] - 1;
+			Campaign(bossLevel);
+			Fight(120f, () => spawner.levelNumber > bossLevel);
 			Assert.Equal(new[] { id }, bossKills);
 			Assert.Equal(Scenes.Find<DialogContainer>().dialog[2330], GameObject.FindGameObjectWithTag("BossLabel").GetComponent<dfLabel>().Text);
-			Assert.True(spawner.bossChest.gameObject.activeInHierarchy);
+			Assert.Equal("gui_hud_heart_1", Scenes.Find<BigHeartPanel>().heart4.SpriteName);
+			Assert.Equal(world + 1, TileFadeOut.currentEnviron);
 			Assert.True(ScoreCalculator.scoreHolder >= 1000);
 		}
 
 		[Fact]
-		public void WaveSpawnsAndKillGateStartsTheNextLevel()
+		public void WavesPassTheKillGateToTheChargerWhoDashesAndDies()
 		{
-			InPlay();
-			Campaign(Scenes.ForestStart);
+			AfterTheSetUpScreens();
 			Fight(40f, () => spawner.levelNumber > Scenes.ForestStart);
 			Assert.Contains("2Level up: Forest 1", Log);
 			Assert.True(kills.Count >= 2 && kills.TrueForAll(id => id == 1));
 			Assert.True(ScoreCalculator.scoreHolder >= 100 * kills.Count);
 			Assert.Equal(Scenes.ForestStart + 1, spawner.levelNumber);
 			Assert.Equal("2", spawner.levelLabel.levelLabel.Text);
-			Type("seconds 2");
-			Assert.Contains("Increasing enemy number with: Slime(Clone)", Log.Substring(Log.IndexOf("2Level up: Forest 2")));
-		}
-
-		[Fact]
-		public void BossLevelEndsWithTheNextWorld()
-		{
-			InPlay();
-			int world = -1;
-			GameEvents.levelChangeTo += w => world = w;
-			Campaign(Scenes.DungeonStart - 1);
-			Fight(60f, () => spawner.levelNumber == Scenes.DungeonStart, worn: true);
-			Assert.Equal(new[] { 2 }, bossKills);
-			Assert.Equal(2, world);
-			Assert.Equal(3, TileFadeOut.currentEnviron);
-			Assert.Same(spawner.dungeonSpawners, spawner.spawners);
+			Fight(40f, () => kills.Contains(2));
+			string forest2 = Log.Substring(Log.IndexOf("2Level up: Forest 2"));
+			Assert.Contains("Increasing enemy number with: Slime(Clone)", forest2);
+			Assert.DoesNotContain("(in BikeAI on Charger(Clone))", forest2);	// each charger finds the player's body and dashes at it
+			Assert.Contains("[MasterAudio] play Charger Dash at Charger(Clone)", forest2);
+			Assert.Contains(2, kills);
 		}
 
 		[Fact]

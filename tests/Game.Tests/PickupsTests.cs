@@ -14,6 +14,8 @@ namespace Game.Tests
 		protected void InRun()
 		{
 			ToMainMenu();
+			Type("seconds 3");	// the main menu's buttons in, which switch the controls off until a run
+			Scenes.Player.GetComponent<PlayerControl>().EnableControls();
 			GameplayManager.inGame = true;
 			hp = Scenes.Player.GetComponent<HealthScript>();
 		}
@@ -124,15 +126,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HealthPotionUsedFromItsSlotHealsAndScores()
+		public void HealthPotionUsedFromTheSecondSlotHealsAndScores()
 		{
 			InRun();
+			DropAtPlayer(Scenes.Pickups.ReachPotion);
 			DropAtPlayer(Scenes.Pickups.HealthPotion);
 			hp.hp = 1;
-			Type("press " + Scenes.Find<InventoryManager>().button1.name);
+			Type("press ItemSlot2");
 			Assert.Equal(5, hp.hp);
-			Assert.Equal(0, InventoryManager.heldItems[0]);
-			Assert.Equal("transparent", Scenes.Find<InventoryManager>().inventoryItem1.SpriteName);
+			Assert.Equal(new[] { 2, 0 }, InventoryManager.heldItems);
+			Assert.Equal("transparent", Scenes.Find<InventoryManager>().inventoryItem2.SpriteName);
 			Assert.Equal(Scenes.Find<ScoreCalculator>().itemUsedScore, ScoreCalculator.scoreHolder);
 		}
 
@@ -142,7 +145,7 @@ namespace Game.Tests
 			InRun();
 			DropAtPlayer(Scenes.Pickups.MayhemPotion);
 			DropAtPlayer(Scenes.Pickups.ResPotion);
-			string slot1 = "press " + Scenes.Find<InventoryManager>().button1.name, slot2 = "press " + Scenes.Find<InventoryManager>().button2.name;
+			const string slot1 = "press ItemSlot1", slot2 = "press ItemSlot2";
 			Type(slot1, "frames 5");
 			Assert.True(MayhemTest.inMayhem);
 			Type(slot2);

@@ -1,4 +1,5 @@
 // J28, J42-J44: the trap rooms and the first trap store, pots and chests broken for drops, traps hurting the player, the bomb trap.
+using System;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,20 @@ namespace Game.Tests
 		}
 
 		private static Vector3 At(string name) { return GameObject.Find(name).transform.position; }
+
+		/// <summary>The player walks to the spot with the pad stick, slowing down as it nears it, and never leaves the arena's
+		/// floor (the walls would stop it there).</summary>
+		private void WalkTo(Vector3 to)
+		{
+			Rect floor = Scenes.Find<WizardTeleportArea>().teleportArea;
+			for (int i = 0; i < 300 && (to - Scenes.Player.transform.position).magnitude > 0.1f; i++)
+			{
+				Vector2 stick = Vector2.ClampMagnitude(to - Scenes.Player.transform.position, 1f);
+				Type(FormattableString.Invariant($"axis Horizontal {stick.x}"), FormattableString.Invariant($"axis Vertical {stick.y}"), "frames 1");
+				Assert.True(floor.Contains(Scenes.Player.transform.position), "off the arena's floor at " + Scenes.Player.transform.position);
+			}
+			Type("axis Horizontal 0", "axis Vertical 0");
+		}
 
 		[Fact]
 		public void SwordBreaksAPotWhichScoresAndDropsAnItem()
@@ -53,14 +68,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SpikesOfTheTrapRoomHurtThePlayerStandingOnThem()
+		public void SpikesOfTheTrapRoomHurtAPlayerWhoWalksOntoThem()
 		{
 			InRun();
 			TrapRoom("TrapPoint1");
 			Assert.True(GameObject.Find("SpikeStepTrap1").activeSelf);
-			MovePlayer(At("SpikeStepTrap1"));
+			WalkTo(At("SpikeStepTrap1"));
 			Wait(3f);
 			Assert.Equal(5, hp.hp);
+			WalkTo(At("SpikeStepTrap1"));	// the bite knocked the player off: back onto the trap
 			Wait(4f);
 			Assert.Equal(4, hp.hp);
 		}
@@ -73,12 +89,12 @@ namespace Game.Tests
 			foreach (string trap in new[] { "FlameTrap1", "ProximitySpikeTrap3", "SpikeTrap4" })
 			{
 				hp.hp = 6;
-				MovePlayer(At(trap));
+				WalkTo(At(trap));
 				Wait(2.5f);
 				Assert.True(hp.hp < 6, trap);
 			}
 			hp.hp = 6;
-			MovePlayer(At("SpinnerTrap2") + new Vector3(0f, 1.5f, 0f));
+			WalkTo(At("SpinnerTrap2") + new Vector3(0f, 1.5f, 0f));
 			Wait(3.5f);
 			Assert.True(hp.hp < 6, "SpinnerTrap2");
 		}
@@ -101,9 +117,9 @@ namespace Game.Tests
 			attackable.anim = enemy.AddComponent<Animator>();
 			attackable.hitAbility = enemy.AddComponent<HitByAbility>();
 			attackable.logic = enemy.AddComponent<AILogic>();
-			MovePlayer(At("BombTrap2"));
+			WalkTo(At("BombTrap2"));
 			Wait(0.5f);
-			MovePlayer(new Vector3(0f, 0f, 0f));
+			WalkTo(At("BombTrap2") + new Vector3(-2.5f, 0f, 0f));
 			Wait(2.5f);
 			Assert.False(health.Alive);
 			Assert.True(attackable.hitAbility.hitByAbility);
@@ -135,9 +151,11 @@ namespace Game.Tests
 		{
 			InRun();
 			Transform cam = Camera.main.transform, trapCam = GameObject.FindWithTag("TrapCamPoint").transform;
+			// The campaign's trap store level: the spawner sends the old man.
 			EnemySpawner spawner = Scenes.Spawner.GetComponent<EnemySpawner>();
-			Transform man = PoolBoss.SpawnInPool(Scenes.Pickups.TrapStore, spawner.trapStoreTarg.position + new Vector3(1f, 0f, 0f), Quaternion.identity);
-			man.GetComponent<TargetMod>().target = spawner.trapStoreTarg;
+			spawner.enableSpawning = true;
+			spawner.levelNumber = Scenes.Campaign.FindIndex(level => level.trapsStore);
+			spawner.Spawn();
 			bool panned = false;
 			for (int i = 0; i < 60 && !SPrefs.HasKey("TrapsScenePlayed"); i++)
 			{
@@ -148,7 +166,7 @@ namespace Game.Tests
 			Assert.True(Scenes.TrapRoom1.activeSelf);
 			Assert.True(GameObject.Find("BombTrap2").activeSelf);
 			Assert.Equal(1, SPrefs.GetInt("TrapsScenePlayed"));
-			Assert.False(man.gameObject.activeSelf);
+			Assert.Equal(0, PoolBoss.PrefabSpawnedCount(Scenes.Pickups.TrapStore));
 		}
 	}
 }
