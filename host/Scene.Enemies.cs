@@ -328,7 +328,7 @@ namespace Host
 			SlimeAI ai = go.GetComponent<SlimeAI>();
 			ai.offsets = new[] { new Vector3(1f, 0f, 0f), new Vector3(-1f, 0f, 0f), new Vector3(0f, 1f, 0f), new Vector3(0f, -1f, 0f) };
 			Sounds(go, "Slime");
-			Clip(go, "JumpPrep", 0.3f, "AnimDone");
+			ClipEvents.Add(go, "JumpPrep", 0.3f, "AnimDone");
 			return Seal(go);
 		}
 
@@ -363,7 +363,7 @@ namespace Host
 			hs.maxHP = hs.hp = 1;
 			go.GetComponent<spawnedSlimeAI>().offsets = new[] { new Vector3(0.5f, 0f, 0f), new Vector3(-0.5f, 0f, 0f), new Vector3(0f, 0.5f, 0f), new Vector3(0f, -0.5f, 0f) };
 			Sounds(go, "Slime");
-			Clip(go, "JumpPrep", 0.3f, "AnimDone");
+			ClipEvents.Add(go, "JumpPrep", 0.3f, "AnimDone");
 			return Seal(go);
 		}
 
@@ -405,7 +405,7 @@ namespace Host
 			Sight(go);
 			Sounds(go, "RangedKnight");
 			// The "Shoot" clip fires the shot half way through (its event calls FireControl.Fire).
-			Clip(go, "Shoot", 0.2f, "Fire");
+			ClipEvents.Add(go, "Shoot", 0.2f, "Fire");
 			return Seal(go);
 		}
 
@@ -643,7 +643,7 @@ namespace Host
 			Wiring.Dress(fb.warning);
 			fb.dropSound = "Fireball Drop";
 			fb.explodeSound = "Fireball Explode";
-			Clip(core, "Impact", 0.4f, "DisableSR");
+			ClipEvents.Add(core, "Impact", 0.4f, "DisableSR");
 			return Seal(root);
 		}
 
@@ -807,14 +807,6 @@ namespace Host
 		private static readonly string[] kinds = { "Slime", "Charger", "Gargoyle", "Ghost", "Knight", "RangedKnight", "Wizard", "BossSlime",
 			"BossKnight", "BossLich", "RangedGhost" };
 
-		/// <summary>Stands in for an animation clip's event: once the animator's trigger is set, the clip plays for seconds and
-		/// then calls the method on the enemy (the clips are not in the repo).</summary>
-		static void Clip(GameObject go, string trigger, float seconds, string message)
-		{
-			ClipEvents clips = go.GetComponent<ClipEvents>() ?? go.AddComponent<ClipEvents>();
-			clips.Add(trigger, seconds, message);
-		}
-
 		/// <summary>A short-lived effect (spawn puff, hit spark, death burst): goes back to its pool after seconds.</summary>
 		static GameObject Fx(string name, float seconds)
 		{
@@ -902,22 +894,32 @@ namespace Host
 		}
 	}
 
-	/// <summary>An enemy's animation clips' events (the clips are not in the repo): when the animator enters a clip (its
-	/// trigger is set, or its integer parameter turns to a direction), the clip plays for its length, then its event method is
-	/// called on the animator's object, as the clip would.</summary>
+	/// <summary>Stands in for an animator's clips and their events (the clips are not in the repo): when the animator on this
+	/// object enters a clip (its trigger is set, or its integer parameter turns to a direction), the clip plays for its length;
+	/// then the next state follows, the object it shows or hides is switched, and its event method is called on this object.</summary>
 	public class ClipEvents : MonoBehaviour
 	{
-		public List<string> parameters = new List<string>();
-		public List<float> lengths = new List<float>();
-		public List<string> messages = new List<string>();
+		[Serializable]
+		public class Clip
+		{
+			public string parameter;
+			public float seconds;
+			public string message;
+			public GameObject shows, hides;
+			public string nextState;
+		}
+
+		public List<Clip> clips = new List<Clip>();
 		private readonly Dictionary<string, int> seen = new Dictionary<string, int>();
 		private Animator anim;
 
-		public void Add(string parameter, float seconds, string message)
+		/// <summary>A clip of the animator on go, with its event method (or none); set the rest on what it gives back.</summary>
+		public static Clip Add(GameObject go, string parameter, float seconds, string message = null)
 		{
-			parameters.Add(parameter);
-			lengths.Add(seconds);
-			messages.Add(message);
+			ClipEvents events = go.GetComponent<ClipEvents>() ?? go.AddComponent<ClipEvents>();
+			Clip clip = new Clip { parameter = parameter, seconds = seconds, message = message };
+			events.clips.Add(clip);
+			return clip;
 		}
 
 		void Awake()
@@ -934,9 +936,9 @@ namespace Host
 		// After the states' coroutines have set this frame's parameters, before their end-of-frame resets.
 		void LateUpdate()
 		{
-			for (int i = 0; i < parameters.Count; i++)
+			foreach (Clip clip in clips)
 			{
-				string p = parameters[i];
+				string p = clip.parameter;
 				bool enter = anim.IsTriggerSet(p);
 				if (enter)
 					anim.ResetTrigger(p);
@@ -948,14 +950,25 @@ namespace Host
 					enter = now != before && now > 0;
 				}
 				if (enter)
-					StartCoroutine(Play(lengths[i], messages[i]));
+				{
+					if (clip.nextState != null)
+						anim.Play("");
+					StartCoroutine(Play(clip));
+				}
 			}
 		}
 
-		IEnumerator Play(float seconds, string message)
+		IEnumerator Play(Clip clip)
 		{
-			yield return new WaitForSeconds(seconds);
-			SendMessage(message, SendMessageOptions.DontRequireReceiver);
+			yield return new WaitForSeconds(clip.seconds);
+			if (clip.nextState != null)
+				anim.Play(clip.nextState);
+			if (clip.shows != null)
+				clip.shows.SetActive(true);
+			if (clip.hides != null)
+				clip.hides.SetActive(false);
+			if (!string.IsNullOrEmpty(clip.message))
+				SendMessage(clip.message, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

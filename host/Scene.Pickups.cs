@@ -192,8 +192,8 @@ namespace Host
 			spikes.AddComponent<SpikeDamageTrigger>().hitForce = 300f;
 			Trigger(spikes, 1f);
 			spikes.SetActive(false);
-			ClipEvent.On(near.anim, "SpikeTriggered", 0.25f, spikes, null);
-			ClipEvent.On(near.anim, "SpikeReset", 0.25f, spikes, "");
+			ClipEvents.Add(near.gameObject, "SpikeTriggered", 0.25f).shows = spikes;
+			ClipEvents.Add(near.gameObject, "SpikeReset", 0.25f).hides = spikes;
 			Pickups.ProximitySpikeTrap = Prefab(near.gameObject);
 
 			GameObject launcher = Trap("SpikeTrap");
@@ -250,7 +250,7 @@ namespace Host
 			bombTrap.GetComponent<TrapTimeOut>().bombScript = bomb;
 			bomb.deploySound = "Trap - Bomb Deploy";
 			bomb.explodeSound = "Trap - Bomb Explode";
-			ClipEvent.On(bomb.bombAnim, "BombTrigger", 0.3f, bombTrap, "EnableBomb");
+			ClipEvents.Add(bombTrap, "BombTrigger", 0.3f, "EnableBomb");
 			Pickups.BombTrap = Prefab(bombTrap);
 
 			// Both rooms lie on the arena's floor (-6..5.5, -3..3), where the player and the enemies walk, clear of the pots: the
@@ -428,46 +428,6 @@ namespace Host
 			foreach (string size in new[] { "SmallLabel", "MedLabel", "LargeLabel" })
 				Control<dfLabel>("x2", Control<dfLabel>(size, root.gameObject).gameObject).Text = "x2";
 			return root.gameObject;
-		}
-	}
-
-	/// <summary>Stands for an animation clip's event (the clips are not in the repo): once the Animator's trigger is set, after
-	/// the clip's delay, sends the message to the target (or, with no message, shows the target; with "", hides it).</summary>
-	public class ClipEvent : MonoBehaviour
-	{
-		public Animator anim;
-		public string trigger;
-		public float delay;
-		public GameObject target;
-		public string message;
-		public bool show;
-		private float due = -1f;
-
-		public static void On(Animator anim, string trigger, float delay, GameObject target, string message)
-		{
-			ClipEvent e = anim.gameObject.AddComponent<ClipEvent>();
-			e.anim = anim;
-			e.trigger = trigger;
-			e.delay = delay;
-			e.target = target;
-			e.show = message == null;
-			e.message = message ?? "";
-		}
-
-		void Update()
-		{
-			if (anim.IsTriggerSet(trigger))
-			{
-				anim.ResetTrigger(trigger);
-				due = delay;
-			}
-			if (due < 0f || (due -= Time.deltaTime) >= 0f)
-				return;
-			due = -1f;
-			if (message.Length > 0)
-				target.SendMessage(message);
-			else
-				target.SetActive(show);
 		}
 	}
 }

@@ -245,10 +245,7 @@ namespace Host
 			Hurts(bomb.explosion);
 			bomb.explosion.SetActive(false);
 			bomb.bombAnim = go.AddComponent<Animator>();
-			AnimatorClip fuse = go.AddComponent<AnimatorClip>();
-			fuse.trigger = "Spawned";
-			fuse.nextState = "BombLightEnd";
-			fuse.length = 1.5f;
+			ClipEvents.Add(go, "Spawned", 1.5f).nextState = "BombLightEnd";
 			return go.transform;
 		}
 
@@ -311,10 +308,7 @@ namespace Host
 			cs.shadow.AddComponent<SpriteRenderer>();
 			cs.offsets = new Vector3[0];
 			cs.spawnFXUI = cs.deathFX1 = cs.hitFXpixel1 = Effect("SlimePopFX");
-			AnimatorClip prep = slime.AddComponent<AnimatorClip>();
-			prep.trigger = "JumpPrep";
-			prep.animationEvent = "AnimDone";
-			prep.length = 0.3f;
+			ClipEvents.Add(slime, "JumpPrep", 0.3f, "AnimDone");
 			gm.introSlime = Asset(slime.transform);
 
 			// The slimes of the tutorial's last part: plain enemies with a screen-edge pointer.
@@ -377,36 +371,6 @@ namespace Host
 			GameObject go = Scenes.Named(name);
 			go.transform.SetParent(parent.transform, false);
 			return go;
-		}
-	}
-
-	/// <summary>Stands in for an animator controller asset (not in the repo): when the trigger is set, the clip plays for its length,
-	/// then the next state follows and the clip's animation event is sent, so code that waits for either (the bomb's "BombLightEnd",
-	/// the slime's AnimDone) goes on.</summary>
-	public class AnimatorClip : MonoBehaviour
-	{
-		public string trigger;
-		public string nextState;
-		public string animationEvent;
-		public float length = 1f;
-		private float left = -1f;
-
-		void Update()
-		{
-			Animator anim = GetComponent<Animator>();
-			if (anim.GetBool(trigger))
-			{
-				anim.ResetTrigger(trigger);
-				anim.Play("");
-				left = length;
-			}
-			else if (left >= 0f && (left -= Time.deltaTime) < 0f)
-			{
-				if (!string.IsNullOrEmpty(nextState))
-					anim.Play(nextState);
-				if (!string.IsNullOrEmpty(animationEvent))
-					SendMessage(animationEvent);
-			}
 		}
 	}
 }
