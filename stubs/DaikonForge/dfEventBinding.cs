@@ -41,16 +41,6 @@ public class dfComponentMemberInfo
 		return null;
 	}
 
-	internal object GetValue()
-	{
-		MemberInfo m = FindMember();
-		if (m is PropertyInfo)
-			return ((PropertyInfo)m).GetValue(Component, null);
-		if (m is FieldInfo)
-			return ((FieldInfo)m).GetValue(Component);
-		return null;
-	}
-
 	internal void SetValue(object value)
 	{
 		MemberInfo m = FindMember();
