@@ -136,6 +136,9 @@ namespace Host
 			GameObject knight = GameObject.FindWithTag("UIPlayer");
 			Wiring.Dress(knight.AddComponent<SpriteRenderer>());
 			ability.UIPlayer = knight.transform;
+			// The demo plays on the UI camera's stage, away from the arena, so its monsters never meet the player's body.
+			foreach (GameObject stage in new[] { skills, knight, GameObject.Find("DemoPlacement2"), GameObject.Find("DemoPlacement3") })
+				stage.transform.position = new Vector3(0f, 50f, 0f);
 			GameObject slime = Named("MenuSlime");
 			CinemaSlime cs = slime.AddComponent<CinemaSlime>();
 			Wiring.Dress(cs.sr = slime.AddComponent<SpriteRenderer>());
@@ -194,6 +197,9 @@ namespace Host
 			auic.gameStoreObjects = new List<GameObject> { Find<StoreScript>().storeMainSprite.gameObject };
 			auic.toEnableForPause = new List<GameObject> { GameHost.FindAny("PauseMenuPanel") };
 			auic.restartObjs = new List<GameObject> { GameHost.FindAny("RestartRoot") };
+			// A run's start switches off, beside the main menu's buttons, the screens a run leaves behind: the score screen, the stores.
+			foreach (List<GameObject> roots in new[] { auic.gameOverObjects, auic.goldStoreObjects, auic.gameStoreObjects })
+				auic.toDisableOnGameStart.AddRange(roots);
 		}
 
 		/// <summary>Adds "id=text|..." to a language's string table.</summary>
@@ -231,12 +237,13 @@ namespace Host
 			return go.transform;
 		}
 
-		/// <summary>A darknut for the ability demos: a dumb one stands and takes the hit, the other charges the knight.</summary>
+		/// <summary>A darknut for the ability demos: a dumb one stands and takes the hit, the other (an intro nut) charges the demo knight.</summary>
 		static Transform MenuNut(string name, bool dumb)
 		{
 			Transform t = MenuMonster(name, typeof(BikeAI), typeof(Rigidbody2D));
 			BikeAI nut = t.GetComponent<BikeAI>();
 			nut.dumbNut = dumb;
+			nut.introNut = !dumb;
 			Wiring.Dress(nut.sr = t.gameObject.AddComponent<SpriteRenderer>());
 			nut.anim = t.gameObject.AddComponent<Animator>();
 			nut.healthscript = t.gameObject.AddComponent<HealthScript>();

@@ -309,9 +309,10 @@ namespace Host
 			options.soundSlider.Value = SPrefs.GetFloat("SoundVol", 1f) * 100f;
 			options.sensSlider.Value = 100f;
 			MetaBind(menu.btnSettings, "Click", menu, "OptionsButton", "OptionsButton");
-			// The options panel is off until the options button switches it on; the language list and the tutorial box sit on it.
-			options.langDropdown.transform.SetParent(menu.optionsMenu, false);
-			options.skipTutorial.transform.SetParent(menu.optionsMenu, false);
+			// The options panel is off until the options button switches it on; every control of the options sits on it.
+			foreach (dfControl c in new dfControl[] { options.langDropdown, options.skipTutorial, options.recordGifs, options.sensSlider, options.musicSlider,
+				options.soundSlider, options.creditsBtn, options.restorePs, options.exitBtn })
+				c.transform.SetParent(menu.optionsMenu, false);
 			menu.optionsMenu.gameObject.SetActive(false);
 			MetaBind(options.sensSlider, "ValueChanged", options, "SensChange", "SensitivitySlider");
 			MetaBind(options.musicSlider, "ValueChanged", options, "MusicChange", "MusicSlider");

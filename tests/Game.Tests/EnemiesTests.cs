@@ -111,8 +111,8 @@ namespace Game.Tests
 			Assert.True(ScoreCalculator.scoreHolder > 0);
 		}
 
-		/// <summary>Each boss level's wave brings its boss, who makes its entrance and is fought down; its chest, broken, drops
-		/// the world's big heart (a quarter heart on the HUD) and the next world comes.</summary>
+		/// <summary>Each boss level's wave brings its boss, who makes its entrance and is fought down; its chest, broken even before
+		/// the last foe is down, drops the world's big heart (a quarter heart on the HUD) and the next world comes.</summary>
 		[Theory]
 		[InlineData(1, 1)]	// the Forest Boss: the boss slime, then the town
 		[InlineData(2, 2)]	// the Town Boss: the boss knight, then the dungeon
@@ -123,6 +123,11 @@ namespace Game.Tests
 			int[] starts = { Scenes.ForestStart, Scenes.TownStart, Scenes.DungeonStart, Scenes.ThroneStart };
 			int bossLevel = starts[world] - 1;
 			Campaign(bossLevel);
+			Fight(120f, () => spawner.bossChest != null);
+			Type("frames 1");
+			// Its chest broken at once, before the boss's last foes are down (as the Bolt that killed the boss breaks it on its way).
+			spawner.bossChest.GetComponent<BreakableScript>().Damage(spawner.bossChest.position, 100);
+			Type("seconds 3");
 			Fight(120f, () => spawner.levelNumber > bossLevel);
 			Assert.Equal(new[] { id }, bossKills);
 			Assert.Equal(Scenes.Find<DialogContainer>().dialog[2330], GameObject.FindGameObjectWithTag("BossLabel").GetComponent<dfLabel>().Text);

@@ -220,9 +220,13 @@ namespace Game.Tests
 		{
 			AtMainMenu(5000);
 			PlayTo(mainMenuState.ability);
-			Type("seconds 2", "press BlockLocked", "seconds 2", "press AbilityUnlockBuyButton", "seconds 3", "press AbilityUnlockExitButton", "seconds 3");
+			HealthScript player = Scenes.Player.GetComponent<PlayerHealth>().hscript;
+			int hp = player.hp;
+			Type("seconds 2", "press BlockLocked", "seconds 2", "press AbilityUnlockBuyButton", "seconds 3", "press AbilityUnlockExitButton", "seconds 6");
 			Assert.Equal(1, GameStorage.GetValue("BlockUnlock", 0));
 			Assert.Equal(1, AppOptions.playerSpecial);
+			Assert.Equal(hp, player.hp);	// the Block demo's charger runs at the demo knight, not the player
+			Assert.Contains("Intronut", Log);
 			Assert.Equal(0, Pref("DefaultAbility"));
 		}
 

@@ -20,6 +20,7 @@ namespace Game.Tests
 			Events.MonsterScorePop(1, at);
 			Assert.Equal(100, ScoreCalculator.scoreHolder);
 			Events.BossKilled(1, at);
+			Type("seconds 1");	// within the combo's time
 			Events.MonsterScorePop(2, at);	// in the combo: 100 + 10 %
 			Type("frames 2");
 			Events.MonsterScorePop(2, at);	// 100 + 20 %

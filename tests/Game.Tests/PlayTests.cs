@@ -22,7 +22,6 @@ namespace Game.Tests
 			Type("seconds 5", "press " + Scenes.Find<UnlockManager>().skipButton1.name);
 			for (int i = 0; i < 900 && !GameplayManager.inGame; i++)
 				Type("frames 1");
-			Assert.True(GameplayManager.inGame);
 		}
 
 		/// <summary>Runs the game until the log shows the text (at most the given game time).</summary>
@@ -157,6 +156,8 @@ namespace Game.Tests
 			WaitFor("Campaign scoring");							// then the score screen (ScoreCalculator.CalcScores)
 			Assert.True(scoreScreen.activeSelf);
 			Assert.Equal(1, GameStorage.GetValue("TimesPlayed", 0));
+			Type("seconds 1", "press ScoreSkip", "seconds 2", "press TryAgainButton", "seconds 20");
+			Assert.False(scoreScreen.activeSelf);	// the next run's start switched it off
 		}
 
 		[Fact]

@@ -165,7 +165,7 @@ namespace Game.Tests
 			try
 			{
 				ToMainMenu();
-				Type("press RestorePurchasesButton", "seconds 2");
+				Type("press OptionsButton", "seconds 1", "press RestorePurchasesButton", "seconds 2");
 			}
 			finally
 			{
@@ -182,7 +182,7 @@ namespace Game.Tests
 		{
 			ToMainMenu();
 			DKUnityIAP.hasPremium = true;	// bought earlier: what premium unlocks
-			Type("press RestorePurchasesButton", "seconds 8");
+			Type("press OptionsButton", "seconds 1", "press RestorePurchasesButton", "seconds 8");
 			Assert.DoesNotContain("[UnityIAP] restoring transactions", Log);
 			Assert.Contains("result of restore transactions: True", Log);
 			Assert.Equal(1, GameStorage.GetValue("TeleUnlock", 0));

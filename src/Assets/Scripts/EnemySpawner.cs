@@ -732,7 +732,7 @@ DLog.Log("No more enemies to kill");
 if (bossChest!= null)
 {
 BreakableScript bs= bossChest.gameObject.GetComponent<BreakableScript>();
-while (bs.health > 0)
+while (bs != null && bs.health > 0)
 	yield return null;
 
 bossChest= null;

@@ -545,6 +545,7 @@ public class ScoreCalculator : MonoBehaviour
 			events.ScoredChanged (trapKillScore);
 			if (!comboEngaged) {
 				scoreHolder += trapKillScore;
+				comboTimer = comboTime;
 				StartCoroutine (ComboTimer ());
 			} else {
 				comboTimer = comboTime;
@@ -623,6 +624,7 @@ public class ScoreCalculator : MonoBehaviour
 			}
 			if (!comboEngaged) {
 				scoreHolder += bossKillScore;
+				comboTimer = comboTime;
 				StartCoroutine (ComboTimer ());
 			} else {
 				comboTimer = comboTime;
