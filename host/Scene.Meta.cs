@@ -2,6 +2,7 @@
 // social buttons, capture, options, credits, gamepad focus and the back button: the scene data the code reads and the
 // button bindings the scene would hold.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -184,6 +185,7 @@ namespace Host
 			FinishScore();
 			FinishOptions();
 			FinishBackButton();
+			FinishPad();
 			// Every language's table gets the strings it lacks (English), before the Dict object loads one.
 			DialogContainer dict = Find<DialogContainer>();
 			int languages = System.Enum.GetValues(typeof(gameLanguage)).Length;
@@ -351,6 +353,7 @@ namespace Host
 			back.itemStoreNotEnoughExit = Find<StoreScript>().ButtonReturn;
 			back.deathIAPExit = Find<StoreScript>().IAPExitButton;
 			back.coinDoubleExit = Find<CoinDoublerScript>().exitBtn;
+			back.modeExit = back.characterExit = back.controlsExit = back.abilityExit = Find<CharSelectMenu>().btnBack;
 			string[] named = { "itemStoreExit", "ShopExit", "goldStoreExit", "GoldStoreExit", "deathNotEnoughExit", "ContinueNotEnoughBack",
 				"premiumUpsellExit", "PremiumUpsellClose", "endAdExit", "AdResultOk", "pauseButton", "PauseButton", "pauseExit", "ResumeButton" };
 			for (int i = 0; i < named.Length; i += 2)
@@ -379,9 +382,103 @@ namespace Host
 			UnlockManager unlock = Find<UnlockManager>();
 			MetaBind(unlock.joystickPlayBtn, "Click", unlock, "SkipQuestPresentationButtonHit", "QuestsPlay");
 			dfButton[] quests = { unlock.button1, unlock.button2, unlock.button3 };
-			MetaNavigation(unlock.joystickPlayBtn, null, null, quests[0], null);
+			MetaNavigation(unlock.joystickPlayBtn, null, null, new[] { quests[0] }, null);
 			for (int i = 0; i < 3; i++)
-				MetaNavigation(quests[i], i > 0 ? quests[i - 1] : null, i < 2 ? quests[i + 1] : null, null, unlock.joystickPlayBtn);
+				MetaNavigation(quests[i], i > 0 ? new[] { quests[i - 1] } : null, i < 2 ? new[] { quests[i + 1] } : null, null, new[] { unlock.joystickPlayBtn });
+		}
+
+		static void FinishPad()
+		{
+			// J72: the main menu's gamepad map: Play, Fast play below it, the pad's gift button on their left, the small buttons
+			// in a row at the bottom.
+			LogoRotateTweens menu = MMRoot.GetComponent<LogoRotateTweens>();
+			dfButton gift = Find<GiftTimer>().joystickBtn;
+			dfButton[] row = { menu.btnTwitter, menu.btnFB, menu.btnScores, menu.btnGoogQuests, menu.btnStore, menu.btnSettings };
+			MetaNavigation(menu.btnPlay, new[] { gift }, null, null, new[] { menu.btnPlayFast, menu.btnStore });
+			MetaNavigation(menu.btnPlayFast, new[] { gift }, null, new[] { menu.btnPlay }, new[] { menu.btnStore });
+			MetaNavigation(gift, null, new[] { menu.btnPlay }, null, new[] { row[0] });
+			for (int i = 0; i < row.Length; i++)
+				MetaNavigation(row[i], i > 0 ? new[] { row[i - 1] } : null, i < row.Length - 1 ? new[] { row[i + 1] } : null,
+					new[] { menu.btnPlayFast, menu.btnPlay }, null);
+			// The options, a column under their exit button (the sliders take left and right), Restore and Credits side by side
+			// at the bottom; the credits' exit.
+			OptionsMenu options = Find<OptionsMenu>();
+			dfControl[] column = { options.exitBtn, options.langDropdown, options.sensSlider, options.musicSlider, options.soundSlider,
+				options.skipTutorial, options.recordGifs, options.restorePs };
+			for (int i = 0; i < column.Length; i++)
+				MetaNavigation(column[i], null, i == column.Length - 1 ? new[] { options.creditsBtn } : null, i > 0 ? new[] { column[i - 1] } : null,
+					i < column.Length - 1 ? new[] { column[i + 1] } : null);
+			MetaNavigation(options.creditsBtn, new[] { options.restorePs }, null, new[] { options.recordGifs }, null);
+			MetaNavigation(options.credits.exitBtn, null, null, null, null);
+			// The set-up screens: Back on the left, the choices in a row, Continue on the right.
+			CharSelectMenu chars = Find<CharSelectMenu>();
+			ModeMenu mode = Find<ModeMenu>();
+			AbilityMenu ability = Find<AbilityMenu>();
+			MetaSetupRow(ActiveMenu.Mode, mode.gameObject, new[] { mode.btnCampaign, mode.btnEndless, mode.btnAdvanced },
+				mode.btnCampSprite, mode.btnEndSprite, mode.btnAdvanSprite);
+			MetaSetupRow(ActiveMenu.Character, chars.gameObject, new[] { chars.maleButton, chars.femaleButton }, chars.maleSprite, chars.femaleSprite);
+			MetaSetupRow(ActiveMenu.Controls, chars.gameObject, new[] { chars.joystickButton, chars.tiltButton, chars.vpadButton },
+				chars.joystickSprite, chars.tiltSprite, chars.vpadSprite);
+			MetaSetupRow(ActiveMenu.Ability, ability.gameObject, new[] { ability.boltButton, ability.blockButton, ability.bombButton,
+				ability.shotButton, ability.dashButton, ability.teleportButton }, ability.boltSprite, ability.blockSprite, ability.bombSprite,
+				ability.shotSprite, ability.dashSprite, ability.teleportSprite);
+			MetaNavigation(mode.unlockBuyBtn, null, new[] { Find<UnlockManager>().modeExitBtn }, null, null);	// a locked mode's offer
+			MetaNavigation(Find<UnlockManager>().modeExitBtn, new[] { mode.unlockBuyBtn }, null, null, null);
+			MetaNavigation(chars.btnBack, null, null, null, null).isMultiBtn = true;
+			ControlNavigation cont = MetaNavigation(chars.btnContinue, null, null, null, null);
+			cont.isMultiBtn = cont.isCont = true;
+			// A readied menu gives the pad its first control (the first of these that takes the focus).
+			Dictionary<ActiveMenu, dfControl[]> first = new Dictionary<ActiveMenu, dfControl[]>
+			{
+				{ ActiveMenu.MainMenu, new[] { menu.btnPlay } }, { ActiveMenu.Options, new[] { options.langDropdown } },
+				{ ActiveMenu.Credits, new[] { options.credits.exitBtn } }, { ActiveMenu.Mode, new dfControl[] { mode.btnCampaign, mode.btnCampSprite } },
+			};
+			GameEvents.readyButtons += readied =>
+			{
+				dfControl[] controls;
+				if (first.TryGetValue(readied, out controls))
+					foreach (dfControl c in controls)
+					{
+						c.Focus();
+						if (dfGUIManager.ActiveControl == c)
+							break;
+					}
+			};
+		}
+
+		/// <summary>A set-up screen's row: a choice's button and the sprite that stands for it once chosen (which the menu
+		/// focuses) share its neighbours; a hidden button (chosen, locked or off) passes the focus on to the next one along, and
+		/// the first choice (never locked) is also reached by its sprite; the shared Back and Continue find theirs by menu.</summary>
+		static void MetaSetupRow(ActiveMenu menu, GameObject holder, dfButton[] buttons, params dfSprite[] chosen)
+		{
+			CharSelectMenu chars = Find<CharSelectMenu>();
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				chosen[i].CanFocus = true;
+				dfControl[] left = MetaAlong(buttons, chosen[0], i - 1, -1).Take(2).Append(chars.btnBack).ToArray();
+				dfControl[] right = MetaAlong(buttons, chosen[0], i + 1, 1).Take(3).Append(chars.btnContinue).ToArray();
+				MetaNavigation(buttons[i], left, right, null, null);
+				MetaNavigation(chosen[i], left, right, null, null);
+			}
+			MultiMenuButton shared = holder.AddComponent<MultiMenuButton>();
+			shared.menu = menu;
+			shared.backRight = buttons[0];
+			shared.backRightAlt = chosen[0];
+			dfControl[] fromContinue = MetaAlong(buttons, chosen[0], buttons.Length - 1, -1).Take(2).Append(chars.btnBack).ToArray();
+			shared.contLeft = fromContinue[0];
+			shared.contLeftAlt = fromContinue[1];
+			shared.contLeftAlt2 = fromContinue[2];
+		}
+
+		/// <summary>The choices' buttons from one on, one way along the row (the first one's sprite after its button).</summary>
+		static IEnumerable<dfControl> MetaAlong(dfButton[] buttons, dfSprite first, int from, int step)
+		{
+			for (int i = from; i >= 0 && i < buttons.Length; i += step)
+			{
+				yield return buttons[i];
+				if (i == 0)
+					yield return first;
+			}
 		}
 
 		static void FinishQuests()
@@ -417,16 +514,32 @@ namespace Host
 			Bind(source, evt, target, method);
 		}
 
-		/// <summary>A control's gamepad neighbours (pressed with Click).</summary>
-		static void MetaNavigation(dfControl control, dfControl left, dfControl right, dfControl up, dfControl down)
+		/// <summary>A control's gamepad neighbours (pressed with Click): each way's controls are tried in turn while the focus
+		/// stays (the last one stands for the fallbacks left over).</summary>
+		static ControlNavigation MetaNavigation(dfControl control, dfControl[] left, dfControl[] right, dfControl[] up, dfControl[] down)
 		{
 			ControlNavigation nav = control.gameObject.AddComponent<ControlNavigation>();
-			nav.SelectOnLeft = left;
-			nav.SelectOnRight = right;
-			nav.SelectOnUp = up;
-			nav.SelectOnDown = down;
+			nav.SelectOnLeft = MetaNth(left, 0);
+			nav.SelectOnLeftState2 = MetaNth(left, 1);
+			nav.SelectOnLeftState3 = MetaNth(left, 2);
+			nav.SelectOnRight = MetaNth(right, 0);
+			nav.SelectOnRightState2 = MetaNth(right, 1);
+			nav.SelectOnRightState3 = MetaNth(right, 2);
+			nav.SelectOnRightState4 = MetaNth(right, 3);
+			nav.SelectOnUp = MetaNth(up, 0);
+			nav.SelectOnUpState2 = MetaNth(up, 1);
+			nav.SelectOnUpState3 = MetaNth(up, 2);
+			nav.SelectOnDown = MetaNth(down, 0);
+			nav.SelectOnDownState2 = MetaNth(down, 1);
+			nav.SelectOnDownState3 = MetaNth(down, 2);
 			nav.useOnClick = true;
 			nav.ignoreNull = true;
+			return nav;
+		}
+
+		static dfControl MetaNth(dfControl[] controls, int i)
+		{
+			return controls == null ? null : controls[System.Math.Min(i, controls.Length - 1)];
 		}
 
 		static T[] MetaControls<T>(string name, GameObject parent, int count) where T : dfControl

@@ -71,6 +71,7 @@ public class dfKeyEventArgs : dfControlEventArgs
 /// transform's local position scaled by the manager's pixel size, as Daikon Forge does). Nothing is drawn.
 /// Press() is a player's tap: the focus (if the control can take it), MouseDown, MouseUp, then Click; MouseDown and Click
 /// are raised as events and sent as messages (OnMouseDown/OnClick) to the other components on the control's own object.
+/// Only a tap needs a shown control: a direct OnMouseDown/OnClick call raises the event, as in Daikon Forge.
 /// </summary>
 public class dfControl : MonoBehaviour
 {
@@ -242,8 +243,6 @@ public class dfControl : MonoBehaviour
 
 	public virtual void OnMouseDown(dfMouseEventArgs args)
 	{
-		if (!IsPressable())
-			return;
 		args = args ?? new dfMouseEventArgs(this);
 		Signal("OnMouseDown", this, args);
 		if (MouseDown != null)
@@ -257,8 +256,6 @@ public class dfControl : MonoBehaviour
 
 	public virtual void OnClick(dfMouseEventArgs args)
 	{
-		if (!IsPressable())
-			return;
 		args = args ?? new dfMouseEventArgs(this);
 		Signal("OnClick", this, args);
 		if (Click != null)

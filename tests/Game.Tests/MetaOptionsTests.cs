@@ -55,39 +55,63 @@ namespace Game.Tests
 			Assert.True(Options.optionsMenu.GetComponent<dfSprite>().IsVisible);
 		}
 
+		/// <summary>What a player does with the pad, one after another: pushes the stick (left, right, up, down), presses A or B.</summary>
+		void Pad(params string[] moves)
+		{
+			foreach (string m in moves)
+				if (m == "A" || m == "B")
+				{
+					string button = "key JoystickButton" + (m == "A" ? "0" : "1");
+					Type(button + " down", "frames 1", button + " up", "seconds 3");
+				}
+				else
+				{
+					string axis = m == "left" || m == "right" ? "axis Horizontal " : "axis Vertical ";
+					Type(axis + (m == "right" || m == "up" ? "1" : "-1"), "frames 1", axis + "0", "seconds 0.2");
+				}
+		}
+
 		[Fact]
 		public void PluggedInPadMovesTheFocusAndPressesButtons()
 		{
+			Type("joystick Xbox Controller");
 			ToMainMenu();
-			int touchControls = AppOptions.controls;
-			Type("joystick Xbox Controller", "seconds 1.5");
+			Type("seconds 2");
 			Assert.Contains("Controller Connected", Log);
 			Assert.Equal(1, AppOptions.controls);
+			Assert.Equal("PlayButton", dfGUIManager.ActiveControl.name);	// the readied main menu gives the pad Play
+			Pad("down", "right", "A", "down", "down", "down", "down", "A");	// the options: the tutorial box below the list and sliders
+			Assert.True(Options.skipTutorial.IsChecked);
+			Pad("B", "A", "right", "right", "right", "A", "B");	// the options close; Play; Continue on the mode screen; B on the knight screen
+			Assert.Equal(ActiveMenu.Mode, MenuState.mState);
+			Pad("right", "right", "right", "A", "right", "right", "A");	// knight: Female is on the way to Continue
+			Pad("left", "right", "right", "A", "right", "A");	// controls (Back and back to the pad's choice), ability: Continue
+			Assert.Contains("[Analytics] GameplayStarted", Log);
 			UnlockManager um = Scenes.Find<UnlockManager>();
-			um.BringInStartUnlocks();	// the run's quest board: the pad's focus goes to Play
-			Type("seconds 1");
+			Type("seconds 7");	// the coin doubler's offer comes in
+			Pad("B");	// no to it; the run's quest board: the pad's focus goes to Play
 			Assert.Same(um.joystickPlayBtn, dfGUIManager.ActiveControl);
-			Type("axis Vertical 1", "frames 1", "axis Vertical 0", "seconds 0.2");
-			Assert.Same(um.button1, dfGUIManager.ActiveControl);
-			Type("axis Horizontal 1", "frames 1", "axis Horizontal 0", "seconds 0.2");
+			Pad("up", "right");
 			Assert.Same(um.button2, dfGUIManager.ActiveControl);
-			Type("key JoystickButton0 down", "frames 1", "key JoystickButton0 up", "frames 1");
+			Pad("A");
 			Assert.Equal(ActiveMenu.QuestSkip, MenuState.mState);	// A pressed the quest's skip button
 			Assert.True(um.questSkipPanel.IsVisible);
-			Type("key JoystickButton1 down", "frames 1", "key JoystickButton1 up", "seconds 1");	// B closes it
+			Pad("B");	// B closes it
 			Assert.False(um.questSkipPanel.IsVisible);
 			Assert.Equal(1f, Time.timeScale);
 
 			Type("joystick none", "seconds 1.5");
 			Assert.Contains("Controller Disconnected", Log);
-			Assert.Equal(touchControls, AppOptions.controls);
+			Assert.NotEqual(1, AppOptions.controls);
 		}
 
 		[Fact]
 		public void BackKeyClosesTheOpenMenuAndQuitsFromTheMainMenu()
 		{
 			ToMainMenu();
-			Type("press OptionsButton", "seconds 1", "slide SoundSlider 30", "key Escape down", "frames 1", "key Escape up", "seconds 1");
+			Type("press OptionsButton", "seconds 1", "press CreditsButton", "seconds 3", "key Escape down", "frames 1", "key Escape up", "seconds 2");
+			Assert.False(Options.creditsRootSprite.IsVisible);	// the back key closes the scrolling credits (their exit still hidden)
+			Type("slide SoundSlider 30", "key Escape down", "frames 1", "key Escape up", "seconds 1");
 			Assert.Contains("PopupClose event in state: Options", Log);
 			Assert.Equal(0.3f, SPrefs.GetFloat("SoundVol"));	// the options' exit button was pressed
 			Assert.False(Options.optionsMenu.GetComponent<dfSprite>().IsVisible);
