@@ -88,8 +88,10 @@ namespace Game.Tests
 			Pad("left", "right", "right", "A", "right", "A");	// controls (Back and back to the pad's choice), ability: Continue
 			Assert.Contains("[Analytics] GameplayStarted", Log);
 			UnlockManager um = Scenes.Find<UnlockManager>();
-			Type("seconds 7");	// the coin doubler's offer comes in
-			Pad("B");	// no to it; the run's quest board: the pad's focus goes to Play
+			Type("seconds 7");	// the coin doubler's offer may come in (at random): no to it
+			if (MenuState.mState == ActiveMenu.CoinDouble)
+				Pad("B");
+			// the run's quest board: the pad's focus goes to Play
 			Assert.Same(um.joystickPlayBtn, dfGUIManager.ActiveControl);
 			Pad("up", "right");
 			Assert.Same(um.button2, dfGUIManager.ActiveControl);
