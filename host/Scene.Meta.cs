@@ -312,8 +312,7 @@ namespace Host
 			options.sensSlider.Value = 100f;
 			MetaBind(menu.btnSettings, "Click", menu, "OptionsButton", "OptionsButton");
 			// The options panel is off until the options button switches it on; every control of the options sits on it.
-			foreach (dfControl c in new dfControl[] { options.langDropdown, options.skipTutorial, options.recordGifs, options.sensSlider, options.musicSlider,
-				options.soundSlider, options.creditsBtn, options.restorePs, options.exitBtn })
+			foreach (dfControl c in OptionsColumn(options).Append(options.creditsBtn))
 				c.transform.SetParent(menu.optionsMenu, false);
 			menu.optionsMenu.gameObject.SetActive(false);
 			MetaBind(options.sensSlider, "ValueChanged", options, "SensChange", "SensitivitySlider");
@@ -404,8 +403,7 @@ namespace Host
 			// The options, a column under their exit button (the sliders take left and right), Restore and Credits side by side
 			// at the bottom; the credits' exit.
 			OptionsMenu options = Find<OptionsMenu>();
-			dfControl[] column = { options.exitBtn, options.langDropdown, options.sensSlider, options.musicSlider, options.soundSlider,
-				options.skipTutorial, options.recordGifs, options.restorePs };
+			dfControl[] column = OptionsColumn(options);
 			for (int i = 0; i < column.Length; i++)
 				MetaNavigation(column[i], null, i == column.Length - 1 ? new[] { options.creditsBtn } : null, i > 0 ? new[] { column[i - 1] } : null,
 					i < column.Length - 1 ? new[] { column[i + 1] } : null);
@@ -445,6 +443,13 @@ namespace Host
 							break;
 					}
 			};
+		}
+
+		/// <summary>The options' controls in their column, top to bottom (Credits stands beside the last).</summary>
+		static dfControl[] OptionsColumn(OptionsMenu options)
+		{
+			return new dfControl[] { options.exitBtn, options.langDropdown, options.sensSlider, options.musicSlider, options.soundSlider,
+				options.skipTutorial, options.recordGifs, options.restorePs };
 		}
 
 		/// <summary>A set-up screen's row: a choice's button and the sprite that stands for it once chosen (which the menu
