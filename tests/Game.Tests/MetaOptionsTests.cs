@@ -55,22 +55,6 @@ namespace Game.Tests
 			Assert.True(Options.optionsMenu.GetComponent<dfSprite>().IsVisible);
 		}
 
-		/// <summary>What a player does with the pad, one after another: pushes the stick (left, right, up, down), presses A or B.</summary>
-		void Pad(params string[] moves)
-		{
-			foreach (string m in moves)
-				if (m == "A" || m == "B")
-				{
-					string button = "key JoystickButton" + (m == "A" ? "0" : "1");
-					Type(button + " down", "frames 1", button + " up", "seconds 3");
-				}
-				else
-				{
-					string axis = m == "left" || m == "right" ? "axis Horizontal " : "axis Vertical ";
-					Type(axis + (m == "right" || m == "up" ? "1" : "-1"), "frames 1", axis + "0", "seconds 0.2");
-				}
-		}
-
 		[Fact]
 		public void PluggedInPadMovesTheFocusAndPressesButtons()
 		{

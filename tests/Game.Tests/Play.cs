@@ -33,6 +33,22 @@ namespace Game.Tests
 
 		protected string Log { get { return transcript.ToString(); } }
 
+		/// <summary>What a player does with the pad, one after another: pushes the stick (left, right, up, down), presses A or B.</summary>
+		protected void Pad(params string[] moves)
+		{
+			foreach (string m in moves)
+				if (m == "A" || m == "B")
+				{
+					string button = "key JoystickButton" + (m == "A" ? "0" : "1");
+					Type(button + " down", "frames 1", button + " up", "seconds 3");
+				}
+				else
+				{
+					string axis = m == "left" || m == "right" ? "axis Horizontal " : "axis Vertical ";
+					Type(axis + (m == "right" || m == "up" ? "1" : "-1"), "frames 1", axis + "0", "seconds 0.2");
+				}
+		}
+
 		/// <summary>Lets the boot splash load the game scene and the main menu come in.</summary>
 		protected void ToMainMenu()
 		{
