@@ -226,9 +226,16 @@ namespace Host
 		/// <summary>A menu-only foe: the parts its death needs, and IsMenuMonster so it scores nothing.</summary>
 		static Transform MenuMonster(string name, params System.Type[] parts)
 		{
+			Transform t = MenuFoe(name, parts);
+			t.gameObject.AddComponent<IsMenuMonster>();
+			return t;
+		}
+
+		/// <summary>A foe the menus show, with the parts its death needs.</summary>
+		static Transform MenuFoe(string name, params System.Type[] parts)
+		{
 			GameObject go = Named(name);
 			go.tag = "Enemy";
-			go.AddComponent<IsMenuMonster>();
 			go.AddComponent<EnemySounds>();
 			go.AddComponent<HitByAbility>();
 			foreach (System.Type t in parts)
@@ -237,11 +244,14 @@ namespace Host
 			return go.transform;
 		}
 
-		/// <summary>A darknut for the ability demos: a dumb one stands and takes the hit, the other (an intro nut) charges the demo knight.</summary>
+		/// <summary>A darknut for the ability demos: a dumb one stands and takes the hit, the other (an intro nut) charges the demo
+		/// knight; the screen ends both (they are no menu monsters), and their death spawns no item.</summary>
 		static Transform MenuNut(string name, bool dumb)
 		{
-			Transform t = MenuMonster(name, typeof(BikeAI), typeof(Rigidbody2D));
+			Transform t = MenuFoe(name, typeof(BikeAI), typeof(Rigidbody2D), typeof(DeathSpawn));
 			BikeAI nut = t.GetComponent<BikeAI>();
+			nut.ds = t.GetComponent<DeathSpawn>();
+			nut.ds.spawnItem = false;
 			nut.dumbNut = dumb;
 			nut.introNut = !dumb;
 			Wiring.Dress(nut.sr = t.gameObject.AddComponent<SpriteRenderer>());

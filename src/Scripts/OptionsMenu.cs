@@ -504,6 +504,7 @@ public class OptionsMenu : MonoBehaviour
 			scrollPanel.Height = Screen.height/2;
 			creditsCover.Width = scrollPanel.Width;
 			creditsCover.Height = scrollPanel.Height;
+			creditsCover.IsInteractive = true;
 			creditsRootSprite.ZOrder = scoreButton.ZOrder+2;
 			
 			//check cover zorder

@@ -228,6 +228,9 @@ namespace Game.Tests
 			Assert.Equal(hp, player.hp);	// the Block demo's charger runs at the demo knight, not the player
 			Assert.Contains("Intronut", Log);
 			Assert.Equal(0, Pref("DefaultAbility"));
+			Type("press BoltButton", "seconds 2", Next, "seconds 6");	// Bolt ends the demo's charger before the run
+			string run = Log.Substring(Log.IndexOf("[Analytics] GameplayStarted"));
+			Assert.DoesNotContain("Waiting in bikeAIcontrol", run);
 		}
 
 		[Fact]

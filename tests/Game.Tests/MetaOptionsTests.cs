@@ -53,6 +53,10 @@ namespace Game.Tests
 			Type("press CreditsExit", "seconds 2");
 			Assert.False(Options.creditsRootSprite.IsVisible);
 			Assert.True(Options.optionsMenu.GetComponent<dfSprite>().IsVisible);
+			Type("press CreditsButton", "seconds 3", "press CreditsCover", "seconds 1");	// a second visit stops on a tap too
+			Assert.True(credits.exitBtn.IsVisible);
+			Type("press CreditsExit", "seconds 2");
+			Assert.False(Options.creditsRootSprite.IsVisible);
 		}
 
 		[Fact]

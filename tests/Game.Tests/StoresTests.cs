@@ -77,10 +77,10 @@ namespace Game.Tests
 			Assert.Contains("[Analytics] BoughtItem Name=HealthPotion", Log);
 
 			Shop.StoreEnable();	// the next visit: the next store level's Old Man is walked into
-			Type("seconds 1", "press ShopBuy3", "seconds 3", "press ShopExit", "seconds 1");
+			Type("seconds 1", "press ShopBuy1", "seconds 3", "press ShopBuy3", "seconds 3", "press ShopExit", "seconds 1");
 			WeaponStats second = GameObject.FindGameObjectWithTag("Weapon").GetComponent<WeaponStats>();
 			Assert.NotEqual(weapon.name, second.name);
-			Assert.Equal(6000 - 250 - weapon.costInCoins - second.costInCoins, Coins);
+			Assert.Equal(6000 - 500 - weapon.costInCoins - second.costInCoins, Coins);	// and a potion again
 		}
 
 		[Fact]

@@ -692,6 +692,7 @@ public class StoreScript : MonoBehaviour {
 		buyLabel1.Text = buyString;
 		buyLabel1.TextScale = defaultTextScale;
 		buyLabel1.IsInteractive = true;
+		buyButton1.IsInteractive = true;
 
 		buyLabel2.Text = buyString;
 		buyLabel2.TextScale = defaultTextScale;
