@@ -389,6 +389,7 @@ namespace Host
 
 		static void FinishPad()
 		{
+			FinishPadRun();
 			// J72: the main menu's gamepad map: Play, Fast play below it, the pad's gift button on their left, the small buttons
 			// in a row at the bottom.
 			LogoRotateTweens menu = MMRoot.GetComponent<LogoRotateTweens>();
@@ -431,6 +432,8 @@ namespace Host
 			{
 				{ ActiveMenu.MainMenu, new[] { menu.btnPlay } }, { ActiveMenu.Options, new[] { options.langDropdown } },
 				{ ActiveMenu.Credits, new[] { options.credits.exitBtn } }, { ActiveMenu.Mode, new dfControl[] { mode.btnCampaign, mode.btnCampSprite } },
+				{ ActiveMenu.Pause, new[] { Find<AndroidBackButtonHandler>().pauseExit } }, { ActiveMenu.Score, new[] { Scripts.GetComponent<ScoreCalculator>().joystickBtn } },
+				{ ActiveMenu.NotEnoughCoins, new[] { GameHost.FindAny("ContinueGetCoins").GetComponent<dfControl>() } },
 			};
 			GameEvents.readyButtons += readied =>
 			{
@@ -443,6 +446,35 @@ namespace Host
 							break;
 					}
 			};
+		}
+
+		static void FinishPadRun()
+		{
+			// J72 on a run's screens. The pause menu: Resume above the quests.
+			AndroidBackButtonHandler back = Find<AndroidBackButtonHandler>();
+			dfControl quests = Find<pauseButton>().questsBtn;
+			MetaNavigation(back.pauseExit, null, null, null, new[] { quests });	// the back key's pauseExit is Resume
+			MetaNavigation(quests, null, null, new[] { back.pauseExit }, null);
+			// The continue offer: pay or watch (one of the two shows) above No; its not-enough panel: Get coins beside Back,
+			// Get coins focused once the panel is in.
+			StoreScript store = Find<StoreScript>();
+			foreach (dfButton offer in new[] { store.IAPCostButton, store.IAPVidButton })
+				MetaNavigation(offer, null, null, null, new[] { store.IAPExitButton });
+			MetaNavigation(store.IAPExitButton, null, null, new[] { store.IAPCostButton, store.IAPVidButton }, null);
+			dfButton getCoins = GameHost.FindAny("ContinueGetCoins").GetComponent<dfButton>();
+			MetaNavigation(getCoins, null, new[] { back.notEnoughCoinsExit }, null, null);
+			MetaNavigation(back.notEnoughCoinsExit, new[] { getCoins }, null, null, null);
+			Bind(store.IAPbrokeIn, "TweenCompleted", getCoins, "Focus");
+			// The score screen: the pad's skip during the tally, its Try Again at the end; B leaves to the main menu.
+			ScoreCalculator score = Scripts.GetComponent<ScoreCalculator>();
+			MetaNavigation(score.joystickBtn, null, null, null, null);
+			MetaBind(score.joystickBtnEnd, "Click", score, "TryAgainButtonPressed", "TryAgainPad");
+			MetaNavigation(score.joystickBtnEnd, null, null, null, null);
+			back.scoreExit = score.backBtn;
+			// The coin doubler's offer: the video above No thanks.
+			CoinDoublerScript doubler = Find<CoinDoublerScript>();
+			MetaNavigation(doubler.videoBtn, null, null, null, new[] { doubler.exitBtn });
+			MetaNavigation(doubler.exitBtn, null, null, new[] { doubler.videoBtn }, null);
 		}
 
 		/// <summary>The options' controls in their column, top to bottom (Credits stands beside the last).</summary>

@@ -297,6 +297,7 @@ public class AdManager : MonoBehaviour {
 		} else {
 			cdsAd = false;
 			resAd = false;
+			InControlInputAdapter.ignoreInput = false;
 		}
 		questAd = false;
 	}

@@ -211,6 +211,50 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APadAloneTakesTheDoublerPauseContinueOfferAndScoreScreenToTryAgain()
+		{
+			PlayerPrefs.SetInt("PlayedTutorial", 1);
+			PlayerPrefs.SetInt("dk_coins", 3000);	// one continue
+			PlayerPrefs.Save();
+			Restart();
+			Type("joystick Xbox Pad");
+			ToMainMenu();
+			Type("seconds 2");
+			Scenes.Find<CoinDoublerScript>().randChance = 1f;	// the doubler's offer comes
+			Pad("A", "right", "right", "right", "A", "right", "right", "A", "right", "right", "A", "right", "A");	// Play; Continue on the four set-up screens
+			WaitUntil(() => MenuState.mState == ActiveMenu.CoinDouble);
+			Type("seconds 1");
+			Pad("down", "up", "A", "A");	// the doubler's video, then the quest board's Play
+			Assert.True(CoinDoublerScript.engaged);
+			WaitUntil(() => GameplayManager.inGame);
+			Type("seconds 1", "key JoystickButton7 down", "frames 1", "key JoystickButton7 up", "seconds 1");	// Start pauses
+			Pad("down");
+			Assert.Same(Scenes.Find<pauseButton>().questsBtn, dfGUIManager.ActiveControl);
+			Pad("up", "A");
+			Assert.False(pauseButton.isPaused);
+			// Two deaths: the stick and A pay for the first continue; the second costs more than is left: the not-enough panel
+			// takes the focus, its Back closes it, and No ends the run.
+			System.Func<string, int> count = text => Log.Split(text).Length - 1;
+			Bumps(6);
+			WaitUntil(() => count("menu state to: DeathIAP") == 1);
+			Pad("down", "up", "A");
+			WaitFor("Ressurection done");
+			Bumps(6);
+			WaitUntil(() => count("menu state to: DeathIAP") == 2);
+			Pad("A");
+			Assert.Equal("ContinueGetCoins", dfGUIManager.ActiveControl.name);
+			Pad("right", "A", "down", "A");	// its Back; No
+			WaitFor("Campaign scoring");
+			ScoreCalculator score = Scenes.Scripts.GetComponent<ScoreCalculator>();
+			Pad("A");	// skips the tally
+			Assert.Same(score.joystickBtnEnd, dfGUIManager.ActiveControl);
+			Pad("A");	// Try Again
+			WaitUntil(() => count("[Analytics] GameplayStarted") == 2);
+			Assert.Equal(2, count("[Analytics] GameplayStarted"));
+			Assert.DoesNotContain("(in InControlInputAdapter", Log);
+		}
+
+		[Fact]
 		public void TheSafetyNetCountsStraysAsKilledAndPutsTheKnightBack()
 		{
 			StartRun();
