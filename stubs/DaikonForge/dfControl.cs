@@ -224,7 +224,7 @@ public class dfControl : MonoBehaviour
 
 	public void Focus()
 	{
-		if (!CanFocus || !IsEnabled)
+		if (!CanFocus || !IsPressable())
 			return;
 		dfGUIManager.SetFocus(this);
 	}
