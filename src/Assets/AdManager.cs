@@ -458,6 +458,7 @@ public class AdManager : MonoBehaviour {
 			fromNotEnoughCoins = false;
 			if (AppOptions.controls == 1) {
 				store.notEnoughCoinsVidBtn.Focus ();
+				InControlInputAdapter.ignoreInput = false;
 			}
 		}
 	}

@@ -1099,6 +1099,10 @@ public class GoldStoreScript : MonoBehaviour {
                 thankYou.IsInteractive = true;
                 thanksIn.Play();
             }
+            if (AppOptions.controls == 1)
+            {
+                ButtonReturn2.Focus();
+            }
         }
 		DLog.Log("id? " + id);
 
