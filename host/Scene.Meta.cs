@@ -420,7 +420,8 @@ namespace Host
 				chars.joystickSprite, chars.tiltSprite, chars.vpadSprite);
 			MetaSetupRow(ActiveMenu.Ability, ability.gameObject, new[] { ability.boltButton, ability.blockButton, ability.bombButton,
 				ability.shotButton, ability.dashButton, ability.teleportButton }, ability.boltSprite, ability.blockSprite, ability.bombSprite,
-				ability.shotSprite, ability.dashSprite, ability.teleportSprite);
+				ability.shotSprite, ability.dashSprite, ability.teleportSprite, ability.blockDisabled, ability.bombDisabled, ability.shotDisabled,
+				ability.dashDisabled, ability.teleportDisabled);
 			MetaNavigation(mode.unlockBuyBtn, null, new[] { Find<UnlockManager>().modeExitBtn }, null, null);	// a locked mode's offer
 			MetaNavigation(Find<UnlockManager>().modeExitBtn, new[] { mode.unlockBuyBtn }, null, null, null);
 			MetaNavigation(chars.btnBack, null, null, null, null).isMultiBtn = true;
@@ -431,6 +432,13 @@ namespace Host
 			{
 				{ ActiveMenu.MainMenu, new[] { menu.btnPlay } }, { ActiveMenu.Options, new[] { options.langDropdown } },
 				{ ActiveMenu.Credits, new[] { options.credits.exitBtn } }, { ActiveMenu.Mode, new dfControl[] { mode.btnCampaign, mode.btnCampSprite } },
+				{ ActiveMenu.ItemStore, new[] { Find<StoreScript>().joystickBtn1 } }, { ActiveMenu.ItemStoreNotEnough, new dfControl[] {
+				Find<StoreScript>().notEnoughCoinsVidBtn, GameHost.FindAny("ShopNotEnoughGetCoins").GetComponent<dfButton>() } },
+				{ ActiveMenu.PremiumUpsell, new[] { GameHost.FindAny("PremiumUpsellBuy").GetComponent<dfButton>() } },
+				{ ActiveMenu.AbilityUnlock, new[] { ability.buyButtonCenter, ability.buyButton } }, { ActiveMenu.TeleUnlock, new[] { ability.buyButton } },
+				{ ActiveMenu.QuestSkip, new[] { GameHost.FindAny("QuestSkipBuy").GetComponent<dfButton>() } },
+				{ ActiveMenu.QuestsPresent, new[] { Find<UnlockManager>().joystickPlayBtn } }, { ActiveMenu.EndAd, new[] { Find<AdManager>().joystickBtn } },
+				{ ActiveMenu.NotificationGift, new[] { Find<GiftTimer>().giftAvailSprite } },
 			};
 			GameEvents.readyButtons += readied =>
 			{
@@ -443,6 +451,7 @@ namespace Host
 							break;
 					}
 			};
+			FinishPadStores();
 		}
 
 		/// <summary>The options' controls in their column, top to bottom (Credits stands beside the last).</summary>
@@ -453,38 +462,109 @@ namespace Host
 		}
 
 		/// <summary>A set-up screen's row: a choice's button and the sprite that stands for it once chosen (which the menu
-		/// focuses) share its neighbours; a hidden button (chosen, locked or off) passes the focus on to the next one along, and
-		/// the first choice (never locked) is also reached by its sprite; the shared Back and Continue find theirs by menu.</summary>
+		/// focuses) share its neighbours, and so does the sprite of a locked choice (the ability screen gives those of the choices
+		/// after the first, never locked, after the chosen ones); a hidden control passes the focus on to the next one along;
+		/// the shared Back and Continue find theirs by menu.</summary>
 		static void MetaSetupRow(ActiveMenu menu, GameObject holder, dfButton[] buttons, params dfSprite[] chosen)
 		{
 			CharSelectMenu chars = Find<CharSelectMenu>();
 			for (int i = 0; i < buttons.Length; i++)
 			{
 				chosen[i].CanFocus = true;
-				dfControl[] left = MetaAlong(buttons, chosen[0], i - 1, -1).Take(2).Append(chars.btnBack).ToArray();
-				dfControl[] right = MetaAlong(buttons, chosen[0], i + 1, 1).Take(3).Append(chars.btnContinue).ToArray();
+				dfControl[] left = MetaAlong(buttons, chosen, i - 1, -1).Take(2).Append(chars.btnBack).ToArray();
+				dfControl[] right = MetaAlong(buttons, chosen, i + 1, 1).Take(3).Append(chars.btnContinue).ToArray();
 				MetaNavigation(buttons[i], left, right, null, null);
 				MetaNavigation(chosen[i], left, right, null, null);
+				if (i > 0 && chosen.Length > buttons.Length)
+				{
+					chosen[buttons.Length + i - 1].CanFocus = true;
+					MetaNavigation(chosen[buttons.Length + i - 1], left, right, null, null);
+				}
 			}
 			MultiMenuButton shared = holder.AddComponent<MultiMenuButton>();
 			shared.menu = menu;
 			shared.backRight = buttons[0];
 			shared.backRightAlt = chosen[0];
-			dfControl[] fromContinue = MetaAlong(buttons, chosen[0], buttons.Length - 1, -1).Take(2).Append(chars.btnBack).ToArray();
+			dfControl[] fromContinue = MetaAlong(buttons, chosen, buttons.Length - 1, -1).Take(2).Append(chars.btnBack).ToArray();
 			shared.contLeft = fromContinue[0];
 			shared.contLeftAlt = fromContinue[1];
 			shared.contLeftAlt2 = fromContinue[2];
 		}
 
-		/// <summary>The choices' buttons from one on, one way along the row (the first one's sprite after its button).</summary>
-		static IEnumerable<dfControl> MetaAlong(dfButton[] buttons, dfSprite first, int from, int step)
+		/// <summary>The choices from one on, one way along the row: each one's button, its locked sprite (where given), then its
+		/// sprite once chosen (the one of these that shows takes the focus).</summary>
+		static IEnumerable<dfControl> MetaAlong(dfButton[] buttons, dfSprite[] sprites, int from, int step)
 		{
 			for (int i = from; i >= 0 && i < buttons.Length; i += step)
 			{
 				yield return buttons[i];
-				if (i == 0)
-					yield return first;
+				if (i > 0 && sprites.Length > buttons.Length)
+					yield return sprites[buttons.Length + i - 1];
+				yield return sprites[i];
 			}
+		}
+
+		/// <summary>J72: the stores', the unlock offers' and the popups' gamepad maps, the pad-only buttons' bindings.</summary>
+		static void FinishPadStores()
+		{
+			// The old man's shop: the pad's buttons stand for the goods' rows, top to bottom (JoystickButton1-5 press the good in
+			// that row; the fifth row is there only while the fifth good, the heart, is), below Exit, More coins and Watch a video
+			// in a row; its not-enough panel: the video and More coins side by side, Back below.
+			StoreScript shop = Find<StoreScript>();
+			dfButton exit = GameHost.FindAny("ShopExit").GetComponent<dfButton>();
+			dfButton[] rows = { shop.joystickBtn1, shop.joystickBtn2, shop.joystickBtn3, shop.joystickBtn4, shop.joystickBtn5 };
+			for (int i = 0; i < rows.Length; i++)
+			{
+				rows[i].transform.SetParent(i < 4 ? shop.storeMainSprite.transform : shop.itemDialog5.transform, false);
+				MetaBind(rows[i], "Click", shop, "JoystickButton" + (i + 1), "ShopPad" + (i + 1));
+				MetaNavigation(rows[i], new[] { exit }, null, new[] { i > 0 ? rows[i - 1] : exit }, i < 4 ? new[] { rows[i + 1] } : null);
+			}
+			MetaNavigation(exit, null, new[] { shop.baseMoreCoinsBtn }, null, new[] { rows[0] });
+			MetaNavigation(shop.baseMoreCoinsBtn, new[] { exit }, new[] { shop.baseWatchVidBtn }, null, new[] { rows[0] });
+			MetaNavigation(shop.baseWatchVidBtn, new[] { shop.baseMoreCoinsBtn }, null, null, new[] { rows[0] });
+			dfButton getCoins = GameHost.FindAny("ShopNotEnoughGetCoins").GetComponent<dfButton>();
+			MetaNavigation(shop.notEnoughCoinsVidBtn, null, new[] { getCoins }, null, new[] { shop.ButtonReturn });
+			MetaNavigation(getCoins, new[] { shop.notEnoughCoinsVidBtn }, null, null, new[] { shop.ButtonReturn });
+			MetaNavigation(shop.ButtonReturn, null, null, new dfControl[] { shop.notEnoughCoinsVidBtn, getCoins }, null);
+			// The gold store: the pad's buttons stand for the goods' rows (JoystickButton1-5), Exit beside them; the purchase
+			// panel's OK; the premium upsell's Buy and Close.
+			GoldStoreScript gold = Find<GoldStoreScript>();
+			dfButton goldExit = GameHost.FindAny("GoldStoreExit").GetComponent<dfButton>();
+			dfButton[] goods = { gold.joystickBtn1, gold.joystickBtn2, gold.joystickBtn3, gold.joystickBtn4, gold.joystickBtn5 };
+			for (int i = 0; i < goods.Length; i++)
+			{
+				goods[i].transform.SetParent(gold.storeMainSprite.transform, false);
+				MetaBind(goods[i], "Click", gold, "JoystickButton" + (i + 1), "GoldPad" + (i + 1));
+				MetaNavigation(goods[i], new[] { goldExit }, new[] { goldExit }, new[] { i > 0 ? goods[i - 1] : goldExit }, i < 4 ? new[] { goods[i + 1] } : null);
+			}
+			MetaNavigation(goldExit, new[] { goods[0] }, new[] { goods[0] }, null, new[] { goods[0] });
+			MetaNavigation(gold.ButtonReturn2, null, null, null, null);
+			dfButton upsellBuy = GameHost.FindAny("PremiumUpsellBuy").GetComponent<dfButton>();
+			dfButton upsellClose = GameHost.FindAny("PremiumUpsellClose").GetComponent<dfButton>();
+			MetaNavigation(upsellBuy, null, new[] { upsellClose }, new[] { upsellClose }, null);
+			MetaNavigation(upsellClose, new[] { upsellBuy }, null, null, new[] { upsellBuy });
+			// A locked ability's offer (the teleport's: Buy and Premium side by side) readies the pad once in; Exit below.
+			AbilityMenu ability = Find<AbilityMenu>();
+			MetaBind(ability.unlockIn, "TweenCompleted", ability, "UnlockInDone", null);
+			dfControl[] buys = { ability.buyButtonCenter, ability.buyButton }, exits = { ability.unlockExitBtn, ability.unlockTeleExitBtn };
+			foreach (dfControl buy in buys)
+				MetaNavigation(buy, null, new[] { ability.premiumBtn }, null, exits);
+			MetaNavigation(ability.premiumBtn, buys, null, null, exits);
+			foreach (dfControl back in exits)
+				MetaNavigation(back, null, null, buys.Append(ability.premiumBtn).ToArray(), null);
+			// The quest skip panel (the shop's too: its not-enough exit goes back to it while it shows; off until a skip opens
+			// it), its Buy above its Exit; the rewarded video's result and the gift notification, one control each.
+			UnlockManager unlock = Find<UnlockManager>();
+			shop.questSkipPanel = unlock.questSkipPanel;
+			unlock.questSkipPanel.IsVisible = false;
+			dfButton skipBuy = GameHost.FindAny("QuestSkipBuy").GetComponent<dfButton>();
+			MetaNavigation(skipBuy, null, null, null, new[] { unlock.exitButton });
+			MetaNavigation(unlock.exitButton, null, null, new[] { skipBuy }, null);
+			AdManager ads = Find<AdManager>();
+			MetaBind(ads.joystickBtn, "Click", ads, "TouchDetect", "AdResultPad");
+			MetaNavigation(ads.joystickBtn, null, null, null, null);
+			Find<GiftTimer>().giftAvailSprite.CanFocus = true;
+			MetaNavigation(Find<GiftTimer>().giftAvailSprite, null, null, null, null);
 		}
 
 		static void FinishQuests()

@@ -231,6 +231,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void J12_APadReachesALockedAbilityAndBuysIt()
+		{
+			AtMainMenu(5000);
+			Type("joystick Xbox Pad", "seconds 1.5");
+			PlayTo(mainMenuState.ability);
+			AbilityMenu ability = Scenes.Find<AbilityMenu>();
+			Type("seconds 2");
+			Pad("right");	// past Bolt, chosen, to Block, locked
+			Assert.Same(ability.blockDisabled, dfGUIManager.ActiveControl);
+			Pad("A");	// its offer, which takes the pad once in
+			Assert.Same(ability.buyButtonCenter, dfGUIManager.ActiveControl);
+			Pad("A");
+			Assert.Equal(1, GameStorage.GetValue("BlockUnlock", 0));
+			Pad("B");
+			Assert.False(ability.unlockSprite.IsVisible);
+			Assert.Equal(ActiveMenu.Ability, MenuState.mState);
+			Pad("left", "right");	// Bolt, then Block: chosen now, its sprite (not its hidden locked one)
+			Assert.Same(ability.blockSprite, dfGUIManager.ActiveControl);
+			Assert.DoesNotContain("(in InControlInputAdapter", Log);
+		}
+
+		[Fact]
 		public void J12_LeavingAnUnlockOfferKeepsTheChosenAbilityForFastPlay()
 		{
 			AtMainMenu();

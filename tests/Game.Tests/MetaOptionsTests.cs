@@ -69,7 +69,8 @@ namespace Game.Tests
 			Pad("B", "A", "right", "right", "right", "A", "B");	// the options close; Play; Continue on the mode screen; B on the knight screen
 			Assert.Equal(ActiveMenu.Mode, MenuState.mState);
 			Pad("right", "right", "right", "A", "right", "right", "A");	// knight: Female is on the way to Continue
-			Pad("left", "right", "right", "A", "right", "A");	// controls (Back and back to the pad's choice), ability: Continue
+			Pad("left", "right", "right", "A");	// controls: Back and back to the pad's choice
+			Pad("right", "right", "right", "right", "right", "right", "A");	// ability: the five locked ones, then Continue
 			Assert.Contains("[Analytics] GameplayStarted", Log);
 			UnlockManager um = Scenes.Find<UnlockManager>();
 			Type("seconds 7");	// the coin doubler's offer may come in (at random): no to it

@@ -146,6 +146,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APadGoesOverTheStoresGoodsBuysAndLeaves()
+		{
+			Type("joystick Xbox Pad");
+			ToMainMenu();
+			Type("seconds 2");
+			GoldStoreScript gold = Scenes.Find<GoldStoreScript>();
+			Pad("down", "A", "down");	// the main menu's store button, then down the goods
+			Assert.Same(gold.joystickBtn2, dfGUIManager.ActiveControl);
+			Pad("A");
+			Assert.Contains("[UnityIAP] purchase of coindoubler failed, payment declined", Log);
+			Pad("A", "B");	// OK on the purchase panel; B leaves
+			Assert.False(gold.storeMainSprite.IsVisible);
+			Assert.Equal(ActiveMenu.MainMenu, MenuState.mState);
+
+			SPrefs.SetInt("dk_coins", 1000);
+			Shop.StoreEnable();	// the Old Man's shop: the heart potion in the first row
+			Type("seconds 1");
+			Pad("down", "down", "down", "down");
+			Assert.Same(Shop.joystickBtn4, dfGUIManager.ActiveControl);	// at full health there is no fifth good (the heart)
+			Pad("up", "up", "up", "A");
+			Assert.Contains((int)PickupType.Health, InventoryManager.heldItems);
+			Assert.Equal(750, Coins);
+			Type("seconds 2");	// the bought potion's banner
+			Pad("B");
+			Assert.False(StoreScript.storeActive);
+			Assert.DoesNotContain("(in InControlInputAdapter", Log);
+		}
+
+		[Fact]
 		public void APaidPurchaseIsRefusedWithoutAValidReceipt()
 		{
 			ToMainMenu();
