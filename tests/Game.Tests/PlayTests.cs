@@ -221,7 +221,8 @@ namespace Game.Tests
 			ToMainMenu();
 			Type("seconds 2");
 			Scenes.Find<CoinDoublerScript>().randChance = 1f;	// the doubler's offer comes
-			Pad("A", "right", "right", "right", "A", "right", "right", "A", "right", "right", "A", "right", "A");	// Play; Continue on the four set-up screens
+			Pad("A", "right", "right", "right", "A", "right", "right", "A", "right", "right", "A");	// Play; Continue on three set-up screens
+			Pad("right", "right", "right", "right", "right", "right", "A");	// the ability screen: past the five locked ones
 			WaitUntil(() => MenuState.mState == ActiveMenu.CoinDouble);
 			Type("seconds 1");
 			Pad("down", "up", "A", "A");	// the doubler's video, then the quest board's Play
