@@ -979,6 +979,8 @@ namespace Host
 
 		void OnSpawned()
 		{
+			if (!gameObject.activeInHierarchy)
+				return;	// a part its spawned foe switches off (the boss knight's dash trail) is no effect of its own
 			StopAllCoroutines();
 			StartCoroutine(Later());
 		}

@@ -134,6 +134,7 @@ namespace Game.Tests
 			Assert.Equal("gui_hud_heart_1", Scenes.Find<BigHeartPanel>().heart4.SpriteName);
 			Assert.Equal(world + 1, TileFadeOut.currentEnviron);
 			Assert.True(ScoreCalculator.scoreHolder >= 1000);
+			Assert.DoesNotContain("Error: ", Log);
 		}
 
 		[Fact]
