@@ -389,7 +389,6 @@ namespace Host
 
 		static void FinishPad()
 		{
-			FinishPadRun();
 			// J72: the main menu's gamepad map: Play, Fast play below it, the pad's gift button on their left, the small buttons
 			// in a row at the bottom.
 			LogoRotateTweens menu = MMRoot.GetComponent<LogoRotateTweens>();
@@ -433,16 +432,9 @@ namespace Host
 			{
 				{ ActiveMenu.MainMenu, new[] { menu.btnPlay } }, { ActiveMenu.Options, new[] { options.langDropdown } },
 				{ ActiveMenu.Credits, new[] { options.credits.exitBtn } }, { ActiveMenu.Mode, new dfControl[] { mode.btnCampaign, mode.btnCampSprite } },
-				{ ActiveMenu.Pause, new[] { Find<AndroidBackButtonHandler>().pauseExit } }, { ActiveMenu.Score, new[] { Scripts.GetComponent<ScoreCalculator>().joystickBtn } },
-				{ ActiveMenu.NotEnoughCoins, new[] { GameHost.FindAny("ContinueGetCoins").GetComponent<dfControl>() } },
-				{ ActiveMenu.ItemStore, new[] { Find<StoreScript>().joystickBtn1 } }, { ActiveMenu.ItemStoreNotEnough, new dfControl[] {
-				Find<StoreScript>().notEnoughCoinsVidBtn, GameHost.FindAny("ShopNotEnoughGetCoins").GetComponent<dfButton>() } },
-				{ ActiveMenu.PremiumUpsell, new[] { GameHost.FindAny("PremiumUpsellBuy").GetComponent<dfButton>() } },
-				{ ActiveMenu.AbilityUnlock, new[] { ability.buyButtonCenter, ability.buyButton } }, { ActiveMenu.TeleUnlock, new[] { ability.buyButton } },
-				{ ActiveMenu.QuestSkip, new[] { GameHost.FindAny("QuestSkipBuy").GetComponent<dfButton>() } },
-				{ ActiveMenu.QuestsPresent, new[] { Find<UnlockManager>().joystickPlayBtn } }, { ActiveMenu.EndAd, new[] { Find<AdManager>().joystickBtn } },
-				{ ActiveMenu.NotificationGift, new[] { Find<GiftTimer>().giftAvailSprite } },
 			};
+			FinishPadRun(first);
+			FinishPadStores(first);
 			GameEvents.readyButtons += readied =>
 			{
 				dfControl[] controls;
@@ -454,16 +446,17 @@ namespace Host
 							break;
 					}
 			};
-			FinishPadStores();
 		}
 
-		static void FinishPadRun()
+		/// <summary>J72 on a run's screens: their gamepad maps, and the first control of each (into first).</summary>
+		static void FinishPadRun(Dictionary<ActiveMenu, dfControl[]> first)
 		{
 			// J72 on a run's screens. The pause menu: Resume above the quests.
 			AndroidBackButtonHandler back = Find<AndroidBackButtonHandler>();
 			dfControl quests = Find<pauseButton>().questsBtn;
 			MetaNavigation(back.pauseExit, null, null, null, new[] { quests });	// the back key's pauseExit is Resume
 			MetaNavigation(quests, null, null, new[] { back.pauseExit }, null);
+			first[ActiveMenu.Pause] = new[] { back.pauseExit };
 			// The continue offer: pay or watch (one of the two shows) above No; its not-enough panel: Get coins beside Back,
 			// Get coins focused once the panel is in.
 			StoreScript store = Find<StoreScript>();
@@ -474,9 +467,11 @@ namespace Host
 			MetaNavigation(getCoins, null, new[] { back.notEnoughCoinsExit }, null, null);
 			MetaNavigation(back.notEnoughCoinsExit, new[] { getCoins }, null, null, null);
 			Bind(store.IAPbrokeIn, "TweenCompleted", getCoins, "Focus");
+			first[ActiveMenu.NotEnoughCoins] = new[] { getCoins };
 			// The score screen: the pad's skip during the tally, its Try Again at the end; B leaves to the main menu.
 			ScoreCalculator score = Scripts.GetComponent<ScoreCalculator>();
 			MetaNavigation(score.joystickBtn, null, null, null, null);
+			first[ActiveMenu.Score] = new[] { score.joystickBtn };
 			MetaBind(score.joystickBtnEnd, "Click", score, "TryAgainButtonPressed", "TryAgainPad");
 			MetaNavigation(score.joystickBtnEnd, null, null, null, null);
 			back.scoreExit = score.backBtn;
@@ -536,8 +531,9 @@ namespace Host
 			}
 		}
 
-		/// <summary>J72: the stores', the unlock offers' and the popups' gamepad maps, the pad-only buttons' bindings.</summary>
-		static void FinishPadStores()
+		/// <summary>J72: the stores', the unlock offers' and the popups' gamepad maps, the pad-only buttons' bindings, and the
+		/// first control of each (into first).</summary>
+		static void FinishPadStores(Dictionary<ActiveMenu, dfControl[]> first)
 		{
 			// The old man's shop: the pad's buttons stand for the goods' rows, top to bottom (JoystickButton1-5 press the good in
 			// that row; the fifth row is there only while the fifth good, the heart, is), below Exit, More coins and Watch a video
@@ -558,6 +554,8 @@ namespace Host
 			MetaNavigation(shop.notEnoughCoinsVidBtn, null, new[] { getCoins }, null, new[] { shop.ButtonReturn });
 			MetaNavigation(getCoins, new[] { shop.notEnoughCoinsVidBtn }, null, null, new[] { shop.ButtonReturn });
 			MetaNavigation(shop.ButtonReturn, null, null, new dfControl[] { shop.notEnoughCoinsVidBtn, getCoins }, null);
+			first[ActiveMenu.ItemStore] = new[] { rows[0] };
+			first[ActiveMenu.ItemStoreNotEnough] = new[] { shop.notEnoughCoinsVidBtn, getCoins };
 			// The gold store: the pad's buttons stand for the goods' rows (JoystickButton1-5), Exit beside them; the purchase
 			// panel's OK; the premium upsell's Buy and Close.
 			GoldStoreScript gold = Find<GoldStoreScript>();
@@ -575,6 +573,7 @@ namespace Host
 			dfButton upsellClose = GameHost.FindAny("PremiumUpsellClose").GetComponent<dfButton>();
 			MetaNavigation(upsellBuy, null, new[] { upsellClose }, new[] { upsellClose }, null);
 			MetaNavigation(upsellClose, new[] { upsellBuy }, null, null, new[] { upsellBuy });
+			first[ActiveMenu.PremiumUpsell] = new[] { upsellBuy };
 			// A locked ability's offer (the teleport's: Buy and Premium side by side) readies the pad once in; Exit below.
 			AbilityMenu ability = Find<AbilityMenu>();
 			MetaBind(ability.unlockIn, "TweenCompleted", ability, "UnlockInDone", null);
@@ -584,6 +583,8 @@ namespace Host
 			MetaNavigation(ability.premiumBtn, buys, null, null, exits);
 			foreach (dfControl back in exits)
 				MetaNavigation(back, null, null, buys.Append(ability.premiumBtn).ToArray(), null);
+			first[ActiveMenu.AbilityUnlock] = buys;
+			first[ActiveMenu.TeleUnlock] = new[] { ability.buyButton };
 			// The quest skip panel (the shop's too: its not-enough exit goes back to it while it shows; off until a skip opens
 			// it), its Buy above its Exit; the rewarded video's result and the gift notification, one control each.
 			UnlockManager unlock = Find<UnlockManager>();
@@ -592,11 +593,16 @@ namespace Host
 			dfButton skipBuy = GameHost.FindAny("QuestSkipBuy").GetComponent<dfButton>();
 			MetaNavigation(skipBuy, null, null, null, new[] { unlock.exitButton });
 			MetaNavigation(unlock.exitButton, null, null, new[] { skipBuy }, null);
+			first[ActiveMenu.QuestSkip] = new[] { skipBuy };
+			first[ActiveMenu.QuestsPresent] = new[] { unlock.joystickPlayBtn };
 			AdManager ads = Find<AdManager>();
 			MetaBind(ads.joystickBtn, "Click", ads, "TouchDetect", "AdResultPad");
 			MetaNavigation(ads.joystickBtn, null, null, null, null);
-			Find<GiftTimer>().giftAvailSprite.CanFocus = true;
-			MetaNavigation(Find<GiftTimer>().giftAvailSprite, null, null, null, null);
+			first[ActiveMenu.EndAd] = new[] { ads.joystickBtn };
+			dfSprite gift = Find<GiftTimer>().giftAvailSprite;
+			gift.CanFocus = true;
+			MetaNavigation(gift, null, null, null, null);
+			first[ActiveMenu.NotificationGift] = new[] { gift };
 		}
 
 		static void FinishQuests()
