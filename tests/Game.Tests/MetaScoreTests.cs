@@ -87,6 +87,8 @@ namespace Game.Tests
 			Assert.Equal(5, GameStorage.GetValue("RatingAskRate", 0));
 			Assert.False(rating.ratingsRoot.IsVisible);
 			Assert.True(Score.fwdBtn.IsVisible);
+			Type("key escape down", "frames 1", "key escape up", "seconds 5");	// the back key then leaves the score screen
+			Assert.Contains("Restarting mainmenu on object: MainMenu", Log);
 		}
 
 		[Fact]

@@ -249,9 +249,12 @@ namespace Game.Tests
 			ScoreCalculator score = Scenes.Scripts.GetComponent<ScoreCalculator>();
 			Pad("A");	// skips the tally
 			Assert.Same(score.joystickBtnEnd, dfGUIManager.ActiveControl);
+			Scenes.Find<CoinDoublerScript>().randChance = 0f;	// no doubler's offer to switch the knight's controls off
 			Pad("A");	// Try Again
-			WaitUntil(() => count("[Analytics] GameplayStarted") == 2);
-			Assert.Equal(2, count("[Analytics] GameplayStarted"));
+			WaitUntil(() => MenuState.mState == ActiveMenu.QuestsPresent);
+			Type("seconds 1");
+			Pad("A");	// the new run's quest board: Play
+			Assert.Equal(2, count("Setting in game to true"));
 			Assert.DoesNotContain("(in InControlInputAdapter", Log);
 		}
 
@@ -290,15 +293,17 @@ namespace Game.Tests
 		[Fact]
 		public void FirstPlayRunsTheTutorialAndItsExitMarksItPlayed()
 		{
-			Type("joystick Xbox Pad");
 			ToMainMenu();
-			Scenes.MMRoot.GetComponent<LogoRotateTweens>().PlayButtonPressed();	// the main menu's Play, the first time
+			Type("seconds 3", "press PlayButton");	// the first time
 			WaitFor("Bringing in control graphic");
-			Type("axis Horizontal 1", "seconds 0.8", "axis Horizontal 0");		// walk the sword into the slime
+			Type("touch 200 500", "axis Horizontal 1", "seconds 0.8", "axis Horizontal 0", "touch 200 500 up");	// the touch stick walks the sword into the slime
 			WaitFor("Playing d10");
 			WaitUntil(() => Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
-			Type("axis RightTrigger 1", "frames 2", "axis RightTrigger 0");		// the bolt on the second slime
+			Type("press SpecialBolt");		// the bolt on the second slime
+			WaitFor("Playing d13");
+			Type("seconds 4", "press ItemSlot1");
 			WaitFor("TutorialFreePlay", 60f);
+			Assert.DoesNotContain("Nothing active named", Log);
 			Assert.Equal(1, PlayerPrefs.GetInt("PlayedTutorial"));
 			Type("press TutorialExitButton", "seconds 1");
 			Assert.Contains("[Firebase] event tutorial_complete", Log);

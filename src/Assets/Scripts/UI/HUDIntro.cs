@@ -146,6 +146,7 @@ public class HUDIntro : MonoBehaviour
 	// The tutorial shows the HUD piece by piece.
 	public void AbilityIn()
 	{
+		gameObject.SetActive(true);
 		TakePlaces();
 		hudRootVisible();
 		MoveIn(ability, abilityPos);
@@ -153,6 +154,7 @@ public class HUDIntro : MonoBehaviour
 
 	public void ItemsIn()
 	{
+		gameObject.SetActive(true);
 		TakePlaces();
 		hudRootVisible();
 		MoveIn(items, itemsPos);

@@ -1491,6 +1491,7 @@ public class ScoreCalculator : MonoBehaviour
 		auic.OnGameRestart();
 		DLog.Log ("Calling game reset");
 		events.ResetGame ();
+		gm.pc.controlsEnabled = false;
 		gm.StartGame ();
 		plc.PlaylistVolume = SPrefs.GetFloat ("MusicVol");
 		yield return new WaitForSeconds (1f);

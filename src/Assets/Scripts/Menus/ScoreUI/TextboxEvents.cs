@@ -20,6 +20,7 @@ public class TextboxEvents : MonoBehaviour
 	{
 		while (score.waitingForRating)
 			yield return null;
+		MenuState.UpdateMenuState(ActiveMenu.Score);
 		score.FinalButtonPos();
 	}
 }
