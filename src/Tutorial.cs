@@ -859,6 +859,8 @@ public class Tutorial : MonoBehaviour
 		}
         spinPotion.transform.DOPath(array2, 1.5f, PathType.CubicBezier, PathMode.Full3D, 10, Color.blue);
 		yield return new WaitForSeconds(2f);
+		spinPotion.SetActive(false);
+		GameObject.FindGameObjectWithTag("Inventory").GetComponent<InventoryManager>().DemoItem(3);
 		while (!okToProceed)
 		{
 			yield return null;

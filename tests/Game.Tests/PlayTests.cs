@@ -301,7 +301,10 @@ namespace Game.Tests
 			WaitUntil(() => Scenes.Player.GetComponent<PlayerControl>().controlsEnabled);
 			Type("press SpecialBolt");		// the bolt on the second slime
 			WaitFor("Playing d13");
-			Type("seconds 4", "press ItemSlot1");
+			Type("seconds 15");
+			Assert.Equal(3, InventoryManager.heldItems[0]);	// the old man's spin potion, still to drink
+			Assert.DoesNotContain("TutorialUsedItem", Log);
+			Type("press ItemSlot1");
 			WaitFor("TutorialFreePlay", 60f);
 			Assert.DoesNotContain("Nothing active named", Log);
 			Assert.Equal(1, PlayerPrefs.GetInt("PlayedTutorial"));
