@@ -847,7 +847,7 @@ namespace Host
 						todo.Enqueue(made);
 			// The effects the wiring made (hit sparks, puffs, bursts) go back to their pool after a moment, as the game's do.
 			foreach (Transform t in prefab.GetComponentsInChildren<Transform>(true))
-				if (t.GetComponents<Component>().Length == 1 && (t.name.Contains("FX") || t.name.Contains("Fx") || t.name.Contains("Effect")))
+				if (t.GetComponents<Component>().Length == 1 && !t.name.StartsWith("deathFXSpawner") && (t.name.Contains("FX") || t.name.Contains("Fx") || t.name.Contains("Effect")))
 					t.gameObject.AddComponent<Despawner>();
 			Engine.MarkAsset(prefab);
 			return prefab;
