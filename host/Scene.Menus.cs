@@ -137,8 +137,11 @@ namespace Host
 			Wiring.Dress(knight.AddComponent<SpriteRenderer>());
 			ability.UIPlayer = knight.transform;
 			// The demo plays on the UI camera's stage, away from the arena, so its monsters never meet the player's body.
-			foreach (GameObject stage in new[] { skills, knight, GameObject.Find("DemoPlacement2"), GameObject.Find("DemoPlacement3") })
+			foreach (GameObject stage in new[] { skills, knight })
 				stage.transform.position = new Vector3(0f, 50f, 0f);
+			// The Block demo's charger dashes between these two, across the knight.
+			GameObject.Find("DemoPlacement2").transform.position = new Vector3(-3f, 50f, 0f);
+			GameObject.Find("DemoPlacement3").transform.position = new Vector3(3f, 50f, 0f);
 			GameObject slime = Named("MenuSlime");
 			CinemaSlime cs = slime.AddComponent<CinemaSlime>();
 			Wiring.Dress(cs.sr = slime.AddComponent<SpriteRenderer>());
