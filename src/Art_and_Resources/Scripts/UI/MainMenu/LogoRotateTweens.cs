@@ -905,6 +905,10 @@ public class LogoRotateTweens : MonoBehaviour
 		spritePlay.transform.localScale = vScale;
 		dfspriteSettings.IsVisible = false;
 		spriteSettings.transform.localScale = vScale;
+		dfspriteScores.IsVisible = false;
+		spriteScores.transform.localScale = vScale;
+		dfspritePlayFast.IsVisible = false;
+		spritePlayFast.transform.localScale = vScale;
 	}
 
 	IEnumerator MainMoveOut(){
