@@ -47,6 +47,7 @@ public class AchievementManager : MonoBehaviour {
       const string reportComboKiller                = "REPORT_ID_COMBO_KILLER";
       const string reportComboManiac                = "REPORT_ID_COMBO_MANIAC";
       const string reportExplorer                   = "REPORT_ID_EXPLORER";
+      const string reportProspector                 = "REPORT_ID_PROSPECTOR";
       const string reportSpelunker                  = "REPORT_ID_SPELUNKER";
       const string reportHundredthousandaire        = "REPORT_ID_HUNDREDTHOUSANDAIRE";
       const string reportResurrection               = "REPORT_ID_RESURRECTION";
@@ -279,7 +280,7 @@ public class AchievementManager : MonoBehaviour {
             DLog.Log("Town Beat");
             if(!beatTown) {
                   // Google
-                  Social.ReportProgress(reportExplorer, 100, (bool success) => {});
+                  Social.ReportProgress(reportProspector, 100, (bool success) => {});
             }
       }
       public void DungeonBeat() {
