@@ -170,6 +170,7 @@ public class ReplayKitManager : MonoBehaviour, CaptureOverlayStateListener {
 			}
 			else {
 				DLog.Log ("Record stop failed: " + res.Error.Code + " : " + res.Error.Message);
+				Time.timeScale = origTimeScale;
 			}
       }
       void HandleActionShareDialogFinished (ReplayKitVideoShareResult res) {
@@ -194,10 +195,10 @@ public class ReplayKitManager : MonoBehaviour, CaptureOverlayStateListener {
             if(prohibited) {
             	bool available = true;
 
-            	PlayGamesPlatform.Instance.Video.GetCaptureCapabilities((status, capabilities) => {
-            		bool success = CommonTypesUtil.StatusIsSuccess(status);
-                  DLog.Log("Recording start Success?" + success);
-            		if (success) {
+            	PlayGamesPlatform.Instance.Video.GetCaptureCapabilities((capStatus, capabilities) => {
+            		bool capSuccess = CommonTypesUtil.StatusIsSuccess(capStatus);
+                  DLog.Log("Recording start Success?" + capSuccess);
+            		if (capSuccess) {
             			//if the API is supported and all these capabilities are present
             			if (capabilities.IsCameraSupported &&
             				capabilities.IsMicSupported &&
@@ -221,9 +222,8 @@ public class ReplayKitManager : MonoBehaviour, CaptureOverlayStateListener {
             		}
             		else {
             			//request has failed, log the error
-            			DLog.Log("Error: " + status.ToString());
+            			DLog.Log("Error: " + capStatus.ToString());
             		}
-            	});
                   DLog.Log("Recording start available? " + available);
             	if (available) {
             		//we check to see whether the support exists and if capture is available
@@ -269,6 +269,7 @@ public class ReplayKitManager : MonoBehaviour, CaptureOverlayStateListener {
                         exitBtn.IsInteractive = true;
                         exitBtn.Invalidate();
                   }
+            	});
             }
             else {
                   DLog.Log("Bringing in unavailable menu");
