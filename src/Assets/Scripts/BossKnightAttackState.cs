@@ -255,7 +255,7 @@ public class BossKnightAttackState : MonoBehaviour, AIState {
 			timer += Time.deltaTime;
 
 			if(owner.attackableMod.hit) {
-				timer = stunTime;
+				break;
 			}
 
 			yield return null;
@@ -446,7 +446,7 @@ public class BossKnightAttackState : MonoBehaviour, AIState {
 			timer += Time.deltaTime;
 
 			if(owner.attackableMod.hit) {
-				timer = stunTime;
+				break;
 			}
 
 			yield return null;
