@@ -550,7 +550,7 @@ public class EndlessSpawner : MonoBehaviour {
             storeSpawn = true;
         }
         DLog.Log("advancedBossSkip is: " + advancedBossSkip);
-        if(levelNumber > 5 && roundsSinceBoss > 5 && Random.Range(0f, 1f) <= bossChance && advancedBossSkip)
+        if(levelNumber > 5 && roundsSinceBoss > 5 && Random.Range(0f, 1f) <= bossChance && (advancedBossSkip || hijackLevel == 0))
         {
             DLog.Log("Setting boss to true", Color.magenta);
             bossSpawn = true;
@@ -778,7 +778,7 @@ public class EndlessSpawner : MonoBehaviour {
         }
 
         int idx = EndlessData.fullEnemyList.FindIndex(a => a == selection);
-        while(((PoolBoss.PrefabSpawnedCount(selection.transform) > maxEnemiesCopy[idx]) ||
+        while(idx > 0 && ((PoolBoss.PrefabSpawnedCount(selection.transform) > maxEnemiesCopy[idx]) ||
               (PoolBoss.PrefabSpawnedCount(selection.transform) >= EndlessData.totalEnemies[idx])))
         {
             idx--;
@@ -892,6 +892,7 @@ public class EndlessSpawner : MonoBehaviour {
         else
         {
             tileFade.ResetMusic();
+            bossSoundPlaying = false;
         }
     }
 
