@@ -274,6 +274,7 @@ public class BossSlimeAI : MonoBehaviour
 					DLog.Log("Moving position");
 					PoolBoss.Despawn(tester);
 					tester = PoolBoss.SpawnInPool(spawnTester, player.position + offsets[i] + spawnOffset, Quaternion.identity);
+					st = tester.GetComponent<SpawnTester>();
 				}
 			}
 
