@@ -273,7 +273,7 @@ StopAllCoroutines();
 if (!levelObjs[levelNumber].repeatLevel)
 levelNumber++;
 
-if (levelObjs[levelNumber].isBossLevel)
+if (levelNumber<levelObjs.Count && levelObjs[levelNumber].isBossLevel)
 {
 DLog.Log("Is boss level",Color.red);
 GameObject[] enemyGos= GameObject.FindGameObjectsWithTag("Enemy");
@@ -757,7 +757,7 @@ else
 if (!levelObjs[levelNumber].requireKillAll)
 {
 DLog.Log("Not waiting for kill all?");
-while (!bReadyToIncrement)
+while (!bReadyToIncrement && enemyNumbers>0)
 	yield return null;
 DLog.Log("Ok to increment");
 }
