@@ -80,6 +80,11 @@ public class GhostRangedAttackState : MonoBehaviour, AIState
         basetime = hitDelay;
     }
 
+    private void Update()
+    {
+        basetime -= Time.deltaTime;
+    }
+
     private void OnTriggerEnter2D(Collider2D hitCollider)
     {
         if (hitCollider.tag == "Player")
@@ -106,7 +111,7 @@ public class GhostRangedAttackState : MonoBehaviour, AIState
     {
         var dir = transform.position - coll.transform.position;
 
-        iTween.MoveTo(gameObject, iTween.Hash("position", dir, "time", 1f));
+        iTween.MoveTo(gameObject, iTween.Hash("position", transform.position + dir, "time", 1f));
 
         collider.enabled = false;
 
