@@ -108,6 +108,8 @@ public class InventoryManager : MonoBehaviour
         heldItems[1] = 0;
         inventoryItem2.SpriteName = "transparent";
         availableSlot = true;
+        occupiedSlot[0] = false;
+        occupiedSlot[1] = false;
     }
 
     public void OnPressItem1()
@@ -187,11 +189,13 @@ public class InventoryManager : MonoBehaviour
         if (heldItems[0] == 6)
         {
             heldItems[0] = 0;
+            occupiedSlot[0] = false;
             inventoryItem1.SpriteName = "transparent";
         }
         else
         {
             heldItems[1] = 0;
+            occupiedSlot[1] = false;
             inventoryItem2.SpriteName = "transparent";
         }
 
@@ -335,7 +339,7 @@ public class InventoryManager : MonoBehaviour
 
         if (itemsDict.TryGetValue(key, out imageName))
         {
-            if (slot == 1)
+            if (slot == 0)
                 inventoryItem1.SpriteName = imageName;
             else
                 inventoryItem2.SpriteName = imageName;
@@ -376,7 +380,7 @@ public class InventoryManager : MonoBehaviour
         vec3Path[0] = new Vector3(start.x, start.y + yVarianceMax, start.z);
         vec3Path[1] = target.transform.position;
         
-        ui.transform.DOLocalPath(vec3Path, travelTime, PathType.CatmullRom, PathMode.Ignore, 10, Color.green).OnComplete(PickupAtDestinationPotion);
+        ui.transform.DOLocalPath(vec3Path, travelTime, PathType.CatmullRom, PathMode.Ignore, 10, Color.green).OnComplete(() => { potionID = id; PickupAtDestinationPotion(); });
     }
 
     public void AcquireHeart(Transform location)
