@@ -55,6 +55,8 @@ public class InvulnerablePotion : MonoBehaviour
             StartCoroutine(BossCollect());
         }
         blinking = false;
+        startColor.a = 1;
+        GetComponent<Renderer>().material.color = startColor;
         timer = lifeTimer;
     }
 	
