@@ -124,6 +124,11 @@ public class KnightAttackState : MonoBehaviour, AIState
         stateActive = false;
         StopAllCoroutines();
 
+        flip.disableFlip = false;
+        breakerCir.enabled = false;
+        dashFX.SetActive(false);
+        owner.pathFindMod.enabled = true;
+
         owner.losMod.StopTrackLOS();
 
         rigidbody2D.velocity = Vector2.zero;
