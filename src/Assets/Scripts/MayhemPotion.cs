@@ -53,6 +53,8 @@ public class MayhemPotion : MonoBehaviour
     {
         blinking = false;
         timer = lifeTimer;
+        startColor.a = 1;
+        GetComponent<Renderer>().material.color = startColor;
         sc = GameObject.FindGameObjectWithTag("Scripts2").GetComponent<SpawnCop>();
         if (sc.fromBoss)
         {
