@@ -404,7 +404,7 @@ public class MayhemTest : MonoBehaviour
             Rigidbody2D rb = coll.rigidbody;
             if (rb != null)
             {
-                rb.AddForce((-transform.position - coll.transform.position).normalized * 5000);
+                rb.AddForce((coll.transform.position - transform.position).normalized * 5000);
                 force = true;
             }
             Debug.Log("Damaging enemy");
