@@ -1155,6 +1155,9 @@ public class ScoreCalculator : MonoBehaviour
 		if (!scoreDown) {
 			DLog.Log("Score not down");
 			scoreDown = false;
+			scoreBackground.IsVisible = true;
+			textTotalLabel.IsVisible = true;
+			finalScoreLabel.IsVisible = true;
 			scoreBackgroundIn.Stop ();
 			scoreBackground.RelativePosition = scoreBackgroundIn.EndValue;
 		}
@@ -1210,6 +1213,9 @@ public class ScoreCalculator : MonoBehaviour
 		if (!scoreDown) {
 			DLog.Log("Score not down");
 			scoreDown = false;
+			scoreBackground.IsVisible = true;
+			textTotalLabel.IsVisible = true;
+			finalScoreLabel.IsVisible = true;
 			scoreBackgroundIn.Stop ();
 			scoreBackground.RelativePosition = scoreBackgroundIn.EndValue;
 		}
@@ -1237,6 +1243,7 @@ public class ScoreCalculator : MonoBehaviour
 			}
 			if (loopClip == 7) {
 				if (finalScoreLabel.Text == "0") {
+					scoreTemp = 0;
 					for (int i = 0; i < 8; i++) {
 						scoreTemp += scoreAmounts [i];
 					}
