@@ -343,19 +343,19 @@ public class SlimeAI : MonoBehaviour {
 		Vector3 endShadow = end + new Vector3(0, -0.05f, -1);
 		arrived = false;
 
-		speed = Random.Range(speed * 0.8f, speed * 1.2f);
-		float speedRemaining = speed;
+		float jumpSpeed = Random.Range(speed * 0.8f, speed * 1.2f);
+		float speedRemaining = jumpSpeed;
 
 		Vector2 shadowScale = shadow.transform.localScale;
         if (!healthscript.dead)
         {
-			transform.DOJump( end, Random.Range(0.2f, 0.35f), 1, speed ).OnComplete(OnJumpComplete);
+			transform.DOJump( end, Random.Range(0.2f, 0.35f), 1, jumpSpeed ).OnComplete(OnJumpComplete);
 			
 			while(!arrived)
 			{
 				speedRemaining -= Time.deltaTime;
 				speedRemaining = Mathf.Clamp(speedRemaining, 0f, 10f);
-				float distPercent = speedRemaining/speed;
+				float distPercent = speedRemaining/jumpSpeed;
 				
 				shadow.transform.position = new Vector2(transform.position.x, Mathf.Lerp(start.y, endShadow.y,
 				                                                                         Mathf.InverseLerp(start.x, endShadow.x,
