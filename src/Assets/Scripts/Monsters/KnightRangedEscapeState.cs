@@ -77,6 +77,14 @@ public class KnightRangedEscapeState : MonoBehaviour, AIState
     {
         flip.enabled = true;
         stateActive = false;
+        StopAllCoroutines();
+        if (escaping)
+        {
+            escaping = false;
+            aiPath.speed = originalSpeed;
+            flip.directionFlip = false;
+            spawnBreaker.enabled = false;
+        }
     }
 
     private IEnumerator Escape()
@@ -84,7 +92,7 @@ public class KnightRangedEscapeState : MonoBehaviour, AIState
         flip.directionFlip = true;
         escaping = true;
         Vector2 targetPoint = PickSpot();
-        while (Vector3.Distance(player.position, targetPoint) > attackState.maxRetreatDistance && Vector3.Distance(player.position, targetPoint) < attackState.minRetreatDistance)
+        while (Vector3.Distance(player.position, targetPoint) > attackState.maxRetreatDistance || Vector3.Distance(player.position, targetPoint) < attackState.minRetreatDistance)
         {
             targetPoint = PickSpot();
         }
@@ -144,6 +152,6 @@ public class KnightRangedEscapeState : MonoBehaviour, AIState
         DLog.LogWarning("Enabled breaker: " + transform.name);
         spawnBreaker.enabled = true;
         yield return new WaitForSeconds(0.1f);
-        spawnBreaker.enabled = true;
+        spawnBreaker.enabled = false;
     }
 }
