@@ -555,7 +555,7 @@ public class NewControlMenu : MonoBehaviour {
         joystickButton.IsVisible = false;
         joystickButton.IsInteractive = false;
         joystickSprite.IsVisible = true;
-        SPrefs.SetInt("DefaultControls", 1);
+        SPrefs.SetInt("DefaultControls", 0);
         AppOptions.controlsSet = true;
         AppOptions.controls = 1;
         vpadButton.State = dfButton.ButtonState.Disabled;
@@ -588,12 +588,11 @@ public class NewControlMenu : MonoBehaviour {
 
             switch (holdsControl)
             {
-                case (1):
-                    break;
+                case (0):
                 case (2):
                     OnVpadPress();
                     break;
-                case (3):
+                case (1):
                     OnTiltPress();
                     break;
             }
