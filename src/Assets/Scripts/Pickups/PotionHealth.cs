@@ -91,6 +91,8 @@ public class PotionHealth : MonoBehaviour {
         }
         blinking = false;
         timer = lifeTimer;
+        startColor.a = 1f;
+        GetComponent<Renderer>().material.color = startColor;
     }
 
     // Blink back out
