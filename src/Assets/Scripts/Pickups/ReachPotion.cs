@@ -44,6 +44,8 @@ public class ReachPotion : MonoBehaviour {
         }
         blinking = false;
         timer = lifeTimer;
+        startColor = Color.white;
+        GetComponent<Renderer>().material.color = startColor;
 	}
 
 	void OnTriggerEnter2D(Collider2D coll) {
