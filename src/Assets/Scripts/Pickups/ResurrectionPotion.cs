@@ -44,6 +44,9 @@ public class ResurrectionPotion : MonoBehaviour {
         }
         blinking = false;
         timer = lifeTimer;
+        startColor = Color.white;
+        startColor.a = 1f;
+        GetComponent<Renderer>().material.color = startColor;
 	}
 
 	void OnTriggerEnter2D(Collider2D coll) {
