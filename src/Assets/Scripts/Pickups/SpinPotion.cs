@@ -44,6 +44,8 @@ public class SpinPotion : MonoBehaviour {
         }
         blinking = false;
         timer = lifeTimer;
+        startColor.a = 1f;
+        GetComponent<Renderer>().material.color = startColor;
 	}
 
 	void OnTriggerEnter2D(Collider2D coll) {
