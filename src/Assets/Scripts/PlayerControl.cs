@@ -335,7 +335,7 @@ public class PlayerControl : MonoBehaviour
         else
         {
             DLog.Log("No enemies nearby");
-            return new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0).normalized;
+            return transform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0).normalized;
         }
     }
 
@@ -472,6 +472,7 @@ public class PlayerControl : MonoBehaviour
 
                 case 5:
                     isDashing = true;
+                    specialAvailable = false;
                     abilityEnableTimer = dashDelay;
                     MasterAudio.PlaySoundAndForget(soundDash);
                     StartCoroutine(Dash(dashForce));
@@ -479,6 +480,7 @@ public class PlayerControl : MonoBehaviour
                     break;
 
                 case 6:
+                    specialAvailable = false;
                     abilityEnableTimer = teleDelay;
                     StartCoroutine(Telefrag());
                     specialUI.AbilityToggle();
