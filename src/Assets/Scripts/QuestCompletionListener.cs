@@ -769,7 +769,7 @@ void HandlePlayerDeath()
 		      }
 		      DLog.Log("Checking for level1Start: " + level1Start  + " and level " + endSpawner.levelNumber + " is greater than the goal " + unlockMan.availableQuests[questIndex].levelGoal, Color.cyan);
 
-				if(level1Start && !AppOptions.endless && endSpawner.levelNumber >= unlockMan.availableQuests[questIndex].levelGoal || unlockMan.cheatAllQuests)
+				if(level1Start && AppOptions.endless && endSpawner.levelNumber >= unlockMan.availableQuests[questIndex].levelGoal || unlockMan.cheatAllQuests)
 				{
 				    DLog.Log("Kill goal achieved", Color.green);
 				    unlockMan.completedQuestSession[questIndex] = questID;
