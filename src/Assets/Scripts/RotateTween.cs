@@ -16,6 +16,7 @@ public class RotateTween : MonoBehaviour {
     public bool tweenDone = false;
     public int constantRotSpeed;
     Vector3 backgroundOrigPos;
+    Vector3 origLocalPos;
     private bool velocityZero;
     public bool lockRotation = false;
     public dfSprite whiteCover;
@@ -93,7 +94,7 @@ public class RotateTween : MonoBehaviour {
     IEnumerator MoveToChar()
     {
         DLog.Log("Move to char 1");
-        backgroundOrigPos = logoBackground.transform.localPosition;
+        origLocalPos = transform.localPosition;
         transform.DOLocalMove(Vector3.zero, 0.25f);
         yield return new WaitForSeconds(0.25f);
 
@@ -112,7 +113,7 @@ public class RotateTween : MonoBehaviour {
     {
         DLog.Log("Move to char 2");
 
-        iTween.MoveTo(this.gameObject, iTween.Hash("position", backgroundOrigPos, "time", 0.5f, "islocal", true));
+        iTween.MoveTo(this.gameObject, iTween.Hash("position", origLocalPos, "time", 0.5f, "islocal", true));
 
         yield return new WaitForSeconds(0.5f);
         lockRotation = false;
