@@ -464,8 +464,8 @@ public class StoreScript : MonoBehaviour {
 		}
 
 		if (!hpMaxed) {
-			bottomMarker.Position = new Vector3(bottomMarker.Position.x,
-			                                    bottomMarker.Position.y + bottomOffset, bottomMarker.Position.z);
+			bottomMarker.Position = new Vector3(originalBottomPos.x,
+			                                    originalBottomPos.y + bottomOffset, originalBottomPos.z);
 		} else {
 			bottomMarker.Position = originalBottomPos;
 		}
@@ -760,6 +760,7 @@ public class StoreScript : MonoBehaviour {
 	SpecialAbilityData PickAbility() {
 		//priority to locked unlocks.
 		SpecialAbilityData chosen = defaultAbility;
+		abilityLocked = false;
 		if (GameStorage.GetValue("LatestUnlock3", 0) > 0) {
 			if (unlockMan.questArray[GameStorage.GetValue("LatestUnlock3", 0)].rewardCategory == 3) {
 				chosen = unlockMan.rewardGameObjects[GameStorage.GetValue("LatestUnlock3", 0)].GetComponent<SpecialAbilityData>();
@@ -805,6 +806,7 @@ public class StoreScript : MonoBehaviour {
 
 	WeaponStats PickWeapon() {
 		WeaponStats chosenStats = defaultWeapon;
+		weaponLocked = false;
 		if (GameStorage.GetValue("LatestUnlock3", 0) > 0) {
 			if (unlockMan.questArray[GameStorage.GetValue("LatestUnlock3", 0)].rewardCategory == 1) {
 				chosenStats = unlockMan.rewardGameObjects[GameStorage.GetValue("LatestUnlock3", 0)].GetComponent<WeaponStats>();
@@ -842,6 +844,7 @@ public class StoreScript : MonoBehaviour {
 
 	PickupStats PickPotion() {
 		PickupStats chosenStats = defaultPotion;
+		potionLocked = false;
 		if (GameStorage.GetValue("LatestUnlock3", 0) > 0) {
 			if (unlockMan.questArray[GameStorage.GetValue("LatestUnlock3", 0)].rewardCategory == 2) {
 				chosenStats = unlockMan.rewardGameObjects[GameStorage.GetValue("LatestUnlock3", 0)].GetComponent<PickupStats>();
