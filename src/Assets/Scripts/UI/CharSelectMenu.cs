@@ -1781,13 +1781,14 @@ public class CharSelectMenu : MonoBehaviour
         {
             switch (SPrefs.GetInt("DefaultControls"))
             {
+                case 0:
+                    OnVpadPress();
+                    break;
                 case 1:
+                    OnTiltPress();
                     break;
                 case 2:
                     OnVpadPress();
-                    break;
-                case 3:
-                    OnTiltPress();
                     break;
             }
         }
