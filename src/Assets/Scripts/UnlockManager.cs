@@ -743,6 +743,7 @@ public class UnlockManager : MonoBehaviour
 	}
 	
 	void CheckQuestTimer(Quest q, bool forceUnlock = false){
+		bool newlyAssigned = false;
 		//unlock time of quest is not assigned yet
 		if(!forceUnlock && GameStorage.GetValue(q.questID.ToString(), string.Empty) == string.Empty){
 			if(timerUnlockCount < 1){
@@ -756,6 +757,7 @@ public class UnlockManager : MonoBehaviour
 			}
 			GameStorage.SetValue(q.questID.ToString(), unlockTime.ToString());
 			q.unlockDT = unlockTime;
+			newlyAssigned = true;
 		}
 		//previously locked -> reassign stored time value to datetime format 
 		else{
@@ -772,8 +774,10 @@ public class UnlockManager : MonoBehaviour
 			q.locked = false;
 		}
 		else{
-			timerUnlockCount++;
-			GameStorage.SetValue("TimerUnlocks", timerUnlockCount);
+			if(newlyAssigned){
+				timerUnlockCount++;
+				GameStorage.SetValue("TimerUnlocks", timerUnlockCount);
+			}
 			q.locked = true;
 		}
 	}
@@ -785,14 +789,14 @@ public class UnlockManager : MonoBehaviour
 			button1.Invalidate();
 			unlockNow1.IsVisible = true;
 		}
-		if(availableQuests[1].locked){
+		if(availableQuests[1] != null && availableQuests[1].locked){
 			button2.IsVisible = true; 
 			button2.IsInteractive = true;
 			button2.Invalidate();
 			unlockNow2.IsVisible = true;
 			
 		}
-		if(availableQuests[2].locked){
+		if(availableQuests[2] != null && availableQuests[2].locked){
 			button3.IsVisible = true; 
 			button3.IsInteractive = true;
 			button3.Invalidate();
@@ -824,7 +828,7 @@ public class UnlockManager : MonoBehaviour
 	public void CheckForTimeUnlocks(){
 		DLog.Log("QuestUnlock: Checkfortimeunlocks");
 		for(int i = 0; i < availableQuests.Length; i++){
-			if(availableQuests[i].locked == true){
+			if(availableQuests[i] != null && availableQuests[i].locked == true){
 				if(System.DateTime.Now >= availableQuests[i].unlockDT){
 					DLog.Log("QuestUnlock: Unlocking because datetime.now > times");
 					availableQuests[i].locked = false;
@@ -2229,7 +2233,7 @@ public class UnlockManager : MonoBehaviour
 		bool questComplete = false;
 		for(int i = 0; i < availableQuests.Length; i++){
 			for(int j = 0; j < completedQuestSession.Length; j++){
-				if(completedQuestSession[j] == availableQuests[i].questID){
+				if(availableQuests[i] != null && completedQuestSession[j] == availableQuests[i].questID){
 					questComplete = true;
 					switch(availableQuests[i].type){
 					case questType.item:
