@@ -120,7 +120,7 @@ public class BossKnight : Enemy
             weaponBox = weapon.GetComponent<BoxCollider2D>();
         }
 
-        if (weaponBox == null)
+        if (weapon != null && weaponBox == null)
         {
             weaponCirc = weapon.GetComponent<CircleCollider2D>();
         }
@@ -174,7 +174,7 @@ public class BossKnight : Enemy
             {
                 weaponBox.enabled = false;
             }
-            else
+            else if (weaponCirc != null)
             {
                 weaponCirc.enabled = false;
             }
@@ -279,7 +279,7 @@ public class BossKnight : Enemy
             {
                 weaponBox.enabled = true;
             }
-            else
+            else if (weaponCirc != null)
             {
                 weaponCirc.enabled = true;
             }
