@@ -112,6 +112,11 @@ public class SpecialAbilityUI : MonoBehaviour {
     IEnumerator CheckForAbility()
     {          
         
+        while (pc == null || abilityButton == null)
+        {
+            yield return null;
+        }
+
         float timer = pc.abilityEnableTimer;
         
         while (timer > 0.0f)
