@@ -88,43 +88,43 @@ public class FireProjectileMod : MonoBehaviour
                 break;
             case 2:
                 target = new Vector2(-3, 0);
-                shotPoint1 = pointUpRight1;
-                shotPoint2 = pointUpRight2;
+                shotPoint1 = pointLeft1;
+                shotPoint2 = pointLeft2;
                 break;
             case 3:
                 target = new Vector2(-3, 0);
-                shotPoint1 = pointUpRight1;
-                shotPoint2 = pointUpRight2;
+                shotPoint1 = pointLeft1;
+                shotPoint2 = pointLeft2;
                 break;
             case 4:
                 target = new Vector2(-3, -3);
-                shotPoint1 = pointUpRight1;
-                shotPoint2 = pointUpRight2;
+                shotPoint1 = pointDownLeft1;
+                shotPoint2 = pointDownLeft2;
                 break;
             case 5:
                 target = new Vector2(0, -3);
-                shotPoint1 = pointUpRight1;
-                shotPoint2 = pointUpRight2;
+                shotPoint1 = pointDown1;
+                shotPoint2 = pointDown2;
                 break;
             case 6:
                 target = new Vector2(3, -3);
-                shotPoint1 = pointUpRight1;
-                shotPoint2 = pointUpRight2;
+                shotPoint1 = pointDownRight1;
+                shotPoint2 = pointDownRight2;
                 break;
             case 7:
                 target = new Vector2(3, 0);
-                shotPoint1 = pointUpRight1;
-                shotPoint2 = pointUpRight2;
+                shotPoint1 = pointRight1;
+                shotPoint2 = pointRight2;
                 break;
             case 1:
                 target = new Vector2(-3, 3);
-                shotPoint1 = pointUpRight1;
-                shotPoint2 = pointUpRight2;
+                shotPoint1 = pointUpLeft1;
+                shotPoint2 = pointUpLeft2;
                 break;
             case 9:
                 target = new Vector2(0, 3);
-                shotPoint1 = pointUpRight1;
-                shotPoint2 = pointUpRight2;
+                shotPoint1 = pointUp1;
+                shotPoint2 = pointUp2;
                 break;
         }
     }
