@@ -49,7 +49,10 @@ public class HealthMod : MonoBehaviour
         {
             GetComponent<Rigidbody2D>().AddForce((this.transform.position - damager.position) * addForceAmount);
         }
-        hs.Damage(Mathf.FloorToInt(damageAmount));
+        if (hs != null)
+        {
+            hs.Damage(Mathf.FloorToInt(damageAmount));
+        }
     }
 	public void Heal(float healthAmount)
 	{
