@@ -632,7 +632,7 @@ public class BikeAI : MonoBehaviour {
                 if (y == 1) {
 
                     baseTime = delay;
-                    healthscript.Damage(1);
+                    healthscript.Damage(dmg);
                     if (!healthscript.dead) {
                         DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget(sounds.damageSound);
                         if (healthscript.hp - wstats.maxDamage <= 0) {
@@ -647,7 +647,7 @@ public class BikeAI : MonoBehaviour {
             case 2:
                 if (x == 1) {
                     baseTime = delay;
-                    healthscript.Damage(1);
+                    healthscript.Damage(dmg);
                     if (!healthscript.dead) {
                         DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget(sounds.damageSound);
                         if (healthscript.hp - wstats.maxDamage <= 0) {
@@ -661,7 +661,7 @@ public class BikeAI : MonoBehaviour {
             case 3:
                 if (y == 0) {
                     baseTime = delay;
-                    healthscript.Damage(1);
+                    healthscript.Damage(dmg);
                     if (!healthscript.dead) {
                         DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget(sounds.damageSound);
                         if (healthscript.hp - wstats.maxDamage <= 0) {
@@ -675,7 +675,7 @@ public class BikeAI : MonoBehaviour {
             case 4:
                 if (x == 0) {
                     baseTime = delay;
-                    healthscript.Damage(1);
+                    healthscript.Damage(dmg);
                     if (!healthscript.dead) {
                         DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget(sounds.damageSound);
                         if (healthscript.hp - wstats.maxDamage <= 0) {
