@@ -36,6 +36,7 @@ public class Knight : Enemy
     public HealthMod healthscript;
 
     public BoxCollider2D box2d;
+    private Vector2 boxOffset;
 
     public FlipArt flip;
     public List<Sprite> boxSprites;
@@ -56,6 +57,7 @@ public class Knight : Enemy
 
         if (!uiVersion)
         {
+            boxOffset = box2d.offset;
             logic.SwitchToState(StateType.Pursue);
         }
 	}
@@ -160,8 +162,12 @@ public class Knight : Enemy
 
                 if (flip.facingRight)
                 {
-                    var temp = new Vector2(-box2d.offset.x, box2d.offset.y);
+                    var temp = new Vector2(-boxOffset.x, boxOffset.y);
                     box2d.offset = temp;
+                }
+                else
+                {
+                    box2d.offset = boxOffset;
                 }
             }
             else
