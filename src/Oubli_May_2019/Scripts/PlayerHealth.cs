@@ -185,6 +185,7 @@ public class PlayerHealth : MonoBehaviour {
         hit = false;
         iTween.FadeTo(gameObject, iTween.Hash("alpha", 1f, "time", 0.25f, "includechildren", false, "ignoretimescale", true));
         shadow.GetComponent<SpriteRenderer>().material.color = shadowColor;
+        shadow.GetComponent<SpriteRenderer>().color = shadowColor;
         hscript.maxHP = hscript.baseMaxHP;
         hscript.hp = hscript.baseMaxHP;
 
@@ -525,6 +526,7 @@ public class PlayerHealth : MonoBehaviour {
                         new Firebase.Analytics.Parameter ("is_endless", AppOptions.endless.ToString() ),
                         new Firebase.Analytics.Parameter ("hearts", enabledHearts.Length )
                     };
+                    Firebase.Analytics.FirebaseAnalytics.LogEvent ("DeathEvent", deathParams);
 
                     events.PlayerDied();
                     if (deathsplosion.GetComponent<SpriteRenderer>().sortingLayerName != "Top")
