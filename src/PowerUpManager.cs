@@ -29,6 +29,8 @@ public class PowerUpManager : MonoBehaviour
     float currentSpin;
     float newSpin;
     bool windDown = false;
+    float reachBaseRadius;
+    int reachActive = 0;
     public float curSpeed;
     public GameObject mayhemCollider;
     Vector3 reflection;
@@ -181,7 +183,7 @@ public class PowerUpManager : MonoBehaviour
 
         if (AppOptions.spinClockwise == false)
         {
-            newSpin = currentSpin - spinChange;
+            newSpin = currentSpin + spinChange;
         }
         else
         {
@@ -332,13 +334,22 @@ public class PowerUpManager : MonoBehaviour
     {
         MasterAudio.PlaySoundAndForget(soundReachStart);
         WeaponStats ws = sword.GetComponent<WeaponStats>();
-        float originalRadius = sword.radius;
+        if (reachActive == 0)
+        {
+            reachBaseRadius = sword.radius;
+        }
+        reachActive++;
+        float originalRadius = reachBaseRadius;
         StartCoroutine(ReachFX());
         sword.radius = ws.reachOffset;
         yield return new WaitForSeconds(seconds);
         StartCoroutine(ReachFX());
         MasterAudio.PlaySoundAndForget(soundReachStop);
-        sword.radius = originalRadius;
+        reachActive--;
+        if (reachActive == 0)
+        {
+            sword.radius = originalRadius;
+        }
         yield return null;
     }
 
