@@ -39,6 +39,7 @@ public class KnightRangedAttackState : MonoBehaviour, AIState
 	public Transform targetObj;
 	Transform target;
 	bool retreating = false;
+	float originalSpeed;
 
 	Transform player;
 	internal new Transform transform;
@@ -98,6 +99,10 @@ public class KnightRangedAttackState : MonoBehaviour, AIState
 		this.StopAllCoroutines();
 		owner.losMod.StopTrackLOS();
 		ResetAttackModeDistance();
+		if(retreating){
+			retreating = false;
+			aiPath.speed = originalSpeed;
+		}
 	}
 	
 	void Attack(){
@@ -202,12 +207,12 @@ public class KnightRangedAttackState : MonoBehaviour, AIState
 		//if this is too close, new spot should be picked
 		Vector2 targetPoint = PickSpot();
 		
-		while(Vector3.Distance(player.position, targetPoint) > maxRetreatDistance &&
+		while(Vector3.Distance(player.position, targetPoint) > maxRetreatDistance ||
 			Vector3.Distance(player.position, targetPoint) < minRetreatDistance){
 			targetPoint = PickSpot();
 		}
 
-		float originalSpeed = aiPath.speed;
+		originalSpeed = aiPath.speed;
 		aiPath.speed *= retreatMultiplier;
 		target = PoolBoss.SpawnInPool(targetObj, targetPoint, Quaternion.identity);
 		owner.targetMod.target = target;
