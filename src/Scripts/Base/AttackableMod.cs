@@ -417,6 +417,11 @@ public class AttackableMod : MonoBehaviour
             int randRot = Random.Range(0, 4) * 90;
             PoolBoss.SpawnInPool(gm.projHitEffect, coll.transform.position, Quaternion.Euler(0, 0, randRot));
 
+            if(flashRed && weaponStats == null)
+            {
+                weaponStats = GameObject.FindGameObjectWithTag("Weapon").GetComponent<WeaponStats>();
+            }
+
             if (flashRed) {
                 if(healthScript.currentHealth - weaponStats.minDamage <= 0 && !aboutToDie) {
                     redScript.RepeatFlashing(spriteObj);
