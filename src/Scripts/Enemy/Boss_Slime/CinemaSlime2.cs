@@ -154,6 +154,7 @@ public class CinemaSlime2 : MonoBehaviour
 		if (! healthscript.dead) {
 			anim.SetTrigger ("Hit");
 			StopAllCoroutines ();
+			StartCoroutine(WaitAndJump());
 		}
 	}
 
