@@ -989,8 +989,8 @@ public class GiftTimer : MonoBehaviour {
     {
         GameStorage.SetValue("NoteRegister", true);
         DOTween.To(() => mainPermSprite.Opacity, x => mainPermSprite.Opacity = x, 0f, 0.4f);
-        ScheduleLocalNotifications();
         CancelNotifications();
+        ScheduleLocalNotifications();
         bubbleSprite.IsVisible = true;
         rotateIn.Play();
         coverOut.Play();
@@ -1022,15 +1022,14 @@ public class GiftTimer : MonoBehaviour {
             if (gState == giftState.timer)
             {
                 // Refresh gift notifications
-                dt = DateTime.Now;
-                                dt = dt.AddHours(giftInterval);
-                TimeSpan tsBetweenGifts = dt - DateTime.Now;
+                DateTime noteDt = dt > DateTime.Now ? dt : DateTime.Now.AddHours(giftInterval);
+                TimeSpan tsBetweenGifts = noteDt - DateTime.Now;
 
 				DLog.Log ("Gift - Note timespan seconds: " + tsBetweenGifts.Seconds.ToString());
 				DLog.Log ("Gift - Note timespan total seconds: " + tsBetweenGifts.TotalSeconds.ToString());
 				DLog.Log ("Gift - When? " + (DateTime.Now + tsBetweenGifts).ToString());
                                 SendNotification(noteTitleGift, localNote1, (int)tsBetweenGifts.TotalSeconds, 1);
-                                tsBetweenGifts = dt.AddHours(18) - DateTime.Now;
+                                tsBetweenGifts = noteDt.AddHours(18) - DateTime.Now;
                                 SendNotification(noteTitleGift, localNote2, (int)tsBetweenGifts.TotalSeconds, 2);
             }
             // Check for unlock quests
@@ -1047,13 +1046,13 @@ public class GiftTimer : MonoBehaviour {
 				DLog.Log ("unlockDT: " + unlockMan.availableQuests [0].unlockDT + " Now: " + DateTime.Now);
 				DLog.Log (">? " + (unlockMan.availableQuests [0].unlockDT > DateTime.Now ));
             }
-            if (unlockMan.availableQuests[1].locked && unlockMan.availableQuests[1].unlockDT > DateTime.Now)
+            if (unlockMan.availableQuests[1] != null && unlockMan.availableQuests[1].locked && unlockMan.availableQuests[1].unlockDT > DateTime.Now)
             {
 				DLog.Log ("Quest 2 locked in clean up dupes");
 				dts.Add(unlockMan.availableQuests[1].unlockDT);
 
             }
-            if (unlockMan.availableQuests[2].locked && unlockMan.availableQuests[2].unlockDT > DateTime.Now)
+            if (unlockMan.availableQuests[2] != null && unlockMan.availableQuests[2].locked && unlockMan.availableQuests[2].unlockDT > DateTime.Now)
             {
 				DLog.Log ("Quest 3 locked in clean up dupes");
                 dts.Add(unlockMan.availableQuests[2].unlockDT);
