@@ -262,6 +262,12 @@ public class TrapBreakableScript : MonoBehaviour {
 		int rotCalc = Random.Range(0, 4) * 90;
 
 		PoolBoss.SpawnInPool(gm.projHitEffect, pos, Quaternion.Euler(0f,0f, (float) rotCalc));
+
+		if (health <= 0) {
+
+			CheckForDeath();
+
+		}
 	}
 
 	void CheckForDeath(){
