@@ -9,6 +9,7 @@ public class GhostDieState : MonoBehaviour, AIState {
 	private GameEvents events;
 	private HitByAbility hitAbility;
 	public static bool dead;
+	private bool isDead;
 	public CircleCollider2D cir2d;
 	public Animator anim;
 	public Transform deathFX;
@@ -34,6 +35,7 @@ public class GhostDieState : MonoBehaviour, AIState {
 	void OnSpawned()
 	{
 		dead = false;
+		isDead = false;
 		StartCoroutine(GhostDeathTimer());
 	}
 	
@@ -41,6 +43,7 @@ public class GhostDieState : MonoBehaviour, AIState {
 	{
 		stateActive = true;
 		dead = true;
+		isDead = true;
 		Die();
 		
 	}
@@ -107,7 +110,7 @@ public class GhostDieState : MonoBehaviour, AIState {
 			timer -= Time.deltaTime;
 			yield return null;
 		}
-		if(!dead){
+		if(!isDead){
 			iTween.ScaleTo(gameObject, Vector3.zero, 0.15f);
 			yield return new WaitForSeconds(1f);
 			sr.enabled = false;
