@@ -44,7 +44,7 @@ public class AStarAI : MonoBehaviour
         
         Vector3 dir = (path.vectorPath[currentWaypoint]-transform.position).normalized;
         dir *= speed * Time.fixedDeltaTime;
-        transform.Translate(dir);
+        transform.Translate(dir, Space.World);
 
         if (Vector3.Distance(transform.position,path.vectorPath[currentWaypoint]) < nextWaypointDistance)
         {
