@@ -108,7 +108,7 @@ public class KnightRangedPursueState : MonoBehaviour, AIState
         i++;
         spawnBreaker.enabled = true;
         yield return new WaitForSeconds(0.1f);
-        spawnBreaker.enabled = true;
+        spawnBreaker.enabled = false;
         if (i >= 2)
         {
             transform.position = new Vector3(transform.position.x + Random.Range(-0.25f, 0.25f), transform.position.y + Random.Range(-0.25f, 0.25f), transform.position.z);
