@@ -52,6 +52,22 @@ namespace Game.Tests
 			Assert.True(Score.fwdBtn.IsVisible && Score.backBtn.IsVisible);
 		}
 
+		[Theory]
+		[InlineData("0")]	// before the screen has come in
+		[InlineData("9")]	// after its last row has dropped
+		public void ScoreScreenSkippedAtOnceOrLateShowsTheTotalOnce(string after)
+		{
+			ToMainMenu();
+			for (int i = 0; i < 3; i++)
+				Events.MonsterKill(1);
+			Events.BossKilled(1, Vector3.zero);
+			Score.CalcScores();
+			Type("seconds " + after, "press ScoreSkip", "seconds 2");
+			Assert.True(Score.scoreBackground.IsVisible);
+			Assert.Equal("1300", Score.finalScoreLabel.Text);
+			Assert.Equal(1300, GameStorage.GetValue("HighScore", 0));
+		}
+
 		[Fact]
 		public void TryAgainResetsAndStartsARunAndMainMenuGoesBackToTheMenu()
 		{

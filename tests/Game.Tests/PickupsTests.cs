@@ -126,6 +126,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterTryAgainTheEmptiedSlotsTakePotionsAndAPotionThatBlinkedOutComesBackSeen()
+		{
+			InRun();
+			DropAtPlayer(Scenes.Pickups.SpinPotion);
+			DropAtPlayer(Scenes.Pickups.InvulnPotion);
+			Transform third = DropAtPlayer(Scenes.Pickups.MayhemPotion, 8f);
+			Assert.False(third.gameObject.activeSelf);	// left on the ground, it blinked out
+			Scenes.Find<ScoreCalculator>().CalcScores();
+			Type("seconds 1", "press ScoreSkip", "seconds 2", "press TryAgainButton", "seconds 5");
+			Assert.Equal(new[] { 0, 0 }, InventoryManager.heldItems);
+			Transform again = DropAtPlayer(Scenes.Pickups.MayhemPotion, 0.1f);
+			Assert.Same(third, again);
+			Assert.Equal(1f, again.GetComponent<Renderer>().material.color.a);
+			Wait(1f);
+			Assert.Equal(1, InventoryManager.heldItems[0]);
+		}
+
+		[Fact]
 		public void HealthPotionUsedFromTheSecondSlotHealsAndScores()
 		{
 			InRun();
