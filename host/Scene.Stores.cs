@@ -152,6 +152,7 @@ namespace Host
 				"2540", "Gold Store", "3320", "Continue?", "3330", "Pay coins to rise again", "3331", "Watch a video to rise again",
 				"940", "Premium", "2575", "Coin Doubler", "2560", "Small coin pack", "2570", "Big coin pack", "2577", "Huge coin pack",
 				"3040", "You got", "3070", "coins", "2940", "Thank you!", "1930", "Sorry", "3060", "No video available",
+				"3050", "The video was not watched to the end",
 				"6300", "Double your coins!", "6310", "Watch a video to double the coins of this run",
 				"7800", "Heart", "7810", "Heals two hearts",
 			};

@@ -172,10 +172,13 @@ public class AdManager : MonoBehaviour {
 				MasterAudio.UnmuteEverything();
 				incAdAvailable = false;
 				HZIncentivizedAd.Fetch();
-				if(questAd){
+				if(questAd && shouldReward){
 					unlockMan.UnlockTimeQuest();
 				}
-				ResultPanelIn(1);
+				else if(questAd){
+					unlockMan.abilityM.waitingForAd = false;
+				}
+				ResultPanelIn(shouldReward ? 1 : 3);
 			}
 			if (adState.Equals("click"))
 			{
@@ -296,7 +299,7 @@ public class AdManager : MonoBehaviour {
 			resultIn.Play ();
 		} else {
 			cdsAd = false;
-			resAd = false;
+			resAd = resAd && id == 3;	// a revive video closed early may be watched again
 			InControlInputAdapter.ignoreInput = false;
 		}
 		questAd = false;

@@ -1,4 +1,4 @@
-// Stand-in for the Heyzap ads SDK (Heyzap): fetched ads become available on the next frame; a shown ad plays "show", then ("incentivized_result_complete" and) "hide" over the following frames.
+// Stand-in for the Heyzap ads SDK (Heyzap): fetched ads become available on the next frame; a shown ad plays "show", then ("incentivized_result_complete", or "_incomplete" when a test closes it early, and) "hide" over the following frames.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,6 +21,13 @@ namespace Heyzap
 	public static class HZIncentivizedAd
 	{
 		public delegate void AdDisplayListener(string adState, string adTag);
+
+		/// <summary>
+		/// Test-only switch: the viewer closes the next rewarded video before its end, so it reports
+		/// "incentivized_result_incomplete" instead of "incentivized_result_complete". It turns itself off after that video and
+		/// on Engine.Resetting. The game never sets it.
+		/// </summary>
+		public static bool TestClosesNextVideoEarly;
 
 		public static void Fetch()
 		{
@@ -117,7 +124,8 @@ namespace Heyzap
 			{
 				if (rewarded)
 				{
-					Report("incentivized_result_complete");
+					Report(HZIncentivizedAd.TestClosesNextVideoEarly ? "incentivized_result_incomplete" : "incentivized_result_complete");
+					HZIncentivizedAd.TestClosesNextVideoEarly = false;
 				}
 				Report("hide");
 			});
@@ -154,6 +162,7 @@ namespace Heyzap
 		{
 			incentivized.Clear();
 			interstitial.Clear();
+			HZIncentivizedAd.TestClosesNextVideoEarly = false;
 		}
 	}
 }

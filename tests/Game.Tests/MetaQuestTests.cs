@@ -1,5 +1,6 @@
 // J58-J62: the quest board, completing a quest and its reward, the results after a run, skipping a quest, the daily gift.
 using System;
+using Heyzap;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -91,6 +92,24 @@ namespace Game.Tests
 			Type("press QuestSkip3", "seconds 1");	// a video for the locked one
 			Assert.False(Unlocks.availableQuests[2].locked);
 			Assert.True(DateTime.Parse(GameStorage.GetValue("3", string.Empty)) <= DateTime.Now);
+		}
+
+		[Fact]
+		public void AQuestVideoClosedEarlyKeepsItLockedAndTheNextRunStillStarts()
+		{
+			ToMainMenu();
+			SPrefs.SetInt("PlayedTutorial", 1);
+			SPrefs.SetInt("dk_coins", 150);
+			Type("press QuestSkip2", "seconds 0.5", "press QuestSkipBuy", "seconds 4", "press QuestSkipExit", "seconds 0.5");
+			HZIncentivizedAd.TestClosesNextVideoEarly = true;	// the player closes the video before its end
+			Type("press QuestSkip3", "seconds 3");
+			Assert.True(Unlocks.availableQuests[2].locked);
+			Type("press AdResultOk", "seconds 1", "press PlayButton", "seconds 2", "press ContinueButton", "seconds 2", "press ContinueButton",
+				"seconds 2", "press ContinueButton", "seconds 2", "press ContinueButton", "seconds 8");
+			if (MenuState.mState == ActiveMenu.CoinDouble)
+				Type("press DoublerNoThanks");	// the coin doubler's offer may come in (at random): no to it
+			Type("seconds 4");
+			Assert.Contains("Out of calibration loop; Starting Unlocks.", Log);
 		}
 
 		[Fact]

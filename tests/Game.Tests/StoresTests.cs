@@ -1,6 +1,7 @@
 // J50-J57: the Old Man's shop, the continue offer, the gold store (billing answers unpaid; receipts are refused), restore
 // purchases, the coin-doubler offer, the rewarded video and the interstitial at game over.
 using System.Collections.Generic;
+using Heyzap;
 using Host;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -242,6 +243,25 @@ namespace Game.Tests
 			Assert.Contains("[Heyzap] incentivized ad: hide", Log);
 			Type("press AdResultOk", "seconds 1");
 			Assert.False(ads.showingAd);
+		}
+
+		[Fact]
+		public void RewardedVideoClosedEarlyGivesNothingAndTheReviveVideoMayBeWatchedAgain()
+		{
+			InShop(0);
+			HZIncentivizedAd.TestClosesNextVideoEarly = true;	// the player closes the video before its end
+			Type("press ShopWatchVideo", "seconds 2");
+			Assert.Equal(0, Coins);
+			Assert.Equal("The video was not watched to the end", Scenes.Find<AdManager>().bodyLabel.Text);
+			Type("press AdResultOk", "seconds 1", "press ShopExit", "seconds 2");
+			DKUnityIAP.hasPremium = true;	// bought earlier: what premium unlocks
+			Die();
+			HZIncentivizedAd.TestClosesNextVideoEarly = true;
+			Type("press ContinueVideo", "seconds 6");
+			Assert.True(Shop.IAPVidButton.IsVisible);	// not risen: the offer waits
+			Type("press ContinueVideo", "seconds 6");
+			Assert.False(Scenes.Player.GetComponent<HealthScript>().dead);
+			Assert.Equal(0, Coins);
 		}
 
 		[Fact]
