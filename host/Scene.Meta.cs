@@ -310,6 +310,7 @@ namespace Host
 			options.musicSlider.Value = SPrefs.GetFloat("MusicVol", 1f) * 100f;
 			options.soundSlider.Value = SPrefs.GetFloat("SoundVol", 1f) * 100f;
 			options.sensSlider.Value = 100f;
+			options.spinClockwise.IsChecked = true;	// the sword spins clockwise until the box is cleared (AppOptions.changeSpinDirection)
 			MetaBind(menu.btnSettings, "Click", menu, "OptionsButton", "OptionsButton");
 			// The options panel is off until the options button switches it on; every control of the options sits on it.
 			foreach (dfControl c in OptionsColumn(options).Append(options.creditsBtn))
@@ -320,6 +321,7 @@ namespace Host
 			MetaBind(options.soundSlider, "ValueChanged", options, "SoundChange", "SoundSlider");
 			MetaBind(options.skipTutorial, "CheckChanged", options, "TutorialChange", "SkipTutorialBox");
 			MetaBind(options.recordGifs, "CheckChanged", options, "RecordGifsChange", "RecordGifsBox");
+			MetaBind(options.spinClockwise, "CheckChanged", options, "RotateChange", "SpinClockwiseBox");
 			MetaBind(options.exitBtn, "Click", options, "ExitButton", "OptionsExit");
 			MetaBind(options.creditsBtn, "Click", options, "CreditsButton", "CreditsButton");
 			MetaBind(menu.optionsIn, "TweenCompleted", options, "OptionsInDone", null);
@@ -485,7 +487,7 @@ namespace Host
 		static dfControl[] OptionsColumn(OptionsMenu options)
 		{
 			return new dfControl[] { options.exitBtn, options.langDropdown, options.sensSlider, options.musicSlider, options.soundSlider,
-				options.skipTutorial, options.recordGifs, options.restorePs };
+				options.skipTutorial, options.recordGifs, options.spinClockwise, options.restorePs };
 		}
 
 		/// <summary>A set-up screen's row: a choice's button and the sprite that stands for it once chosen (which the menu

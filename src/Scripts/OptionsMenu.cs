@@ -93,6 +93,9 @@ public class OptionsMenu : MonoBehaviour
 
     // declare record gif checkbox
     public dfCheckbox recordGifs;
+
+		// declare spin clockwise checkbox for 2.3.7
+		public dfCheckbox spinClockwise;
 		
 		//declare sens slider for player
 		public dfSlider sensSlider;
@@ -454,7 +457,7 @@ public class OptionsMenu : MonoBehaviour
 		public void RotateChange()
 		{
 			//if the button is checked
-			if (skipTutorial.IsChecked == true)
+			if (spinClockwise.IsChecked == true)
 			{
 				//set spin clockwise true
 				AppOptions.spinClockwise = true;

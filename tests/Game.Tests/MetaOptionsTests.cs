@@ -38,6 +38,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SpinDirectionFollowsItsOwnBox()
+		{
+			ToMainMenu();
+			Type("press OptionsButton", "seconds 1", "press SkipTutorialBox", "press SpinClockwiseBox", "press OptionsExit", "seconds 1",
+				"press PlayButton", "seconds 2", "press ContinueButton", "seconds 2", "press ContinueButton", "seconds 2", "press ContinueButton",
+				"seconds 2", "press ContinueButton", "seconds 6");
+			Assert.Contains("spin clockwise = false.", Log);
+		}
+
+		[Fact]
 		public void CreditsScrollByThemselvesUntilTappedAndCloseBackToTheOptions()
 		{
 			ToMainMenu();
