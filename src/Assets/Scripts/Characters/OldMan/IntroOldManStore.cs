@@ -103,6 +103,8 @@ public class IntroOldManStore : MonoBehaviour{
 		dialog4 = retrievedText;
 		textStrings.TryGetValue(2380, out retrievedText);
 		dialog5 = retrievedText; 
+		textStrings.TryGetValue(AppOptions.controls == 1 ? 2358 : AppOptions.controls == 2 ? 2357 : 2356, out retrievedText); // the chosen controls' help, as the tutorial shows it
+		dialogControls = retrievedText;
 		textStrings.TryGetValue(2371, out retrievedText);
 		dialog6 = retrievedText;
 		textStrings.TryGetValue(2372, out retrievedText);
