@@ -40,9 +40,8 @@ namespace Game.Tests
 		private void AfterTheSetUpScreens()
 		{
 			ToMainMenu();
-			Type("seconds 3", "press OptionsButton", "press SkipTutorialBox", "press OptionsExit", "press PlayButton", "seconds 2");
-			for (int i = 0; i < 4; i++)
-				Type("press ContinueButton", "seconds 2");
+			Type("seconds 3", "press OptionsButton", "press SkipTutorialBox", "press OptionsExit");
+			ThroughTheSetUpScreens();
 			Type("seconds 8", "press skipButton1");
 			spawner = Scenes.Spawner.GetComponent<EnemySpawner>();
 			HeartsToSpare();

@@ -41,9 +41,9 @@ namespace Game.Tests
 		public void SpinDirectionFollowsItsOwnBox()
 		{
 			ToMainMenu();
-			Type("press OptionsButton", "seconds 1", "press SkipTutorialBox", "press SpinClockwiseBox", "press OptionsExit", "seconds 1",
-				"press PlayButton", "seconds 2", "press ContinueButton", "seconds 2", "press ContinueButton", "seconds 2", "press ContinueButton",
-				"seconds 2", "press ContinueButton", "seconds 6");
+			Type("press OptionsButton", "seconds 1", "press SkipTutorialBox", "press SpinClockwiseBox", "press OptionsExit", "seconds 1");
+			ThroughTheSetUpScreens();
+			Type("seconds 4");
 			Assert.Contains("spin clockwise = false.", Log);
 		}
 

@@ -104,8 +104,9 @@ namespace Game.Tests
 			HZIncentivizedAd.TestClosesNextVideoEarly = true;	// the player closes the video before its end
 			Type("press QuestSkip3", "seconds 3");
 			Assert.True(Unlocks.availableQuests[2].locked);
-			Type("press AdResultOk", "seconds 1", "press PlayButton", "seconds 2", "press ContinueButton", "seconds 2", "press ContinueButton",
-				"seconds 2", "press ContinueButton", "seconds 2", "press ContinueButton", "seconds 8");
+			Type("press AdResultOk", "seconds 1");
+			ThroughTheSetUpScreens();
+			Type("seconds 6");
 			if (MenuState.mState == ActiveMenu.CoinDouble)
 				Type("press DoublerNoThanks");	// the coin doubler's offer may come in (at random): no to it
 			Type("seconds 4");

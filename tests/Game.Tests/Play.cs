@@ -57,6 +57,14 @@ namespace Game.Tests
 			Type("seconds 3");
 		}
 
+		/// <summary>Play, then Continue through the mode, knight, controls and ability screens with what they offer first.</summary>
+		protected void ThroughTheSetUpScreens()
+		{
+			Type("press PlayButton", "seconds 2");
+			for (int i = 0; i < 4; i++)
+				Type("press ContinueButton", "seconds 2");
+		}
+
 		/// <summary>A second start of the game on the same save folder.</summary>
 		protected void Restart()
 		{
